@@ -1,0 +1,11 @@
+using StaticData;
+using UnityEngine;
+using UnityEngine.UI;
+
+// ReSharper disable once CheckNamespace
+internal class ActiveAbilityItem
+{
+    public ActiveAbilityItem()
+    {
+    }
+}

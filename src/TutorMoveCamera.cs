@@ -1,0 +1,87 @@
+internal class TutorMoveCamera : TutorAction
+{
+	private int _cameraX;
+
+	private int _cameraY;
+
+	private readonly int _cameraSize;
+
+	private float _cameraSpeed;
+
+	public TutorMoveCamera(utils.JSONNode node)
+	{
+		_cameraX = node.GetInt("CameraX", 0);
+		_cameraY = node.GetInt("CameraY", 0);
+		_cameraSize = node.GetInt("CameraSize", 0);
+		_cameraSpeed = node.GetFloat("CameraSpeed", 1f);
+	}
+
+	public override void DoUpdate()
+	{
+		base.DoUpdate();
+		MoveCamera();
+	}
+
+	private void MoveCamera()
+	{
+		// Target (0,0) doubles as the "done" marker, so a step aiming at the origin never moves
+		// the camera.
+		if (!(UnityEngine.Camera.main != null) || (_cameraX == 0 && _cameraY == 0))
+		{
+			return;
+		}
+		// Each frame closes a fraction speed*deltaTime of the gap; with speed 1 and 0.02s frames,
+		// 2% per frame.
+		float num = _cameraSpeed * UnityEngine.Time.deltaTime;
+		BattleCamera component = UnityEngine.Camera.main.GetComponent<BattleCamera>();
+		CameraIsland component2 = UnityEngine.Camera.main.GetComponent<CameraIsland>();
+		// Exactly one of the two camera components is read; with neither present this would hit
+		// null.
+		bool flag;
+		bool flag2;
+		// Starts true on the battle camera path, so an omitted size counts as reached there.
+		bool num2 = false;
+		if (component != null)
+		{
+			UnityEngine.Vector3 center = component.Center;
+			center.x += ((float)_cameraX - center.x) * num;
+			center.z += ((float)_cameraY - center.z) * num;
+			component.Center = center;
+			flag = Helper.IsEqual(center.z, _cameraY, 0.1f);
+			flag2 = Helper.IsEqual(center.x, _cameraX, 0.1f);
+			num2 = true;
+		}
+		else
+		{
+			UnityEngine.Vector3 position = component2.transform.position;
+			position.x += ((float)_cameraX - position.x) * num;
+			position.z += ((float)_cameraY - position.z) * num;
+			component2.transform.position = position;
+			flag = Helper.IsEqual(position.z, _cameraY, 0.1f);
+			flag2 = Helper.IsEqual(component2.transform.position.x, _cameraX, 0.1f);
+		}
+		// Size drives orthographic size or field of view depending on the camera's projection.
+		if (_cameraSize > 0)
+		{
+			if (UnityEngine.Camera.main.orthographic)
+			{
+				UnityEngine.Camera.main.orthographicSize += ((float)_cameraSize - UnityEngine.Camera.main.orthographicSize) * num;
+				num2 = Helper.IsEqual(UnityEngine.Camera.main.orthographicSize, _cameraSize, 0.1f);
+			}
+			else
+			{
+				UnityEngine.Camera.main.fieldOfView += ((float)_cameraSize - UnityEngine.Camera.main.fieldOfView) * num;
+				num2 = Helper.IsEqual(UnityEngine.Camera.main.fieldOfView, _cameraSize, 0.1f);
+			}
+		}
+		// Speed grows every frame so the easing accelerates and the gap cannot shrink forever
+		// without arriving.
+		_cameraSpeed += UnityEngine.Time.deltaTime;
+		// Clearing the target stops further movement on later frames.
+		if (flag2 && flag && (_cameraSize == 0 || num2))
+		{
+			_cameraX = 0;
+			_cameraY = 0;
+		}
+	}
+}
