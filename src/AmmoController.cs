@@ -38,7 +38,7 @@ internal class AmmoController
     public AmmoView View { get; private set; }
 
     public float DoRun(Vector3 target, float speed, float delay, 
-        StaticData.TrajectoryType trajectory, AudioClip hit, bool playHitFx)
+        StaticData.TrajectoryType trajectory, AudioClip hit = null, bool playHitFx = true)
     {
         // A shot still waiting or fading out blocks a new one, and 0 is returned as its flight
         // time.

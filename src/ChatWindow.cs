@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine.SocialPlatforms.Impl;
 using UnityEngine.UI;
 using utils;
 
@@ -41,7 +40,7 @@ internal class ChatWindow : GuiScreen
         {
             island.DragEnabled = false;
         }
-        Server.Chat.ConnectToActiveServer("203.0.113.10", 57051);
+        Server.Chat.ConnectToActiveServer(Net.ChatHost, Net.ChatPort);
         Server.Chat.Push("{\"login\":1}");
     }
 

@@ -71,9 +71,10 @@ internal static class DataStorage
 	public static Localization Localization;
     /// <summary>
     /// If the name is missing or the text does not parse as a float, the default is returned.
-    /// Constants must already be loaded, or this throws.
+    /// Constants must already be loaded, or this throws. One-argument callers read price
+    /// coefficients, which the commands also default to 1.
     /// </summary>
-    public static float GetConstant(string name, float def)
+    public static float GetConstant(string name, float def = 1f)
     {
         float fVal;
         if (Constants.ContainsKey(name) && float.TryParse(Constants[name], out fVal))

@@ -1,4 +1,3 @@
-using OpenMovementReborn.Battle;
 
 
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using System;
 
-using UserData = UserManager.UserData;
 
 /// <summary>
 /// List cell for one equipment slot. A null equip shows the empty slot, with its icon taken from

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using StaticData;
-using MessageBox = MessageBoxScreen;
 
 class HeroInfoPopup : MonoBehaviour
 {

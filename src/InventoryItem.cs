@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-using UserData = UserManager.UserData;
 
 /// <summary>
 /// Inventory cell. Empty cells hide both icon and info marker, and clicks on them are ignored.

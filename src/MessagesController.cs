@@ -1,4 +1,3 @@
-using Datas;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,7 +60,7 @@ class MessagesController : GuiScreen
     /// The "not_enought" screen is set up with the required amounts before it is switched to, so it
     /// opens already filled in.
     /// </summary>
-    public static void ShowNotEnoughtForPrice(int wood, int stone, int gold, int skull)
+    public static void ShowNotEnoughtForPrice(int wood, int stone, int gold, int skull = 0)
     {
         var ref_res = ScreenManager.Instance.GetScreen("not_enought") as NotEnought;
         if (ref_res != null)
@@ -74,7 +73,7 @@ class MessagesController : GuiScreen
     }
 
 
-    public static void ShowConfirm(string msg, Action onYes, Action onNo, bool showNo = true, string caption = "")
+    public static void ShowConfirm(string msg, Action onYes, Action onNo = null, bool showNo = true, string caption = "")
     {
         var wnd = ScreenManager.Instance.GetScreen("confirm") as ConfirmWindow;
         if (wnd != null)

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using StaticData;
-using UserData = UserManager.UserData;
 
 /// <summary>
 /// Achievement row with two modes: a user's progress record, or a bare model shown as not started

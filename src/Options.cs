@@ -1,4 +1,3 @@
-using storage;
 using UnityEngine;
 
 public class Options : IWantSave 

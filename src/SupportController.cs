@@ -172,7 +172,7 @@ public class SupportController : IBattleAction
         // The local count drops at once. For the player the spend is also sent to the server,
         // while enemy charges stay local.
         _userSupport.Count--;
-        if (Team == Team.Ally)
+        if (Team == Team.PLayer)
         {
             Helper.DoBaseRequest(BattleScreensManager.BattleMode + "/support/" + _userSupport.ID,null,null);
         }

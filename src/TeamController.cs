@@ -260,7 +260,7 @@ public class TeamController
     /// <summary>
     /// По готовому view - создаем юнит
     /// </summary>
-    public UnitController CreateUnitController(UnitView unitView, UnitModel unitModel, UserData.EquipUnit userUnit, long crewId)
+    public UnitController CreateUnitController(UnitView unitView, UnitModel unitModel, UserData.EquipUnit userUnit, long crewId = 0)
     {
         var unit = new UnitController(unitView, unitModel, userUnit, crewId, _team);
 

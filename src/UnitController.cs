@@ -660,7 +660,7 @@ public class UnitController : IPlace
         return damage;
     }
 
-    public void PlayFx(string fxName, float lifeTime, float delay) {
+    public void PlayFx(string fxName, float lifeTime, float delay = 0) {
         _view.PlayFx(fxName, lifeTime, delay);
     }
 

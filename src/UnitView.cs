@@ -313,7 +313,7 @@ public class UnitView : MonoBehaviour
         {
             var buff = buffs[i];
             // Only buffs that deal single-target damage tick here.
-            if (buff.DamageType == StaticData.Damage.None || buff.AoeDamage > 0) continue;
+            if (buff.DamageType == StaticData.DamageType.None || buff.AoeDamage > 0) continue;
             buff.DamageDelay -= Time.deltaTime;
             if (buff.DamageDelay < 0)
             {

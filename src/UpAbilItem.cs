@@ -1,4 +1,3 @@
-using Datas;
 using System;
 using System.Linq;
 using UnityEngine;

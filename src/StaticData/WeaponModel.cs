@@ -8,7 +8,10 @@ namespace StaticData {
         Fire,
         Heal,
         Ack,
-        Kinetic
+        Kinetic,
+        None,
+        Weapon,
+        Truth
     }
 
     /// <summary>

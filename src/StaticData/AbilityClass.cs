@@ -1,0 +1,11 @@
+namespace StaticData
+{
+	public enum AbilityClass
+	{
+		None,
+		SelfCast,
+		TargetCast,
+		CurrentTargetCast,
+		AreaCast
+	}
+}

@@ -1,0 +1,12 @@
+namespace StaticData
+{
+	public enum AbilityType
+	{
+		None,
+		Active,
+		Attack,
+		Defence,
+		Dead,
+		Start
+	}
+}

@@ -1,0 +1,8 @@
+namespace StaticData
+{
+	public enum AdventureType
+	{
+		None,
+		Boss
+	}
+}

@@ -1,0 +1,7 @@
+namespace StaticData
+{
+	public enum ArmorType
+	{
+		None
+	}
+}

@@ -1,0 +1,9 @@
+namespace StaticData
+{
+	public enum BulletType
+	{
+		None,
+		Bullet,
+		Self
+	}
+}

@@ -1,0 +1,9 @@
+namespace StaticData
+{
+	public enum CrewType
+	{
+		Unit,
+		Support,
+		Hero
+	}
+}

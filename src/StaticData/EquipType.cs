@@ -1,0 +1,10 @@
+namespace StaticData
+{
+	public enum EquipType
+	{
+		None,
+		MainHand,
+		OffHand,
+		Armor
+	}
+}

@@ -1,0 +1,10 @@
+namespace StaticData
+{
+	public enum ProductType
+	{
+		None,
+		Wood,
+		Stone,
+		Gold
+	}
+}

@@ -1,0 +1,9 @@
+namespace StaticData
+{
+	public enum RestrictionCondition
+	{
+		None,
+		GreaterThan,
+		LessThan
+	}
+}

@@ -1,0 +1,13 @@
+namespace StaticData
+{
+	public enum RewardType
+	{
+		None,
+		Wood,
+		Stone,
+		Gold,
+		Real,
+		Exp,
+		Equip
+	}
+}

@@ -1,0 +1,9 @@
+namespace StaticData
+{
+	public enum ShopType
+	{
+		None,
+		MainHeroes,
+		InnSoldiers
+	}
+}

@@ -1,0 +1,10 @@
+namespace StaticData
+{
+	public enum SupportType
+	{
+		None,
+		Cannon,
+		Harpun,
+		Magic
+	}
+}

@@ -1,0 +1,9 @@
+namespace StaticData
+{
+	public enum TargetType
+	{
+		None,
+		Enemy,
+		Friend
+	}
+}

@@ -1,0 +1,10 @@
+namespace StaticData
+{
+	public enum TelegraphType
+	{
+		None,
+		Circle,
+		Line,
+		Sector
+	}
+}

@@ -1,0 +1,9 @@
+namespace StaticData
+{
+	public enum TrajectoryType
+	{
+		None,
+		Direct,
+		Indirect
+	}
+}

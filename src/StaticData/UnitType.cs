@@ -1,0 +1,14 @@
+namespace StaticData
+{
+	public enum UnitType
+	{
+		None,
+		Hero,
+		Standart,
+		Infantry,
+		Range,
+		Tank,
+		Fighter,
+		DamageDealer
+	}
+}

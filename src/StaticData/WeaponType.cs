@@ -1,0 +1,11 @@
+namespace StaticData
+{
+	public enum WeaponType
+	{
+		None,
+		NONE = None,
+		Null = None,
+		Sword,
+		Arrow
+	}
+}

@@ -1,0 +1,9 @@
+internal enum UnitState
+{
+    Idle,
+    Move,
+    UserMove,
+    Attack,
+    Jump,
+    Win
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace UserData
+{
+	public class UserAchievs
+	{
+		public List<UserAchiev> Achievs = new List<UserAchiev>();
+	}
+}

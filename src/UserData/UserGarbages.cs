@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace UserData
+{
+	public class UserGarbages
+	{
+		public List<UserGarbage> Garbages = new List<UserGarbage>();
+	}
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace UserData
+{
+	public class UserHeroAbilities
+	{
+		public List<HeroAbility> HeroAbilities = new List<HeroAbility>();
+	}
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace UserData
+{
+	public class UserShipsList
+	{
+		public List<UserShip> Ships = new List<UserShip>();
+	}
+}

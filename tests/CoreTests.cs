@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using utils;
+using Xunit;
+
+// The core that requests and data rest on: JSON as the server sends it, the URL Net builds, the
+// command queue's order and failure path, and the options file.
+[Collection("Game")]
+public class CoreTests
+{
+    private enum Kind { None, Sawmill }
+
+    [Fact]
+    public void ServerJsonReadsWithDefaults()
+    {
+        var r = JSON.Parse("{\"Buildings\":[{\"Type\":\"Sawmill\",\"Level\":\"2\"},{\"Type\":\"Castle\"}],\"Time\":1700000000," +
+                           "\"Rate\":\"0.5\",\"Done\":true,\"Name\":\"\\u0416 \\\"x\\\"\",\"To\":[[1,-2.5e0]],\"Data\":{\"a\":\"1\",\"b\":2}}");
+        var list = r.GetArray("Buildings");
+        Assert.Equal(2, list[0].GetInt("Level"));
+        Assert.Equal(Kind.Sawmill, list[0].GetEnum("Type", Kind.None));
+        Assert.Equal(Kind.None, list[1].GetEnum("Type", Kind.None));
+        Assert.Equal(Kind.None, list[1].GetEnum("Missing", Kind.None));
+        Assert.Equal(-1, list[1].GetInt("Level", -1));
+        Assert.Null(list[2]);
+        Assert.Null(r["Missing"]);
+        Assert.Empty(r.GetArray("Missing").Childs);
+        Assert.Equal(1700000000L, r.GetLong("Time"));
+        Assert.Equal(0.5f, r.GetFloat("Rate", 0f));
+        Assert.True(r.GetBool("Done", false));
+        Assert.Equal("Ж \"x\"", r.GetKey("Name"));
+        Assert.Equal("-", r.GetKey("Missing", "-"));
+        Assert.Equal(-2.5f, r.GetArray("To")[0].AsArray[1].AsFloat);
+        Assert.Equal(new[] { "a=1", "b=2" }, r["Data"].PairChilds.Select(p => p.Key + "=" + (string)p.Value));
+        Assert.Null(JSON.Parse("<html>"));
+        Assert.Null(JSON.Parse("{\"a\":1"));
+    }
+
+    [Fact]
+    public void OptionsComeBackFromTheSaveFile()
+    {
+        Saver.FilePath = Path.GetTempFileName();
+        new Saver();
+        new Options { Lang = "en", Sfx = 0, MusicOn = false, DeviceId = "Жук" };
+        Saver.DoSave();
+        Assert.Contains("\\u0416", File.ReadAllText(Saver.FilePath));
+
+        new Saver();
+        var options = new Options();
+        Saver.Instance.Load();
+        Assert.Equal(new object[] { "en", 0, false, true, "Жук" }, new object[] { options.Lang, options.Sfx, options.MusicOn, options.SoundsOn, options.DeviceId });
+        File.Delete(Saver.FilePath);
+    }
+
+    [Fact]
+    public void NetAndTheQueueSendInOrderAndAFailureUndoesTheRest()
+    {
+        using (var server = new Listener())
+        {
+            Net.BaseUrl = server.Url;
+            Net.DeviceId = "?DeviceID=d1";
+            Net.MonoObject = new GameObject("net").AddComponent<Host>();
+            JSONNode answer = null;
+            Net.Request("user", a => answer = a, "&DeviceType=Handheld");
+            Run(() => answer != null);
+            Assert.Equal("/user?DeviceID=d1&DeviceType=Handheld", server.Urls[0]);
+            Assert.Equal(5, answer.GetInt("Time"));
+
+            var log = new List<string>();
+            var cmds = new[] { new Cmd("ok", log), new Cmd("fail", log), new Cmd("late", log) };
+            foreach (var cmd in cmds)
+                cmd.DoIt();
+            Run(() => cmds[1].IsFailed);
+
+            // The one after the failed command is never sent, and it gives its change back too.
+            Assert.Equal(new[] { "done ok", "undo fail", "undo late" }, log);
+            Assert.Equal(new[] { "/ok?DeviceID=d1", "/fail?DeviceID=d1" }, server.Urls.Skip(1));
+            Assert.False(cmds[2].IsComplete);
+        }
+    }
+
+    // Frames as the game runs them: ScreenManager.Update drives the queue.
+    private static void Run(Func<bool> done)
+    {
+        for (var i = 0; i < 1000 && !done(); i++)
+        {
+            Engine.Frame();
+            CommandsQueue.DoUpdate();
+            Thread.Sleep(5);
+        }
+        Assert.True(done());
+    }
+
+    private class Host : MonoBehaviour { }
+
+    private class Cmd : NetCommand
+    {
+        private readonly string _name;
+        private readonly List<string> _log;
+
+        public Cmd(string name, List<string> log) { _name = name; _log = log; }
+
+        public override string GetUrl() { return _name; }
+
+        public override void OnComplete(JSONNode answer) { _log.Add("done " + _name); base.OnComplete(answer); }
+
+        public override void Undo() { _log.Add("undo " + _name); }
+    }
+
+    // A loopback server that records each URL and fails the paths starting with /fail.
+    private sealed class Listener : IDisposable
+    {
+        private readonly HttpListener _http = new HttpListener();
+        public readonly List<string> Urls = new List<string>();
+        public readonly string Url;
+
+        public Listener()
+        {
+            var tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
+            tcp.Stop();
+            _http.Prefixes.Add(Url);
+            _http.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        // Ends when Dispose closes the listener and GetContext throws.
+        private void Serve()
+        {
+            try
+            {
+                while (true)
+                {
+                    var ctx = _http.GetContext();
+                    Urls.Add(ctx.Request.RawUrl);
+                    ctx.Response.StatusCode = ctx.Request.RawUrl.StartsWith("/fail") ? 500 : 200;
+                    ctx.Response.Close(Encoding.UTF8.GetBytes("{\"Time\":\"5\"}"), false);
+                }
+            }
+            catch (HttpListenerException)
+            {
+            }
+        }
+
+        public void Dispose() { _http.Close(); }
+    }
+}

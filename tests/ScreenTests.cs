@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UserData;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The screen history of a ScreenManager with real screens and their views, and the tutorial's steps.
+[Collection("Game")]
+public class ScreenTests : IDisposable
+{
+	private readonly GameObject[] _scene = ViewLoader.Load("events EventSystem\nui ScreenManager Canvas");
+	private readonly ScreenManager _ui;
+
+	public ScreenTests()
+	{
+		Engine.ContentRoot = "/tmp/h5root";
+		Engine.Frame();
+		_ui = ScreenManager.Instance;
+	}
+
+	public void Dispose()
+	{
+		foreach (var root in _scene)
+		{
+			Object.DestroyImmediate(root);
+		}
+	}
+
+	[Fact]
+	public void OverlaysKeepTheScreenBelowAndBackDestroysWhatItLeaves()
+	{
+		_ui.SwitchScreen("choice_adventure");
+		var adventure = _ui.GetCurScreen();
+		_ui.SwitchScreen("waiting server");
+		var waiting = _ui.GetCurScreen();
+		Assert.True(adventure.Visible && waiting.Visible);
+		Assert.Equal("choice_adventure", _ui.GetPrevScreen());
+
+		_ui.SwitchScreen("loading Island");
+		var loading = _ui.GetCurScreen();
+		Assert.False(waiting.Visible);
+		Assert.Equal("waiting", _ui.GetPrevScreen());
+
+		_ui.SwitchScreen("_back_");
+		Assert.Same(waiting, _ui.GetCurScreen());
+		Assert.True(waiting.Visible);
+		Assert.True(loading == null);
+
+		_ui.MoveScreenBack();
+		Assert.Same(adventure, _ui.GetCurScreen());
+		Assert.True(waiting == null);
+		var again = _ui.GetScreen("waiting");
+		Assert.NotSame(waiting, again);
+		Assert.False(again.Visible);
+		Assert.Equal(string.Empty, _ui.GetPrevScreen());
+	}
+
+	[Fact]
+	public void ConfirmRunsTheChosenHandlerAndGoesBack()
+	{
+		_ui.SwitchScreen("choice_adventure");
+		var answers = new List<string>();
+		MessagesController.ShowConfirm("sure?", () => answers.Add("yes"));
+		var confirm = _ui.GetScreen<ConfirmWindow>("confirm");
+		Assert.Same(confirm, _ui.GetCurScreen());
+		Assert.True(_ui.GetScreen("choice_adventure").Visible);
+		Assert.False(confirm.GetButton("repeat").Obj.gameObject.activeSelf);
+
+		confirm.GetButton("btn_yes").Obj.HostClick();
+		Assert.Equal(new[] { "yes" }, answers);
+		Assert.Equal("choice_adventure", _ui.GetCurScreen().name);
+		Assert.True(confirm == null);
+	}
+
+	[Fact]
+	public void TheTutorialResumesAtTheSavedStep()
+	{
+		DataStorage.UserInfo = new UserInfo();
+		var tutorial = new Tutorial { UI = _ui };
+		tutorial.Load();
+		Assert.True(tutorial.IsMainTutorial);
+		Assert.Equal("Start", tutorial.GetCuAction());
+		Assert.Equal("Placement", tutorial.GetNextAction());
+
+		DataStorage.UserInfo.Tutor = "Island";
+		tutorial.Load();
+		Assert.Equal("Island", tutorial.GetCuAction());
+		Assert.Equal("Hero", tutorial.GetNextAction());
+
+		DataStorage.UserInfo.Tutor = "-";
+		tutorial.Load();
+		Assert.False(tutorial.IsMainTutorial);
+		Assert.Equal(string.Empty, tutorial.GetCuAction());
+		Assert.Equal(string.Empty, tutorial.GetNextAction());
+
+		DataStorage.UserPrefs = new Dictionary<string, string> { { "TutorShip", "1" } };
+		Assert.True(Tutorial.IsDopTutorComplete(DopTutors.Ship));
+		Assert.False(Tutorial.IsDopTutorComplete(DopTutors.Equip));
+		tutorial.AddDopTutor(DopTutors.Cadaver);
+		tutorial.AddDopTutor(DopTutors.Cadaver);
+		Assert.True(tutorial.HaveDopTutors);
+	}
+
+	[Fact]
+	public void ATalkingHeadWaitsForItsScreenAndEndsOnAClick()
+	{
+		DataStorage.UserInfo = new UserInfo { Tutor = "Recruit" };
+		var tutorial = new Tutorial { UI = _ui };
+		tutorial.Load();
+		tutorial.DoUpdate();
+		var head = _ui.GetScreen<SpokenHead>("spoken_head");
+		Assert.False(head.Visible);
+
+		var island = new GameObject("island").AddComponent<GuiScreen>();
+		island.transform.SetParent(_ui.transform);
+		_ui.Add("island", island);
+		_ui.SwitchScreen("island");
+		tutorial.DoUpdate();
+		Assert.True(head.Visible);
+		tutorial.DoUpdate();
+		Assert.Equal("Recruit", tutorial.GetCuAction());
+
+		head.GetButton("dark").Obj.HostClick();
+		tutorial.DoUpdate();
+		Assert.False(head.Visible);
+		Assert.Equal("WaitRecruit", tutorial.GetCuAction());
+		Assert.Equal("Finish", tutorial.GetNextAction());
+	}
+}
