@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -58,7 +57,7 @@ internal class Tutorial
 	/// </summary>
 	public void Load()
 	{
-		_script = utils.JSON.Parse(File.ReadAllText(Path.Combine(Engine.ContentRoot, "Resources", "Tutorial", "main.json")));
+		_script = utils.JSON.Parse(Resources.Load<TextAsset>("Tutorial/main").text);
 		utils.JSONArray steps = _script.GetArray("Main");
 		string saved = DataStorage.UserInfo.Tutor;
 		_step = 0;

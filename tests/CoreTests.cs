@@ -144,7 +144,7 @@ public class CoreTests
                     ctx.Response.Close(Encoding.UTF8.GetBytes("{\"Time\":\"5\"}"), false);
                 }
             }
-            catch (HttpListenerException)
+            catch (Exception)
             {
             }
         }

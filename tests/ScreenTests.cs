@@ -14,7 +14,6 @@ public class ScreenTests : IDisposable
 
 	public ScreenTests()
 	{
-		Engine.ContentRoot = "/tmp/h5root";
 		Engine.Frame();
 		_ui = ScreenManager.Instance;
 	}

@@ -65,20 +65,17 @@ namespace utils
 
         public int GetInt(string key, int def = 0)
         {
-            var node = this[key];
-            return node == null ? def : (int)node.ToNumber(def);
+            return (int)GetNumber(key, def);
         }
 
         public long GetLong(string key, long def = 0)
         {
-            var node = this[key];
-            return node == null ? def : (long)node.ToNumber(def);
+            return (long)GetNumber(key, def);
         }
 
         public float GetFloat(string key, float def)
         {
-            var node = this[key];
-            return node == null ? def : (float)node.ToNumber(def);
+            return (float)GetNumber(key, def);
         }
 
         public bool GetBool(string key, bool def)
@@ -105,6 +102,12 @@ namespace utils
         public JSONArray GetArray(string key)
         {
             return this[key] as JSONArray ?? new JSONArray();
+        }
+
+        private double GetNumber(string key, double def)
+        {
+            var node = this[key];
+            return node == null ? def : node.ToNumber(def);
         }
 
         private double ToNumber(double def)

@@ -693,25 +693,41 @@ namespace GameServer
         {
             var adventure = _t.Row("adventures", Int(a[0]));
             var ship = p.Ship(Int(a[1]));
-            var stars = Stars[Math.Clamp(Int(a[2]), 1, 4)];
             if (ship.Int("Timer") > _now)
                 throw new GameError("ship under repair");
-            var enemies = _t.Rows("adventurescrew").Where(x => x.Int("Adventure") == adventure.Int("ID") && x.Str("Stars") == stars && x.Str("Type") == "Unit").ToList();
-            if (enemies.Count == 0)
+            p.Data.Remove("Battle");
+            var battle = Battle(p, "adventure");
+            battle["Ship"] = ship.Int("ID");
+            SetTier(battle, adventure.Int("ID"), Stars[Math.Clamp(Int(a[2]), 1, 4)]);
+            if (battle.Arr("Enemies").Count == 0)
                 throw new GameError("no such tier");
-            p.Data["Battle"] = new JsonObject
-            {
-                ["Mode"] = "adventure", ["Ship"] = ship.Int("ID"), ["Adventure"] = adventure.Int("ID"), ["Stars"] = stars,
-                ["Enemies"] = new JsonArray(enemies.Select(x => (JsonNode)new JsonObject { ["ID"] = x.Int("ID"), ["Unit"] = x.Int("CrewID") }).ToArray()),
-                ["Killed"] = new JsonArray()
-            };
             return null;
         }
 
-        /// <summary>{mode}/kill/own|enemy/{crewId}: an own unit falls (a hero revives after ResTimer); an enemy counts for objectives.</summary>
+        /// <summary>The battle in play; one the client began without a start (the first ship, enemies still unknown) is opened here.</summary>
+        private static JsonNode Battle(Player p, string mode)
+        {
+            return p.Data["Battle"] ??= new JsonObject
+            {
+                ["Mode"] = mode, ["Ship"] = p.List("Ships")[0].Int("ID"), ["Enemies"] = new JsonArray(), ["Killed"] = new JsonArray()
+            };
+        }
+
+        private void SetTier(JsonNode battle, int adventure, string stars)
+        {
+            battle["Adventure"] = adventure;
+            battle["Stars"] = stars;
+            battle["Enemies"] = new JsonArray(_t.Rows("adventurescrew").Where(x => x.Int("Adventure") == adventure && x.Str("Stars") == stars && x.Str("Type") == "Unit")
+                .Select(x => (JsonNode)new JsonObject { ["ID"] = x.Int("ID"), ["Unit"] = x.Int("CrewID") }).ToArray());
+        }
+
+        /// <summary>
+        /// {mode}/kill/own|enemy/{crewId}: an own unit falls (a hero revives after ResTimer); an enemy
+        /// counts for objectives. In an adventure begun without a start the first enemy tells the tier.
+        /// </summary>
         private JsonNode Kill(Player p, string[] a)
         {
-            var battle = p.Data["Battle"] ?? throw new GameError("no battle");
+            var battle = Battle(p, a[0]);
             var id = Int(a[2]);
             if (a[1] == "own")
             {
@@ -720,6 +736,11 @@ namespace GameServer
                 u["Cadaver"] = true;
                 u["ResTimer"] = m.Int("ResTimer") > 0 ? _now + m.Int("ResTimer") : 0;
                 return null;
+            }
+            if (battle.Arr("Enemies").Count == 0 && a[0] == "adventure")
+            {
+                var row = _t.Rows("adventurescrew").ById(id) ?? throw new GameError("no enemy " + id);
+                SetTier(battle, row.Int("Adventure"), row.Str("Stars"));
             }
             var enemy = battle.Arr("Enemies").ById(id) ?? throw new GameError("no enemy " + id);
             if (battle.Arr("Killed").Any(x => (int)x == id))
@@ -738,18 +759,18 @@ namespace GameServer
         /// </summary>
         private JsonNode Finish(Player p, string[] a)
         {
-            var battle = p.Data["Battle"] ?? throw new GameError("no battle");
-            var win = battle.Arr("Enemies").All(e => battle.Arr("Killed").Any(k => (int)k == e.Int("ID")));
+            var battle = Battle(p, a[0]);
+            var win = battle.Arr("Enemies").Count > 0 && battle.Arr("Enemies").All(e => battle.Arr("Killed").Any(k => (int)k == e.Int("ID")));
             var ship = p.Ship(battle.Int("Ship"));
             var prog = p.Progress;
             var exp = 0;
             JsonNode won = null;
             if (battle.Str("Mode") == "pvpa")
             {
-                var r = p.Data["Pvp"]["Reward"];
+                var r = p.Data["Pvp"]?["Reward"];
                 var div = _t.Row("divisions", prog.Int("Division"));
                 p.Inc(p.Stats, "PvpaAttacks");
-                if (win)
+                if (win && r != null)
                 {
                     foreach (var k in Res3)
                         p.Add(k, r.Int(k) + r.Int(k) * div.Int("Bonus" + k) / 100);
@@ -757,7 +778,7 @@ namespace GameServer
                     p.Inc(prog, "Rating", r.Int("WinRating"));
                     p.Inc(p.Stats, "PvpaWins");
                 }
-                else
+                else if (r != null)
                     prog["Rating"] = Math.Max(0, prog.Int("Rating") - r.Int("LoseRating"));
                 prog["Division"] = _t.Rows("divisions").FirstOrDefault(d => d.Int("PointsMin") <= prog.Int("Rating") && prog.Int("Rating") <= d.Int("PointsMax"))?.Int("ID") ?? prog.Int("Division");
             }

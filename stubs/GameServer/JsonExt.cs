@@ -1,4 +1,6 @@
 // Stand-in server: short readers for the JSON tables it keeps.
+using System.Globalization;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -7,10 +9,15 @@ namespace GameServer
     {
         public static double Num(this JsonNode n, string key)
         {
-            if (n?[key] is not JsonValue v) return 0;
-            if (v.TryGetValue(out double d)) return d;
-            if (v.TryGetValue(out bool b)) return b ? 1 : 0;
-            return v.TryGetValue(out string s) && double.TryParse(s, System.Globalization.CultureInfo.InvariantCulture, out d) ? d : 0;
+            if (n?[key] is not JsonValue v)
+                return 0;
+            return v.GetValueKind() switch
+            {
+                JsonValueKind.Number => double.Parse(v.ToJsonString(), CultureInfo.InvariantCulture),
+                JsonValueKind.True => 1,
+                JsonValueKind.String => double.TryParse(v.GetValue<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0,
+                _ => 0
+            };
         }
 
         public static int Int(this JsonNode n, string key)

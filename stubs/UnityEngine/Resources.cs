@@ -20,6 +20,11 @@ namespace UnityEngine
                     var file = Path.Combine(Engine.ContentRoot, "Resources", path + ".view");
                     asset = File.Exists(file) ? ViewLoader.Build(File.ReadAllText(file))[0] : null;
                 }
+                else if (typeof(T) == typeof(TextAsset))
+                {
+                    var file = Path.Combine(Engine.ContentRoot, "Resources", path + ".json");
+                    asset = File.Exists(file) ? new TextAsset { text = File.ReadAllText(file) } : null;
+                }
                 else
                 {
                     asset = (Object)Activator.CreateInstance(typeof(T), true);
@@ -38,5 +43,10 @@ namespace UnityEngine
 
     public class AsyncOperation
     {
+    }
+
+    public class TextAsset : Object
+    {
+        public string text;
     }
 }
