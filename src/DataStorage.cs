@@ -71,8 +71,7 @@ internal static class DataStorage
 	public static Localization Localization;
     /// <summary>
     /// If the name is missing or the text does not parse as a float, the default is returned.
-    /// Constants must already be loaded, or this throws. One-argument callers read price
-    /// coefficients, which the commands also default to 1.
+    /// Constants must already be loaded, or this throws.
     /// </summary>
     public static float GetConstant(string name, float def = 1f)
     {

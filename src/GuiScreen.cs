@@ -55,6 +55,7 @@ internal class GuiScreen : MonoBehaviour
 		}
 		// Callers activate a new screen and set it up at once, so its own set-up runs here.
 		OnStart();
+		OnLangChanged();
 	}
 
 	protected virtual void OnStart()
@@ -90,8 +91,15 @@ internal class GuiScreen : MonoBehaviour
 	{
 	}
 
+	/// <summary>
+	/// Every Localized text under the screen, also in hidden panels, takes the current language.
+	/// </summary>
 	public virtual void OnLangChanged()
 	{
+		foreach (Localized text in GetComponentsInChildren<Localized>(true))
+		{
+			text.OnLangChanged();
+		}
 	}
 
 	public T GetChild<T>(string childName) where T : Component

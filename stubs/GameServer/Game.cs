@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace GameServer
 {
-    public sealed class Game
+    sealed class Game
     {
         private static readonly string[] Res3 = { "Wood", "Stone", "Gold" };
         private static readonly string[] Stars = { "None", "First", "Second", "Third", "Fourth" };
@@ -154,6 +154,8 @@ namespace GameServer
                 p.Inc(p.User, "Experience", m.Int("RewardExp"));
                 return Out("UserRes", p.Res, "User", p.User);
             });
+            Route("user/objectives/reward/*", (p, a) => Objective(p, Int(a[0]), true));
+            Route("user/objectives/reset/*", (p, a) => Objective(p, Int(a[0]), false));
         }
 
         /// <summary>
@@ -353,26 +355,29 @@ namespace GameServer
         #region Units, inn, voodoo, equipment
 
         /// <summary>
-        /// inn/buy/{id} without a payment mode is ChoiseHero's pick of the first hero, free while
-        /// the player has none; with /1 gold, with /2 crystals.
+        /// inn/buy/{id}/1 hires for gold, /2 for crystals. inn/buy/{id} is the tutorial's free pick
+        /// of a hero in ChoiseHero, beside the hero the first battle was fought with.
         /// </summary>
         private JsonNode BuyUnit(Player p, int id, string mode)
         {
             var m = _t.Row("units", id);
             var units = p.List("Units");
             var hero = m.Str("UnitType") == "Hero";
-            if (m.Str("ShopType") is not ("MainHeroes" or "InnSoldiers"))
-                throw new GameError("not for hire");
-            if (hero && units.Any(u => p.UnitModel(u).Int("Avatar") == m.Int("Avatar")))
-                throw new GameError("hero already hired");
-            if (m.Str("RestrictionType") is "" or "NeedInn" && p.Level("Inn") < m.Int("RestrictionValue"))
-                throw new GameError("inn level too low");
-            if (!hero && units.Count(u => !p.IsHero(u.Int("ID"))) >= _t.Building("Camp", p.Level("Camp")).Int("CapacityUnits"))
-                throw new GameError("camp full");
-            if (mode == "2")
-                p.Spend("Real", m.Int("PriceCrystals"));
-            else if (mode != null || units.Any(u => p.IsHero(u.Int("ID"))))
-                p.Spend("Gold", m.Int("PriceGold"));
+            if (mode != null)
+            {
+                if (m.Str("ShopType") is not ("MainHeroes" or "InnSoldiers"))
+                    throw new GameError("not for hire");
+                if (hero && units.Any(u => p.UnitModel(u).Int("Avatar") == m.Int("Avatar")))
+                    throw new GameError("hero already hired");
+                if (m.Str("RestrictionType") is "" or "NeedInn" && p.Level("Inn") < m.Int("RestrictionValue"))
+                    throw new GameError("inn level too low");
+                if (!hero && units.Count(u => !p.IsHero(u.Int("ID"))) >= _t.Building("Camp", p.Level("Camp")).Int("CapacityUnits"))
+                    throw new GameError("camp full");
+                if (mode == "2")
+                    p.Spend("Real", m.Int("PriceCrystals"));
+                else
+                    p.Spend("Gold", m.Int("PriceGold"));
+            }
             var unit = new JsonObject
             {
                 ["ID"] = p.NewId("Units"), ["Unit"] = id, ["Exp"] = 0, ["Cadaver"] = false, ["ResTimer"] = 0, ["Talents"] = 0,
@@ -854,6 +859,37 @@ namespace GameServer
             p.Data["Pvp"] = answer.DeepClone();
             p.Data["PvpShip"] = Int(a[0]);
             return answer;
+        }
+
+        /// <summary>
+        /// user/objectives/reward|reset/{place}: a done objective pays its reward and its tier in points; a reset is
+        /// allowed once ObjectivesReset has passed and sets the next one a day on. The first objective of the static
+        /// table the player does not hold takes the place.
+        /// </summary>
+        private JsonNode Objective(Player p, int place, bool reward)
+        {
+            var list = p.List("Objectives");
+            var o = place >= 0 && place < list.Count ? list[place] : throw new GameError("no objective " + place);
+            var type = o.Str("RewardType");
+            var got = new JsonArray();
+            if (reward)
+            {
+                if (o.Int("Current") < o.Int("Value"))
+                    throw new GameError("objective not done");
+                p.Add(type, o.Int("RewardValue"));
+                if (type == "Equip")
+                    got.Add(p.List("Inventory").Last().DeepClone());
+                p.Inc(p.Progress, "ObjectivesPoints", Array.IndexOf(Stars, o.Str("Stars")));
+            }
+            else if (p.Progress.Int("ObjectivesReset") > _now)
+                throw new GameError("no reset yet");
+            else
+                p.Progress["ObjectivesReset"] = _now + 86400;
+            string Key(JsonNode x) => x.Str("Type") + x.Int("Avatar") + x.Str("Stars");
+            var next = _t.Rows("objectives").FirstOrDefault(r => list.All(x => Key(x) != Key(r))) ?? o;
+            list[place] = next.DeepClone();
+            list[place]["Current"] = 0;
+            return Out("Objectives", list, "UserRes", p.Res, "UserProgress", p.Progress, "Inventory", got);
         }
 
         private JsonNode Rating(Player p, string[] a)

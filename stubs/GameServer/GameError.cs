@@ -1,7 +1,7 @@
 // Stand-in server: a request that cannot be done, answered with an HTTP error status.
 namespace GameServer
 {
-    public sealed class GameError : Exception
+    sealed class GameError : Exception
     {
         public GameError(string message, int status = 400) : base(message)
         {

@@ -192,7 +192,7 @@ namespace GameServer
             }
         }
 
-        /// <summary>Applies every timer that has run out: upgrades, revivals, finds, purchase periods, dailies, objectives.</summary>
+        /// <summary>Applies every timer that has run out: upgrades, revivals, finds, purchase periods, dailies.</summary>
         public void Tick(int now)
         {
             bool Done(JsonNode n, string key) => n.Int(key) > 0 && n.Int(key) <= now;
@@ -220,12 +220,6 @@ namespace GameServer
                     continue;
                 Data["Daily"]["Ad" + i] = dailies[(i - 1) % dailies.Count].Int("ID");
                 Data["Daily"]["AdTimer" + i] = 0;
-            }
-            if (Done(Progress, "ObjectivesReset"))
-            {
-                foreach (var o in List("Objectives"))
-                    o["Current"] = 0;
-                Progress["ObjectivesReset"] = now + 86400;
             }
         }
 

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -96,6 +97,12 @@ namespace UnityEngine
         internal Component Attach(Type componentType)
         {
             var c = (Component)Activator.CreateInstance(componentType, true);
+            // As the engine's serializer does, a public array field left null starts empty.
+            foreach (var f in componentType.GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (f.FieldType.IsArray && f.GetValue(c) == null)
+                    f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+            }
             c._gameObject = this;
             _components.Add(c);
             return c;

@@ -40,21 +40,34 @@ namespace UnityEngine
         public int layer;
     }
 
-    // Holds the clips the host adds; playing only records the clip name.
+    // Holds the clips a view lists (copies keep them) and those the host adds; playing only records the clip name.
     public class Animation : Behaviour
     {
+        [SerializeField]
+        private AnimationClip[] m_Animations = new AnimationClip[0];
         private readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
+
+        private Dictionary<string, AnimationState> States
+        {
+            get
+            {
+                if (_states.Count == 0)
+                    foreach (var clip in m_Animations)
+                        _states[clip.name] = new AnimationState { clip = clip };
+                return _states;
+            }
+        }
 
         public string playing { get; private set; }
 
         public AnimationState this[string name]
         {
-            get { return _states.TryGetValue(name, out var state) ? state : null; }
+            get { return States.TryGetValue(name, out var state) ? state : null; }
         }
 
         public void AddClip(AnimationClip clip, string newName)
         {
-            _states[newName] = new AnimationState { clip = clip };
+            States[newName] = new AnimationState { clip = clip };
         }
 
         public AnimationClip GetClip(string name)
@@ -64,7 +77,7 @@ namespace UnityEngine
 
         public bool Play(string animation)
         {
-            if (!_states.ContainsKey(animation)) return false;
+            if (!States.ContainsKey(animation)) return false;
             playing = animation;
             return true;
         }

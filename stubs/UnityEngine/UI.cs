@@ -114,6 +114,12 @@ namespace UnityEngine.UI
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
+        // The click calls set in a view (the inspector's list): method m_Methods[i] of the object m_Targets[i].
+        [SerializeField]
+        private Object[] m_Targets = new Object[0];
+        [SerializeField]
+        private string[] m_Methods = new string[0];
+
         // Host: a tap on the button (down, up, click); only an active, enabled, interactable button fires.
         public bool HostClick()
         {
@@ -121,6 +127,9 @@ namespace UnityEngine.UI
             var data = new PointerEventData(EventSystem.current);
             OnPointerDown(data);
             OnPointerUp(data);
+            for (var i = 0; i < m_Targets.Length; i++)
+                foreach (var c in ((GameObject)m_Targets[i]).GetComponents<Component>())
+                    c.GetType().GetMethod(m_Methods[i], System.Type.EmptyTypes)?.Invoke(c, null);
             onClick.Invoke();
             return true;
         }

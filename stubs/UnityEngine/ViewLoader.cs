@@ -168,6 +168,13 @@ namespace UnityEngine
                 }
                 return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : go;
             }
+            if (typeof(Object).IsAssignableFrom(type) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+            {
+                // Art by name: a blank placeholder, as Resources.Load gives.
+                var art = (Object)Activator.CreateInstance(type, true);
+                art.name = raw.Trim('"');
+                return art;
+            }
             if (raw.StartsWith("\""))
             {
                 return raw.Trim('"');

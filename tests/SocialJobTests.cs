@@ -1,0 +1,210 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Jobs 44-49 (objectives, achievements, rating, options, chat, shields) played through the example in
+// its own process, as a person would, against the server stand-in; then the chat rules in-process.
+[Collection("Game")]
+public class SocialJobTests : IDisposable
+{
+	private const string Start = "frames 300\n";
+	private readonly int _port = FreePort();
+	private readonly int _chatPort = FreePort();
+	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+	private readonly GameServer.Host _server;
+
+	public SocialJobTests()
+	{
+		_server = new GameServer.Host(_port, _chatPort, "salt");
+	}
+
+	public void Dispose()
+	{
+		_server.Dispose();
+		File.Delete(_save);
+		foreach (var root in Engine.Roots)
+			Object.DestroyImmediate(root);
+	}
+
+	[Fact]
+	public void ObjectivesPayTheirRewardAndResetOnlyWhenTheTimerAllows()
+	{
+		var log = Play("click ui/island/btn_achiev\nclick ui/achiev/content/item(Clone)/btn_reward\nframes 20\nshow\n" +
+			"click ui/achiev/content/item(Clone)/btn_delete\nframes 20\nshow\nclick ui/achiev/content/item(Clone)/btn_delete");
+		var shows = log.Split("\nui\n");
+		// The done objective (a bow, second tier) gives way to the one the player lacks; points 2 + 2.
+		Assert.Contains("txt_achiev_points  \"4\"", shows[1]);
+		Assert.Contains("txt_achiev_count  \"0/3\"\n        ico_reward  image:wood", shows[1]);
+		Assert.Contains("btn_delete", shows[1]);
+		// The reset brings the next one in and starts the timer again, so no reset is left.
+		Assert.Contains("avatar  image:corsair", shows[2]);
+		Assert.DoesNotContain("btn_delete", shows[2]);
+		Assert.Contains("no button to click at ui/achiev/content/item(Clone)/btn_delete", log);
+		Assert.Contains("{\"ID\":5,\"Equip\":2", Get("user/inventory"));
+	}
+
+	[Fact]
+	public void AnAchievementReachedPaysOnceAndMovesToTheDoneRun()
+	{
+		var log = Play("click ui/island/btn_achiev_old\nclick ui/achiev_old/content/item(Clone)/btn_reward\nframes 20\nshow\n" +
+			"click ui/achiev_old/content/item(Clone)/btn_reward");
+		var screen = log.Split("\nui\n")[1];
+		Assert.Contains("txt_skull_val  \"155\"", screen);
+		var done = screen.IndexOf("Победитель");
+		Assert.DoesNotContain("btn_reward", screen.Substring(done, screen.IndexOf("Охотник") - done));
+		Assert.Contains("txt_num  \"2.\"\n        txt_name  \"Строитель\"", screen);
+		Assert.Contains("no button to click", log);
+		Assert.Contains("{\"Achievement\":1,\"Value\":3,\"Done\":true}", Get("user/achievements"));
+		Assert.Contains("\"Experience\":400", Get("user"));
+	}
+
+	[Fact]
+	public void RatingListsPlayersByRatingUnderTheLeagueHeader()
+	{
+		var screen = Play("click ui/island/btn_rating\nframes 20\nshow");
+		Assert.Contains("txt_name_league  \"Морская лига Бронза\"", screen);
+		Assert.True(screen.IndexOf("Iron_Hook") < screen.IndexOf("Sea_Witch") && screen.IndexOf("Sea_Witch") < screen.IndexOf("Old_Salt"));
+		Assert.Contains("txt_num  \"3\"\n        txt_increment  \"\"\n        txt_name  \"Old_Salt\"", screen);
+		Assert.Contains("txt_win_battle  \"Побед в боях: 2\"", screen);
+	}
+
+	[Fact]
+	public void OptionsAndLanguageAreKeptForTheNextStart()
+	{
+		var first = Play("click ui/island/btn_options\nclick ui/option/options/btn_music_off\nclick ui/option/options/btn_effect_off\n" +
+			"click ui/option/options/btn_notification_off\nclick ui/option/options/btn_language\nclick ui/option/lang_popup/btn_lang_en\nframes 20\nshow\n" +
+			"click ui/option/options/btn_name\ntype ui/option/name_popup/edit_box Jack \"Sparrow\"\nclick ui/option/name_popup/btn_apply\n" +
+			"click ui/option/btn_close");
+		Assert.Contains("txt_title  \"Settings\"", first);
+		Assert.Contains("txt_ language  \"English\"", first);
+
+		var next = Play("click ui/island/btn_options\nshow");
+		Assert.Contains("txt_name  \"Jack_'Sparrow'\"", next);
+		Assert.Contains("txt_title  \"Town hall\"", next);
+		Assert.Contains("txt_title  \"Settings\"", next);
+		Assert.Contains("slider_music  slider=0 of 0..100", next);
+		Assert.Contains("slider_sound  slider=0 of 0..100", next);
+		Assert.Contains("[click ui/option/options/btn_notification_on]", next);
+		Assert.DoesNotContain("btn_notification_off", next);
+	}
+
+	[Fact]
+	public void ChatShowsWhatAnotherClientSays()
+	{
+		using var game = Launch();
+		var output = new StringBuilder();
+		game.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+		game.BeginOutputReadLine();
+		game.StandardInput.Write(Start + "click ui/island/btn_chat\n");
+		game.StandardInput.Flush();
+		for (var i = 0; i < 200 && !output.ToString().Contains("<<<<< {\"login\":1}"); i++)
+			Thread.Sleep(50);
+		using (var other = Join())
+		{
+			Send(other, "{\"nick\":\"Sea_Witch\",\"msg\":\"ahoy\",\"time\":0,\"id\":99}");
+			game.StandardInput.Write("frames 100\nshow\nclick ui/chat/btn_close\nquit\n");
+			game.StandardInput.Close();
+			game.WaitForExit();
+		}
+		Assert.Matches("txt_chat  \"<color=yellow>Sea_Witch</color> \\(\\d\\d:\\d\\d\\): ahoy\"", output.ToString());
+	}
+
+	[Fact]
+	public void ShieldsOpenOverTheIslandThatCountsTheShieldDown()
+	{
+		var log = Play("click ui/island/btn_shield\nshow\nclick ui/shields/btn_close\nshow");
+		var shows = log.Split("\nui\n");
+		Assert.Contains("txt_shield_time  \"59m", shows[1]);
+		Assert.Contains("[click ui/shields/btn_close]", shows[1]);
+		Assert.DoesNotContain("shields", shows[2]);
+	}
+
+	// ChatWindow's edit box ends its edit in OnEditBox: the own line comes back from the relay in cyan,
+	// quotes turned into apostrophes, another's in yellow; an empty box sends nothing.
+	[Fact]
+	public void ChatColoursOwnLinesAndSendsNoEmptyOnes()
+	{
+		ViewLoader.Load("events EventSystem\nui ScreenManager Canvas\ncamera Camera");
+		Engine.Frame();
+		DataStorage.UserInfo = new UserData.UserInfo { ID = 7, Name = "Me" };
+		Net.ChatHost = "127.0.0.1";
+		Net.ChatPort = _chatPort;
+		using var other = Join();
+		ScreenManager.Instance.SwitchScreen("chat");
+		var chat = (ChatWindow)ScreenManager.Instance.GetCurScreen();
+		var text = chat.GetChild<Text>("txt_chat");
+		chat.OnEditBox(null);
+		chat.GetChild<InputField>("edit_box_insert").text = "say \"hi\"";
+		chat.OnEditBox(null);
+		Thread.Sleep(300);
+		Send(other, "{\"nick\":\"Sea_Witch\",\"msg\":\"ahoy\",\"time\":0,\"id\":99}");
+		for (var i = 0; i < 100 && text.text.Split('\n').Length < 2; i++)
+		{
+			Thread.Sleep(20);
+			Engine.Frame();
+		}
+		chat.GetButton("btn_close").Obj.HostClick();
+		Assert.Matches("^<color=cyan>Me</color> \\(\\d\\d:\\d\\d\\): say 'hi'\n<color=yellow>Sea_Witch</color> \\(\\d\\d:\\d\\d\\): ahoy$", text.text);
+		Assert.Equal(string.Empty, chat.GetChild<InputField>("edit_box_insert").text);
+	}
+
+	private Process Launch()
+	{
+		return Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --chat 127.0.0.1:" + _chatPort + " --player salt --save " + _save)
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true
+		});
+	}
+
+	// Starts the game as the README does, gives it the commands after the island is up, and returns what it printed.
+	private string Play(string commands)
+	{
+		using var game = Launch();
+		game.StandardInput.Write(Start + commands + "\nquit\n");
+		game.StandardInput.Close();
+		var log = game.StandardOutput.ReadToEnd();
+		game.WaitForExit();
+		return log;
+	}
+
+	private string Get(string path)
+	{
+		using var http = new HttpClient();
+		return http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiosalt")).Result;
+	}
+
+	// A second chat client, as another player's game.
+	private TcpClient Join()
+	{
+		var client = new TcpClient("127.0.0.1", _chatPort);
+		Send(client, "{\"login\":1}");
+		return client;
+	}
+
+	private static void Send(TcpClient client, string json)
+	{
+		var body = Encoding.UTF8.GetBytes(json);
+		client.GetStream().Write(new[] { (byte)(body.Length >> 24), (byte)(body.Length >> 16), (byte)(body.Length >> 8), (byte)body.Length });
+		client.GetStream().Write(body);
+	}
+
+	private static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}
