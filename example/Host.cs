@@ -71,7 +71,10 @@ public static class Host
 				if (input == null)
 					Console.WriteLine("no input field at " + words[1]);
 				else
+				{
 					input.text = words.Length > 2 ? words[2] : string.Empty;
+					input.onEndEdit.Invoke(input.text);
+				}
 				break;
 			case "frames":
 				Frames(int.Parse(words[1]));

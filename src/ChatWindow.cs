@@ -27,6 +27,7 @@ internal class ChatWindow : GuiScreen
         _sampleRight.SetActive(false);
 
         _edit = this.GetChild<InputField>("edit_box_insert");
+        _edit.onEndEdit.AddListener(OnEditBox);
         _scroller = this.GetChild<ScrollRect>("scroller ");
         _chat = this.GetChild<Text>("txt_chat");
         _chat.text = string.Empty;

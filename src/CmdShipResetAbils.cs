@@ -24,9 +24,9 @@ class CmdShipResetAbils : NetCommand
         _ship.Support = 0;
         _ship.RepairBonus = 0;
         _ship.Hold = 0;
-        // Keeps only crew that is not Support and whose unit is a hero.
-        DataStorage.UserCrew.Crew.RemoveAll(x => x.Type == StaticData.CrewType.Support || 
-                DataStorage.Units[DataStorage.UserUnits.Units.Find(y => y.ID == x.CrewID).Unit].UnitType != StaticData.UnitType.Hero);
+        // Of this ship's crew, keeps only what is not Support and whose unit is a hero.
+        DataStorage.UserCrew.Crew.RemoveAll(x => x.UserShip == _ship.ID && (x.Type == StaticData.CrewType.Support || 
+                DataStorage.Units[DataStorage.UserUnits.Units.Find(y => y.ID == x.CrewID).Unit].UnitType != StaticData.UnitType.Hero));
         //pay for talents reset
         int reset = DataStorage.GetConstant("TalentsResetPricePerLevel", 1) * (_ship.Level - 1);
         // Levels above 1 set the price, so resetting a level-1 ship costs nothing.

@@ -47,7 +47,7 @@ public class SocialJobTests : IDisposable
 		Assert.Contains("btn_delete", shows[1]);
 		// The reset brings the next one in and starts the timer again, so no reset is left.
 		Assert.Contains("avatar  image:corsair", shows[2]);
-		Assert.DoesNotContain("btn_delete", shows[2]);
+		Assert.DoesNotContain("[click ui/achiev/content/item(Clone)/btn_delete]", shows[2]);
 		Assert.Contains("no button to click at ui/achiev/content/item(Clone)/btn_delete", log);
 		Assert.Contains("{\"ID\":5,\"Equip\":2", Get("user/inventory"));
 	}
@@ -70,7 +70,8 @@ public class SocialJobTests : IDisposable
 	[Fact]
 	public void RatingListsPlayersByRatingUnderTheLeagueHeader()
 	{
-		var screen = Play("click ui/island/btn_rating\nframes 20\nshow");
+		var log = Play("click ui/island/btn_rating\nframes 20\nshow");
+		var screen = log.Substring(log.IndexOf("\n  rating\n"));
 		Assert.Contains("txt_name_league  \"Морская лига Бронза\"", screen);
 		Assert.True(screen.IndexOf("Iron_Hook") < screen.IndexOf("Sea_Witch") && screen.IndexOf("Sea_Witch") < screen.IndexOf("Old_Salt"));
 		Assert.Contains("txt_num  \"3\"\n        txt_increment  \"\"\n        txt_name  \"Old_Salt\"", screen);

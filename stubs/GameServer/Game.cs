@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 
 namespace GameServer
 {
@@ -15,6 +14,7 @@ namespace GameServer
         private readonly string _dir;
         private readonly string _seasonedDevice;
         private readonly JsonArray _opponents;
+        private readonly JsonNode _store;
         private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
         private readonly List<(string[] Pattern, Func<Player, string[], JsonNode> Handler)> _routes = new List<(string[], Func<Player, string[], JsonNode>)>();
         private int _now;
@@ -28,6 +28,7 @@ namespace GameServer
             _dir = dir;
             _t = new Tables(dir);
             _opponents = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "pvp.json"))).AsArray();
+            _store = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "store.json")));
             if (seasonedPlayerId != null)
                 _seasonedDevice = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes("BriveLio" + seasonedPlayerId)));
 
@@ -51,9 +52,8 @@ namespace GameServer
             Route("garbage/collect/*", CollectGarbage);
             Route("pay/google/*/*", (p, a) =>
             {
-                // The crystals are the number in the SKU, as the store's description gives them.
-                var m = Regex.Match(a[0], @"\d+");
-                p.Inc(p.Res, "Real", m.Success ? int.Parse(m.Value) : 0);
+                // The skulls of the product bought, as the store lists them.
+                p.Inc(p.Res, "Real", _store[a[0]] != null ? _store.Int(a[0]) : throw new GameError("unknown product " + a[0]));
                 return Out("UserRes", p.Res);
             });
 

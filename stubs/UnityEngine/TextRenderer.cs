@@ -18,7 +18,8 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        // The active object at a path of names ("a/b/btn") from a scene root, or null.
+        // The active object at a path of names ("a/b/btn") from a scene root, or null. "name#2" is the second
+        // active child of that name, as Render prints it.
         public static GameObject Find(string path)
         {
             var parts = path.Split('/');
@@ -26,7 +27,11 @@ namespace UnityEngine
             {
                 var t = root.transform;
                 for (var i = 1; t != null && i < parts.Length; i++)
-                    t = t.Cast<Transform>().FirstOrDefault(c => c.gameObject.activeSelf && c.name == parts[i]);
+                {
+                    var name = parts[i].Split('#');
+                    var skip = name.Length > 1 ? int.Parse(name[1]) - 1 : 0;
+                    t = t.Cast<Transform>().Where(c => c.gameObject.activeSelf && c.name == name[0]).Skip(skip).FirstOrDefault();
+                }
                 if (t != null) return t.gameObject;
             }
             return null;
@@ -46,10 +51,13 @@ namespace UnityEngine
                 shows = true;
             }
             sb.AppendLine();
+            var seen = new System.Collections.Generic.Dictionary<string, int>();
             foreach (Transform child in t)
             {
-                if (child.gameObject.activeSelf)
-                    shows |= Write(sb, child, path + "/" + child.name, depth + 1);
+                if (!child.gameObject.activeSelf) continue;
+                int n;
+                seen[child.name] = n = seen.TryGetValue(child.name, out n) ? n + 1 : 1;
+                shows |= Write(sb, child, path + "/" + child.name + (n > 1 ? "#" + n : ""), depth + 1);
             }
             if (!shows) sb.Length = start;
             return shows;

@@ -20,6 +20,21 @@ namespace UnityEngine.Events
                 call();
         }
     }
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent<T0>
+    {
+        private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var call in _listeners.ToArray())
+                call(arg0);
+        }
+    }
 }
 
 namespace UnityEngine.EventSystems
@@ -164,6 +179,11 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public string text = "";
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+
+        public class SubmitEvent : UnityEngine.Events.UnityEvent<string>
+        {
+        }
     }
 
     public class ScrollRect : UIBehaviour

@@ -1,0 +1,279 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Jobs 6-17 (island overview, buildings, production, barrels, upgrades, town hall, workers, market,
+// bank, prompts) played through the example in its own process, as the seasoned player, against the
+// server stand-in; then a paid purchase in-process, the one thing only a test may make succeed.
+[Collection("Game")]
+public class IslandJobTests : IDisposable
+{
+	private readonly int _port = FreePort();
+	private readonly int _chatPort = FreePort();
+	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+	private readonly GameServer.Host _server;
+
+	public IslandJobTests()
+	{
+		_server = new GameServer.Host(_port, _chatPort, "captain");
+	}
+
+	public void Dispose()
+	{
+		UM_InAppPurchaseManager.TestPaid = false;
+		_server.Dispose();
+		File.Delete(_save);
+		foreach (var root in Engine.Roots)
+			Object.DestroyImmediate(root);
+	}
+
+	[Fact]
+	public void TheHudShowsThePlayerAndEachButtonOpensItsScreen()
+	{
+		var buttons = new[] { "battle", "shield", "bank", "achiev", "achiev_old", "hero", "market", "inventory", "options", "build", "rating", "worker", "wood", "chat" };
+		var log = Play("show\n" + string.Concat(buttons.Select(b => "click ui/island/btn_" + b + "\n")));
+		Assert.Contains("txt_name  \"Old_Salt\"\n    txt_rating  \"420\"", log);
+		Assert.Contains("txt_worker_val  \"2/4\"\n    wood  slider=900 of 0..4000\n    txt_wood_val  \"900\"\n    txt_wood_max  \"max 4000\"", log);
+		Assert.Contains("txt_skull_val  \"150\"", log);
+		var screens = log.Split('\n').Where(l => l.StartsWith("[analytics")).Select(l => l.Split(' ').Last());
+		Assert.Equal(new[] { "choice_battle", "shields", "bank", "achiev", "achiev_old", "choice_captain", "market", "inventory", "option", "townhall", "rating", "worker", "market", "chat" }, screens);
+	}
+
+	[Fact]
+	public void ATapSelectsABuildingWithItsButtonsAndWaterClearsIt()
+	{
+		var shows = Shows(Play("tap island/Main/building\nshow\ntap island/Port/building\nshow\ntap island/water\nshow"));
+		Assert.Contains("txt_selection  \"Ратуша\"", shows[1]);
+		Assert.Contains("[click ui/buildings/btn_heroes]", shows[1]);
+		Assert.Contains("txt_selection  \"Порт\"", shows[2]);
+		Assert.Contains("[click ui/buildings/btn_ship_box]", shows[2]);
+		Assert.DoesNotContain("btn_heroes", shows[2]);
+		Assert.DoesNotContain("txt_selection", shows[3]);
+		Assert.DoesNotContain("btn_info", shows[3]);
+	}
+
+	[Fact]
+	public void GatheringAddsABatchAndWarnsWhenTheWarehouseIsFull()
+	{
+		// Skulls for wood fill the warehouse first, so the sawmill's batch stays in the mine.
+		var shows = Shows(Play("click ui/island/btn_wood\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
+			"tap island/Sawmill/building/btn_gather\ntap island/Diggings/building/btn_gather\nframes 20\nshow"));
+		Assert.Contains("txt_message  \"Склад переполнен\"", shows[1]);
+		Assert.Contains("txt_wood_val  \"4000\"", shows[1]);
+		Assert.Contains("txt_gold_val  \"1290\"", shows[1]);
+		Assert.Contains("island/Sawmill/building/btn_gather", shows[1]);
+		Assert.DoesNotContain("island/Diggings/building/btn_gather", shows[1]);
+		var res = Get("user/res");
+		Assert.Equal(new[] { 4000, 100, 1290, 0 }, new[] { res["Wood"], res["MineWood"], res["Gold"], res["MineGold"] }.Select(x => (int)x).ToArray());
+	}
+
+	[Fact]
+	public void EachBarrelGivesItsRewardOnce()
+	{
+		var log = Play("tap island/swimBarrel1\nshow\nclick ui/garbage_reward/btn_collect\ntap island/swimBarrel2\nclick ui/garbage_reward/btn_collect\nframes 20\nshow\ntap island/swimBarrel1");
+		var shows = Shows(log);
+		Assert.Contains("icon  image:wood_reward\n      txt_val  \"x150\"", shows[1]);
+		Assert.Contains("txt_wood_val  \"1050\"", shows[2]);
+		Assert.Contains("txt_gold_val  \"1300\"", shows[2]);
+		Assert.DoesNotContain("swimBarrel", shows[2]);
+		Assert.Contains("nothing to tap at island/swimBarrel1", log);
+		Assert.Equal(1050, (int)Get("user/res")["Wood"]);
+	}
+
+	[Fact]
+	public void InfoShowsThePanelOfTheBuildingsType()
+	{
+		var shows = Shows(Play("tap island/WareHouse/building\nclick ui/buildings/btn_info\nshow\nclick ui/info/btn_close\n" +
+			"tap island/Sawmill/building\nclick ui/buildings/btn_info\nshow"));
+		Assert.Contains("txt_level  \"Уровень 2\"", shows[1]);
+		Assert.Contains("warehouse\n      txt_wood_val  \"4000\"\n      txt_stone_val  \"4000\"\n      txt_gold_val  \"4000\"", shows[1]);
+		Assert.Contains("production\n      res_icon  image:wood\n      txt_val  \"100 за цикл\"", shows[2]);
+		Assert.DoesNotContain("warehouse", shows[2]);
+	}
+
+	[Fact]
+	public void AnUpgradeNeedsResourcesAndAFreeWorkerOrSkulls()
+	{
+		var log = Play("tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nshow\n" +
+			"click ui/not_enought/btn_close\nclick ui/upgrade/btn_close\n" +
+			"tap island/Inn/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_real_upgrade\n" +
+			"tap island/Camp/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\nshow\nclick ui/worker/btn_close\nclick ui/upgrade/btn_close\n" +
+			"tap island/WareHouse/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\nshow");
+		var shows = Shows(log);
+		// The sawmill's next level costs 900 wood, 720 stone and 540 gold; 20 stone are missing.
+		Assert.Contains("icon  image:stone_reward\n      txt_val  \"x20\"", shows[1]);
+		Assert.Contains("txt_bank  \"Рынок\"", shows[1]);
+		// The quarry's upgrade keeps one of the two workers, the camp's would need another.
+		Assert.Contains("txt_message  \"Все рабочие заняты\"", shows[2]);
+		Assert.Contains("  worker\n    txt_real  \"100\"", shows[2]);
+		Assert.Contains("txt_skull_val  \"130\"", shows[2]);
+		Assert.Contains("txt_wood_val  \"500\"", shows[3]);
+		Assert.Contains("WareHouse:       clock", Condense(shows[3]));
+		var buildings = Get("user/buildings")["Buildings"].AsArray();
+		Assert.Equal(2, (int)buildings.First(b => (string)b["Type"] == "Inn")["Level"]);
+		Assert.True((int)buildings.First(b => (string)b["Type"] == "WareHouse")["Timer"] > 0);
+	}
+
+	[Fact]
+	public void SpeedUpFinishesAnUpgradeAndCancelGivesTheCostBack()
+	{
+		var log = Play("tap island/Quarry/building\nclick ui/buildings/btn_speedup\nframes 20\nshow\n" +
+			"tap island/Camp/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nclick ui/buildings/btn_cancel\nclick ui/confirm/btn_no\nshow\n" +
+			"click ui/buildings/btn_cancel\nclick ui/confirm/btn_yes\nframes 20\nshow");
+		var shows = Shows(log);
+		var skulls = 150 - int.Parse(log.Split("event expense/building_speedup/ ")[1].Split('\n')[0]);
+		Assert.Contains("txt_skull_val  \"" + skulls + "\"", shows[1]);
+		Assert.DoesNotContain("Quarry", Condense(shows[1]));
+		Assert.Contains("txt_wood_val  \"500\"", shows[2]);
+		Assert.Contains("[click ui/buildings/btn_cancel]", shows[2]);
+		Assert.Contains("txt_wood_val  \"900\"\n    stone  slider=700", shows[3]);
+		var buildings = Get("user/buildings")["Buildings"].AsArray();
+		Assert.Equal(2, (int)buildings.First(b => (string)b["Type"] == "Quarry")["Level"]);
+		Assert.Equal(0, (int)buildings.First(b => (string)b["Type"] == "Camp")["Timer"]);
+		Assert.Equal(skulls, (int)Get("user/res")["Real"]);
+	}
+
+	[Fact]
+	public void TheTownHallOpensSpeedUpForARunningUpgradeAndUpgradeOtherwise()
+	{
+		var shows = Shows(Play("click ui/island/btn_build\nshow\nclick ui/townhall/Quarry\nshow\nclick ui/speed_up/btn_close\nclick ui/townhall/Sawmill\nshow"));
+		Assert.Contains("Quarry  [click ui/townhall/Quarry]\n      icon  image:quarry1\n      panel\n        txt_level  \"1\"", shows[1]);
+		Assert.Contains("txt_skull  \"150\"", shows[1]);
+		Assert.Matches("speed_up\n    txt_speed  \"(19|20)\"", shows[2]);
+		Assert.Contains("txt_level  \"Улучшение до уровня 3\"", shows[3]);
+		Assert.DoesNotContain("speed_up", shows[3]);
+	}
+
+	[Fact]
+	public void WorkersCostTheNextPriceUntilSkullsRunShort()
+	{
+		var shows = Shows(Play("click ui/island/btn_worker\nshow\nclick ui/worker/btn_skull\nframes 20\nshow\nclick ui/worker/btn_skull\nshow\nclick ui/not_enought/btn_bank\nshow"));
+		Assert.Contains("txt_real  \"100\"\n    txt_worker_val  \"2/4\"", shows[1]);
+		Assert.Contains("txt_real  \"200\"\n    txt_worker_val  \"3/4\"", shows[2]);
+		Assert.Contains("icon  image:skull_reward\n      txt_val  \"x150\"", shows[3]);
+		Assert.Contains("txt_bank  \"Банк\"", shows[3]);
+		Assert.Contains("  bank\n    item0", shows[4]);
+		var res = Get("user/res");
+		Assert.Equal(new[] { 3, 50 }, new[] { (int)res["Workers"], (int)res["Real"] });
+	}
+
+	[Fact]
+	public void TheMarketSellsWoodForSkullsUpToTheWarehouseAndRefusesWhatCannotBePaid()
+	{
+		var shows = Shows(Play("click ui/island/btn_wood\nshow\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
+			"click ui/island/btn_stone\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nshow"));
+		// 3100 wood fill the warehouse of 4000; the skull scale prices them at 145.
+		Assert.Contains("slider  slider=3100 of 0..3100\n    give_res_icon  image:skull\n    txt_slider_val  \"145\"", shows[1]);
+		Assert.Contains("txt_wood_val  \"4000\"", shows[2]);
+		Assert.Contains("txt_skull_val  \"5\"", shows[2]);
+		Assert.Contains("txt_message  \"Не хватает ресурсов\"", shows[2]);
+		var res = Get("user/res");
+		Assert.Equal(new[] { 4000, 700, 5 }, new[] { (int)res["Wood"], (int)res["Stone"], (int)res["Real"] });
+	}
+
+	[Fact]
+	public void TheBankListsTheStoresProductsAndAnUnpaidPurchaseCreditsNothing()
+	{
+		var shows = Shows(Play("click ui/island/btn_bank\nclick ui/bank/item1\nframes 20\nshow"));
+		Assert.Contains("item1  [click ui/bank/item1]\n      txt_name  \"550 Skulls\"\n      txt_buy  \"$4.99\"\n      txt_val  \"550\"", shows[1]);
+		Assert.Contains("txt_skull_val  \"150\"", shows[1]);
+		Assert.Equal(150, (int)Get("user/res")["Real"]);
+	}
+
+	[Fact]
+	public void PromptsGoBackAndOnNoNothingChanges()
+	{
+		var shows = Shows(Play("tap island/Quarry/building\nclick ui/buildings/btn_cancel\nshow\nclick ui/confirm/btn_close\nframes 20\nshow\n" +
+			"tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nclick ui/not_enought/btn_bank\nshow"));
+		Assert.Contains("txt_caption  \"Подтверждение\"\n    Text  \"Отменить улучшение?\"", shows[1]);
+		Assert.DoesNotContain("confirm", shows[2]);
+		Assert.Contains("Quarry:         txt_time", Condense(shows[2]));
+		Assert.DoesNotContain("not_enought", shows[3]);
+		Assert.Contains("  market\n", shows[3]);
+	}
+
+	// The store stand-in makes a purchase succeed only while a test says so; then the product's skulls
+	// are credited at once and the server is asked to check the purchase, behind the waiting screen.
+	[Fact]
+	public void APaidPurchaseCreditsTheSkullsAndHasTheServerCheckIt()
+	{
+		ViewLoader.Load("events EventSystem\ncamera Camera\nui ScreenManager Canvas");
+		Engine.Frame();
+		// Joined as DataLoader joins them: the server and player, and one handler of purchase results.
+		Net.BaseUrl = "http://127.0.0.1:" + _port + "/";
+		Net.DeviceId = "?DeviceID=" + Net.Md5Sum("BriveLiocaptain");
+		Net.MonoObject = ScreenManager.Instance;
+		DataStorage.UserRes = new UserData.UserRes { Real = 150 };
+		UM_InAppPurchaseManager.OnPurchaseFlowFinishedAction -= BankItem.OnPurchaseComplete;
+		UM_InAppPurchaseManager.OnPurchaseFlowFinishedAction += BankItem.OnPurchaseComplete;
+		ScreenManager.Instance.SwitchScreen("bank");
+		var item = TextRenderer.Find("ui/bank/item2").GetComponent<Button>();
+
+		item.HostClick();
+		Assert.Equal(150, DataStorage.UserRes.Real);
+		Assert.Null(TextRenderer.Find("ui/waiting"));
+
+		UM_InAppPurchaseManager.TestPaid = true;
+		item.HostClick();
+		Assert.Equal(1350, DataStorage.UserRes.Real);
+		Assert.NotNull(TextRenderer.Find("ui/waiting"));
+		for (var i = 0; i < 300 && TextRenderer.Find("ui/waiting") != null; i++)
+			Host.Frames(1);
+		Assert.Null(TextRenderer.Find("ui/waiting"));
+		Assert.Equal(1350, (int)Get("user/res")["Real"]);
+	}
+
+	private string Play(string commands)
+	{
+		using var game = Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --chat 127.0.0.1:" + _chatPort + " --player captain --save " + _save)
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true
+		});
+		game.StandardInput.Write("frames 150\n" + commands + "\nquit\n");
+		game.StandardInput.Close();
+		var log = game.StandardOutput.ReadToEnd();
+		game.WaitForExit();
+		File.WriteAllText("/tmp/h9-tlog-" + Guid.NewGuid() + ".txt", commands + "\n=====\n" + log);
+		return log;
+	}
+
+	// What each show printed, [0] being the log before the first.
+	private static string[] Shows(string log)
+	{
+		return log.Split("\nui\n");
+	}
+
+	// The island's objects that show a clock or a gather button, one line each.
+	private static string Condense(string show)
+	{
+		var island = show.Substring(show.IndexOf("\nisland\n") + 8).Split('\n');
+		string building = null;
+		return string.Join("\n", island.Select(l => l.StartsWith("  ") && !l.StartsWith("   ") ? building = l.Trim() : l.Contains("clock") || l.Contains("txt_time") || l.Contains("btn_gather") ? building + ":       " + l.Trim() : null).Where(l => l != null && l.Contains(':')));
+	}
+
+	private JsonNode Get(string path)
+	{
+		using var http = new HttpClient();
+		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiocaptain")).Result);
+	}
+
+	private static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}

@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using StaticData;
+using UnityEngine;
+using UserData;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Jobs 2-5 (the main tutorial, the extra tutorials, the player's name, the starting hero) played
+// through the example in its own process by a player the server stand-in does not know; then the
+// rules they rest on, in-process.
+[Collection("Game")]
+public class TutorialJobTests : IDisposable
+{
+	private const string Player = "rookie";
+	private readonly int _port = FreePort();
+	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+	private readonly GameServer.Host _server;
+
+	public TutorialJobTests()
+	{
+		_server = new GameServer.Host(_port, FreePort(), "salt");
+	}
+
+	public void Dispose()
+	{
+		_server.Dispose();
+		File.Delete(_save);
+		foreach (var root in Engine.Roots)
+			Object.DestroyImmediate(root);
+	}
+
+	// The first battle is the tutorial's; its result step saves "Island" (a battle of half a minute,
+	// skipped here by saving that step the same way). The reward step saves "Recruit", so the next
+	// start resumes there; the last step saves "-" and gives the interface back.
+	[Fact]
+	public void ANewPlayerIsLedThroughTheStepsAndResumesWhereTheyWereSaved()
+	{
+		var first = Play("show");
+		Assert.Contains("btn_start  [click ui/placement/btn_start]", first);
+		Assert.Contains("txt_msg  \"Расставьте команду на палубе и начните бой.\"", first);
+		Assert.Contains("\"Tutor\":\"Start\"", Get("user"));
+
+		Get("tutorial/set/Reward");
+		var reward = Play("show");
+		Assert.Contains("txt_msg  \"Возьмите припасы для постройки базы.\"", reward);
+		Assert.Contains("txt_wood_val  \"800\"", reward);
+		Assert.Contains("txt_skull_val  \"50\"", reward);
+		Assert.DoesNotContain("btn_battle", reward);
+		Assert.Contains("\"Tutor\":\"Recruit\"", Get("user"));
+
+		var next = Play("show\nclick ui/spoken_head/dark\ntap island/Inn/building\nclick ui/buildings/btn_tavern\n" +
+			"click ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/btn_close\nframes 30\nshow");
+		var shows = next.Split("\nui\n");
+		Assert.Contains("txt_msg  \"Наймите солдата в таверне.\"", shows[1]);
+		Assert.Contains("txt_msg  \"Отлично! Теперь в бой.\"", shows[2]);
+		Assert.Contains("[click ui/island/btn_battle]", shows[2]);
+		Assert.Contains("\"Tutor\":\"-\"", Get("user"));
+	}
+
+	[Fact]
+	public void TheNameStepWaitsForANameAndSendsItCleaned()
+	{
+		Get("tutorial/set/PlayerName");
+		var log = Play("show\ntype ui/player_name/edit_box\nclick ui/player_name/btn_ok\nshow\n" +
+			"type ui/player_name/edit_box Captain \"Flint\" Jr\nclick ui/player_name/btn_ok\nframes 30\nshow");
+		var shows = log.Split("\nui\n");
+		Assert.Contains("edit_box  input=\"" + Player + "\"", shows[1]);
+		Assert.Contains("edit_box  input=\"\"", shows[2]);
+		Assert.DoesNotContain("player_name", shows[3]);
+		Assert.Contains("txt_name  \"Captain_'Flint'_Jr\"", shows[3]);
+		Assert.Contains("\"Name\":\"Captain_\\u0027Flint\\u0027_Jr\"", Get("user"));
+	}
+
+	[Fact]
+	public void TheChosenStartingHeroIsBoughtWithItsAbilities()
+	{
+		Get("tutorial/set/Hero");
+		var log = Play("show\nclick ui/choise_hero/btn_play_lychnica\nframes 30\nshow");
+		var shows = log.Split("\nui\n");
+		Assert.Contains("txt_name1  \"Лучница\"", shows[1]);
+		Assert.Contains("txt_msg  \"Выберите героя.\"", shows[1]);
+		Assert.DoesNotContain("choise_hero", shows[2]);
+		Assert.Contains("player_name", shows[2]);
+		Assert.Contains("{\"ID\":2,\"Unit\":4,", Get("user/units"));
+		Assert.Contains("{\"UserUnit\":2,\"Ability\":1111},{\"UserUnit\":2,\"Ability\":1121}", Get("user/heroabilities"));
+	}
+
+	// After the main tutorial the ship one shows the crew, then the supports; once done it is kept in
+	// the prefs, so the next start goes on with the recruit one.
+	[Fact]
+	public void ExtraTutorialsFollowOneAnotherAndAreKeptInThePrefs()
+	{
+		Get("tutorial/set/-");
+		var log = Play("show\nclick ui/spoken_head/dark\nclick ui/island/btn_hero\nclick ui/choice_captain/content/item(Clone)/btn_ship\nshow\n" +
+			"click ui/spoken_head/dark\nshow\nclick ui/spoken_head/dark\nframes 30");
+		var shows = log.Split("\nui\n");
+		Assert.Contains("txt_msg  \"Корабль готов. Нажмите на него, чтобы выбрать команду.\"", shows[1]);
+		Assert.Contains("txt_msg  \"Посадите бойцов на корабль.\"", shows[2]);
+		Assert.Contains("filter_units  toggle=on", shows[2]);
+		Assert.Contains("txt_msg  \"Добавьте поддержку на корабль.\"", shows[3]);
+		Assert.Contains("filter_supports  toggle=on", shows[3]);
+		Assert.Contains("{\"Key\":\"TutorShip\",\"Value\":\"1\"}", Get("user/prefs"));
+
+		var next = Play("show\nclick ui/spoken_head/dark\nframes 30\nshow");
+		shows = next.Split("\nui\n");
+		Assert.Contains("txt_msg  \"Больше солдат — сильнее команда.\"", shows[1]);
+		Assert.DoesNotContain("spoken_head", shows[2]);
+		Assert.Contains("{\"Key\":\"TutorReqruit\",\"Value\":\"1\"}", Get("user/prefs"));
+	}
+
+	// The reward stops at the warehouse's capacity and needs a warehouse at all; saving at the last
+	// step marks the tutorial done; the ship and equipment tutorials are queued by the player's
+	// state until their prefs say done, and equipping an item marks the equipment one done.
+	[Fact]
+	public void RewardsSavesAndExtraTutorialsFollowThePlayersState()
+	{
+		Net.BaseUrl = "http://127.0.0.1:9/";
+		Net.MonoObject = new GameObject("net").AddComponent<Localized>();
+		DataStorage.Buildings = new Dictionary<int, BuildingModel> { { 61, new BuildingModel { Type = BuildingType.WareHouse, Level = 1, CapacityWood = 1000, CapacityStone = 1000, CapacityGold = 1000 } } };
+		DataStorage.UserBuildings = new UserBuildingList();
+		DataStorage.UserRes = new UserRes { Wood = 900, Stone = 100 };
+		var reward = JSON("{\"Wood\":500,\"Stone\":500,\"Real\":20}");
+		new TutorReward(reward).DoStart();
+		Assert.Equal(new[] { 900, 100, 0 }, new[] { DataStorage.UserRes.Wood, DataStorage.UserRes.Stone, DataStorage.UserRes.Real });
+		DataStorage.UserBuildings.Buildings.Add(new UserBuilding { Type = BuildingType.WareHouse, Level = 1 });
+		new TutorReward(reward).DoStart();
+		Assert.Equal(new[] { 1000, 600, 20 }, new[] { DataStorage.UserRes.Wood, DataStorage.UserRes.Stone, DataStorage.UserRes.Real });
+
+		DataStorage.UserInfo = new UserInfo { Tutor = "Finish" };
+		var tutorial = new Tutorial();
+		tutorial.Load();
+		new TutorSaveProgress(null).DoStart();
+		Assert.Equal("-", DataStorage.UserInfo.Tutor);
+		Drain();
+
+		DataStorage.UserPrefs = new Dictionary<string, string> { { "TutorShip", "1" } };
+		DataStorage.UserShips = new UserShipsList { Ships = { new UserShip { ID = 1 } } };
+		DataStorage.UserInventory = new UserInventory { Inventory = { new UserEquip { ID = 5 } } };
+		DataStorage.UserUnits = new UserUnitsList();
+		Tutorial.CheckDopTutors();
+		Assert.True(tutorial.HaveDopTutors);
+		var unit = new UserUnit { ID = 3 };
+		DataStorage.UserUnits.Units.Add(unit);
+		new CmdUnitEquip(unit, DataStorage.UserInventory.Inventory[0], 1).DoIt();
+		Assert.True(Tutorial.IsDopTutorComplete(DopTutors.Equip));
+		Assert.Equal(5, unit.MainHand);
+		Drain();
+	}
+
+	private static utils.JSONNode JSON(string text)
+	{
+		return utils.JSON.Parse(text);
+	}
+
+	// Lets the queued requests fail against the closed port, so that no later test sends them.
+	private static void Drain()
+	{
+		for (var i = 0; i < 400; i++)
+		{
+			Engine.Frame();
+			CommandsQueue.DoUpdate();
+			Thread.Sleep(5);
+		}
+	}
+
+	// Starts the game as the README does, gives it the commands once the first scene is up, and returns what it printed.
+	private string Play(string commands)
+	{
+		var start = new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --player " + Player + " --save " + _save)
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true
+		};
+		using var game = Process.Start(start);
+		game.StandardInput.Write("frames 300\n" + commands + "\nquit\n");
+		game.StandardInput.Close();
+		var log = game.StandardOutput.ReadToEnd();
+		game.WaitForExit();
+		return log;
+	}
+
+	private string Get(string path)
+	{
+		using var http = new HttpClient();
+		return http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLio" + Player)).Result;
+	}
+
+	private static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}

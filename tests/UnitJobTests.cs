@@ -1,0 +1,212 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using Xunit;
+
+// Jobs 26-34 (tavern, units, hero lair, equipment, smithy, inventory, armory, voodoo hut, hero talents)
+// played through the example in its own process, as a person would, against the server stand-in; then the
+// capacity and price checks that stop a purchase before it is sent.
+[Collection("Game")]
+public class UnitJobTests : IDisposable
+{
+	private const string Start = "frames 300\n";
+	private static readonly JsonNode Lang = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "lang", "ru.json")))["Data"];
+	private readonly int _port = FreePort();
+	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+	private readonly GameServer.Host _server;
+
+	public UnitJobTests()
+	{
+		_server = new GameServer.Host(_port, FreePort(), "hand");
+	}
+
+	public void Dispose()
+	{
+		_server.Dispose();
+		File.Delete(_save);
+	}
+
+	[Fact]
+	public void TheTavernHiresASoldierForItsGold()
+	{
+		var log = Play("tap island/Inn/building\nclick ui/buildings/btn_tavern\nclick ui/tavern/content/item(Clone)/btn_buy\nshow");
+		Assert.Contains("txt_price  \"200\"", log);
+		Assert.Contains("txt_message  \"" + string.Format((string)Lang["inn_buy_unit_complete"], Lang["unit_swordsman"]) + "\"", log);
+		Assert.Contains("txt_gold_val  \"1000\"", log);
+		Assert.Contains(Get("user/units")["Units"].AsArray(), u => (int)u["Unit"] == 12);
+	}
+
+	[Fact]
+	public void TheUnitListShowsDetailsAndDismissesAUnit()
+	{
+		var log = Play("tap island/Camp/building\nclick ui/buildings/btn_all_units\nclick ui/units/scroller/content/item(Clone)/btn_info\nshow\n" +
+			"click ui/unit_info/btn_delete\nframes 20\nshow");
+		var shows = log.Split("\nui\n");
+		Assert.Contains("big_pic  image:archer_info", shows[1]);
+		Assert.Contains("txt_expa_val  \"0/100\"", shows[1]);
+		Assert.DoesNotContain("image:archer", shows[2]);
+		Assert.Contains("txt_ribbon  \"" + Lang["ribbon_units"] + "\"", shows[2]);
+		Assert.DoesNotContain(Get("user/units")["Units"].AsArray(), u => (int)u["ID"] == 4);
+		Assert.DoesNotContain(Get("user/crew")["Crew"].AsArray(), c => (int)c["CrewID"] == 4 && (string)c["Type"] == "Unit");
+	}
+
+	[Fact]
+	public void TheHeroLairLeadsToTalentsTheShipAndTheSmithy()
+	{
+		var log = Play("click ui/island/btn_hero\nshow\nclick ui/choice_captain/content/item(Clone)/btn_lv_up\nshow\nclick ui/ability_up/btn_back\n" +
+			"click ui/choice_captain/content/item(Clone)/btn_ship\nclick ui/map_ship/btn_close\nclick ui/choice_captain/content/item(Clone)/btn_shop\nshow");
+		var shows = log.Split("\nui\n");
+		// Owned heroes first (the dead one with its revive price), then the hero on sale.
+		Assert.Matches("(?s)bar_king_result.*boec_result.*btn_resurrect.*txt_real  \"5\".*lychnica_result.*btn_buy_gold.*txt_gold  \"500\"", shows[1]);
+		Assert.Contains("txt_points  \"4\"", shows[2]);
+		Assert.Contains("screen map_ship", log);
+		Assert.Contains("hero_icon  image:bar_king_info", shows[3]);
+		Assert.Contains("filter_mainhands  toggle=on", shows[3]);
+	}
+
+	[Fact]
+	public void EquipmentComesOffInTheLairAndInTheUnitDetails()
+	{
+		var log = Play("click ui/island/btn_hero\nclick ui/choice_captain/content/item(Clone)/btn_eq_item0\nshow\n" +
+			"click ui/choice_captain/inventory/scroller/content/item(Clone)\nframes 10\nclick ui/choice_captain/content/item(Clone)/btn_info\n" +
+			"click ui/unit_info/equip/btn_eq_item2\nclick ui/unit_info/inventory/content/item(Clone)\nframes 10\nshow");
+		var shows = log.Split("\nui\n");
+		// The slot's list: the empty cell that takes the item off, then the free blade the hero's level allows.
+		Assert.Matches("(?s)inventory.*icon  image:MainHand.*icon  image:poison_blade", shows[1]);
+		Assert.Matches("(?s)btn_eq_item0[^\n]*\n *icon  image:MainHand.*btn_eq_item2[^\n]*\n *icon  image:Armor", shows[2]);
+		var hero = Get("user/units")["Units"].AsArray().First(u => (int)u["ID"] == 1);
+		Assert.Equal(0, (int)hero["MainHand"]);
+		Assert.Equal(0, (int)hero["Cloth"]);
+	}
+
+	[Fact]
+	public void TheSmithyAsksBeforeADuplicateAndSellsIt()
+	{
+		var log = Play("tap island/Smithy/building\nclick ui/buildings/btn_smithy\nshow\nclick ui/shop/btn_buy_real\nshow\nclick ui/confirm/btn_yes\nframes 20");
+		var shows = log.Split("\nui\n");
+		Assert.Contains("txt_sel_name  \"" + Lang["equip_poison_blade"] + "\"", shows[1]);
+		Assert.Contains("txt_real  \"20\"", shows[1]);
+		Assert.Contains("\"" + Lang["confirm_buy_same_equip"] + "\"", shows[2]);
+		Assert.Equal(2, Get("user/inventory")["Inventory"].AsArray().Count(e => (int)e["Equip"] == 3));
+		Assert.Equal(130, (int)Get("user/res")["Real"]);
+	}
+
+	[Fact]
+	public void TheInventorySellsAnItemAndGrows()
+	{
+		var log = Play("click ui/island/btn_inventory\nclick ui/inventory/content/item(Clone)\nshow\nclick ui/inventory/popup/btn_sell\n" +
+			"click ui/confirm/btn_yes\nframes 20\nclick ui/inventory/btn_buy\nclick ui/inventory/resize/btn_yes\nframes 20\nshow");
+		var shows = log.Split("\nui\n");
+		Assert.Contains("txt_name  \"" + Lang["equip_wooden_shield"] + "\"", shows[1]);
+		Assert.Contains("txt_price  \"30\"", shows[1]);
+		Assert.Contains("txt_capacity  \"1/15\"", shows[2]);
+		var res = Get("user/res");
+		Assert.Equal(1230, (int)res["Gold"]);
+		Assert.Equal(140, (int)res["Real"]);
+		Assert.Equal(15, (int)res["Inventory"]);
+	}
+
+	[Fact]
+	public void TheArmoryUpgradesASupportOnceItsLevelAllows()
+	{
+		var log = Play("tap island/Armory/building\nclick ui/buildings/btn_armory\nshow\nclick ui/armory/btn_close\ntap island/Armory/building\n" +
+			"click ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_real_upgrade\nframes 20\nclick ui/upgrade/btn_close\ntap island/Armory/building\n" +
+			"click ui/buildings/btn_armory\nclick ui/armory/btn_up\nframes 20\nshow");
+		var shows = log.Split("\nui\n");
+		Assert.Contains("btn_up_grey\n      gold  image:gold\n      txt_price_gold  \"300\"", shows[1]);
+		Assert.DoesNotContain("[click ui/armory/btn_up]", shows[1]);
+		Assert.Contains("icon  image:cannon2", shows[2]);
+		Assert.Contains("txt_max_level  \"" + Lang["max_level"] + "\"", shows[2]);
+		Assert.Equal(2, (int)Get("user/support")["Support"][0]["Support"]);
+		Assert.Equal(900, (int)Get("user/res")["Gold"]);
+	}
+
+	[Fact]
+	public void TheVoodooHutSellsPotionsUpToTheCapAndADrinkGivesExperience()
+	{
+		var log = Play("tap island/VooDoo/building\nclick ui/buildings/btn_unit_up\nclick ui/voodoo_units/expa1\nclick ui/voodoo_units/popup_buy/btn_max\nshow\n" +
+			"click ui/voodoo_units/popup_buy/btn_buy\nframes 20\nclick ui/voodoo_units/expa1\nclick ui/voodoo_units/content/item(Clone)/btn_flask1\nframes 20\nshow");
+		var shows = log.Split("\nui\n");
+		Assert.Contains("txt_counter  \"3\"", shows[1]);
+		Assert.Contains("txt_skull  \"15\"", shows[1]);
+		// The cap is reached, so the second tap opens no purchase.
+		Assert.DoesNotContain("popup_buy", shows[2]);
+		Assert.Contains("txt_expa_val  \"120/200\"", shows[2]);
+		var potions = Get("user/potions");
+		Assert.Equal(3, (int)potions["MediumCount"]);
+		Assert.Equal(3, (int)potions["MediumBuy"]);
+		Assert.Equal(135, (int)Get("user/res")["Real"]);
+	}
+
+	[Fact]
+	public void TalentsRiseOnConfirmAndComeBackOnLeavingOrReset()
+	{
+		var log = Play("click ui/island/btn_hero\nclick ui/choice_captain/content/item(Clone)/btn_lv_up\nclick ui/ability_up/content/abilities(Clone)/btn_up\n" +
+			"click ui/ability_up/btn_back\nshow\nclick ui/choice_captain/content/item(Clone)/btn_lv_up\nclick ui/ability_up/content/abilities(Clone)/btn_up\n" +
+			"click ui/ability_up/btn_up_gold\nframes 20\nshow\nclick ui/ability_up/btn_up_skull\nframes 20\nshow");
+		var shows = log.Split("\nui\n");
+		// Leaving gives back the pending points; a level costs 1 + level / 2.
+		Assert.Contains("txt_lv_up_points  \"4\"", shows[1]);
+		Assert.Matches("txt_points  \"2\"(?s).*txt_level  \"3\"", shows[2]);
+		Assert.Matches("txt_points  \"5\"(?s).*txt_level  \"1\"", shows[3]);
+		Assert.Equal(5, (int)Get("user/units")["Units"][0]["Talents"]);
+		Assert.Contains(Get("user/heroabilities")["HeroAbilities"].AsArray(), h => (int)h["UserUnit"] == 1 && (int)h["Ability"] == 1011);
+		Assert.Equal(145, (int)Get("user/res")["Real"]);
+	}
+
+	[Fact]
+	public void AFullCampAndTooFewCrystalsStopAPurchaseBeforeItIsSent()
+	{
+		var buy = string.Concat(Enumerable.Repeat("click ui/tavern/content/item(Clone)/btn_buy\n", 6));
+		var grow = "click ui/inventory/btn_buy\nclick ui/inventory/resize/btn_yes\n";
+		var log = Play("tap island/Inn/building\nclick ui/buildings/btn_tavern\n" + buy + "show\nclick ui/tavern/btn_close\n" +
+			"tap island/Smithy/building\nclick ui/buildings/btn_smithy\nclick ui/shop/btn_buy_real\nclick ui/confirm/btn_yes\nclick ui/shop/btn_close\n" +
+			"click ui/island/btn_inventory\n" + grow + grow + grow + grow + "show");
+		var shows = log.Split("\nui\n");
+		// Eight soldiers fill the camp; the sixth hire is refused with no charge.
+		Assert.Contains("txt_message  \"" + Lang["inn_overflow_message"] + "\"", shows[1]);
+		Assert.Equal(8, Get("user/units")["Units"].AsArray().Count(u => (int)u["Unit"] > 9));
+		// Enlarging costs 10, 20, 40, then 80 crystals, of which 60 are left.
+		Assert.Contains("not_enought", shows[2]);
+		Assert.Contains("txt_val  \"x20\"", shows[2]);
+		var res = Get("user/res");
+		Assert.Equal(200, (int)res["Gold"]);
+		Assert.Equal(60, (int)res["Real"]);
+		Assert.Equal(25, (int)res["Inventory"]);
+	}
+
+	private string Play(string commands)
+	{
+		using var game = Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --player hand --save " + _save)
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true
+		});
+		game.StandardInput.Write(Start + commands + "\nquit\n");
+		game.StandardInput.Close();
+		var log = game.StandardOutput.ReadToEnd();
+		game.WaitForExit();
+		return log;
+	}
+
+	private JsonNode Get(string path)
+	{
+		using var http = new HttpClient();
+		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiohand")).Result);
+	}
+
+	private static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}
