@@ -60,7 +60,8 @@ public static class Host
 		{
 			case "click":
 				var button = Find<Button>(words[1]);
-				if (button == null || !button.HostClick())
+				var toggle = Find<Toggle>(words[1]);
+				if (button != null ? !button.HostClick() : toggle == null || !toggle.HostClick())
 					Console.WriteLine("no button to click at " + words[1]);
 				break;
 			case "tap":

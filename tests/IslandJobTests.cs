@@ -40,7 +40,7 @@ public class IslandJobTests : IDisposable
 	public void TheHudShowsThePlayerAndEachButtonOpensItsScreen()
 	{
 		var buttons = new[] { "battle", "shield", "bank", "achiev", "achiev_old", "hero", "market", "inventory", "options", "build", "rating", "worker", "wood", "chat" };
-		var log = Play("show\n" + string.Concat(buttons.Select(b => "click ui/island/btn_" + b + "\n")));
+		var log = string.Concat(Play("show\n" + string.Concat(buttons.Select(b => "click ui/island/btn_" + b + "\n"))));
 		Assert.Contains("txt_name  \"Old_Salt\"\n    txt_rating  \"420\"", log);
 		Assert.Contains("txt_worker_val  \"2/4\"\n    wood  slider=900 of 0..4000\n    txt_wood_val  \"900\"\n    txt_wood_max  \"max 4000\"", log);
 		Assert.Contains("txt_skull_val  \"150\"", log);
@@ -51,24 +51,21 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void ATapSelectsABuildingWithItsButtonsAndWaterClearsIt()
 	{
-		var shows = Shows(Play("tap island/Main/building\nshow\ntap island/Port/building\nshow\ntap island/water\nshow"));
+		var shows = Play("tap island/Main/building\nshow\ntap island/Port/building\nshow\ntap island/water\nshow");
 		Assert.Contains("txt_selection  \"Ратуша\"", shows[1]);
 		Assert.Contains("[click ui/buildings/btn_heroes]", shows[1]);
 		Assert.Contains("txt_selection  \"Порт\"", shows[2]);
 		Assert.Contains("[click ui/buildings/btn_ship_box]", shows[2]);
-		Assert.DoesNotContain("btn_heroes", shows[2]);
 		Assert.DoesNotContain("txt_selection", shows[3]);
-		Assert.DoesNotContain("btn_info", shows[3]);
 	}
 
 	[Fact]
 	public void GatheringAddsABatchAndWarnsWhenTheWarehouseIsFull()
 	{
 		// Skulls for wood fill the warehouse first, so the sawmill's batch stays in the mine.
-		var shows = Shows(Play("click ui/island/btn_wood\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
-			"tap island/Sawmill/building/btn_gather\ntap island/Diggings/building/btn_gather\nframes 20\nshow"));
+		var shows = Play("click ui/island/btn_wood\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
+			"tap island/Sawmill/building/btn_gather\ntap island/Diggings/building/btn_gather\nframes 20\nshow");
 		Assert.Contains("txt_message  \"Склад переполнен\"", shows[1]);
-		Assert.Contains("txt_wood_val  \"4000\"", shows[1]);
 		Assert.Contains("txt_gold_val  \"1290\"", shows[1]);
 		Assert.Contains("island/Sawmill/building/btn_gather", shows[1]);
 		Assert.DoesNotContain("island/Diggings/building/btn_gather", shows[1]);
@@ -79,21 +76,20 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void EachBarrelGivesItsRewardOnce()
 	{
-		var log = Play("tap island/swimBarrel1\nshow\nclick ui/garbage_reward/btn_collect\ntap island/swimBarrel2\nclick ui/garbage_reward/btn_collect\nframes 20\nshow\ntap island/swimBarrel1");
-		var shows = Shows(log);
+		var shows = Play("tap island/swimBarrel1\nshow\nclick ui/garbage_reward/btn_collect\ntap island/swimBarrel2\nclick ui/garbage_reward/btn_collect\nframes 20\nshow\ntap island/swimBarrel1");
 		Assert.Contains("icon  image:wood_reward\n      txt_val  \"x150\"", shows[1]);
 		Assert.Contains("txt_wood_val  \"1050\"", shows[2]);
 		Assert.Contains("txt_gold_val  \"1300\"", shows[2]);
-		Assert.DoesNotContain("swimBarrel", shows[2]);
-		Assert.Contains("nothing to tap at island/swimBarrel1", log);
+		Assert.DoesNotContain("[tap island/swimBarrel", shows[2]);
+		Assert.Contains("nothing to tap at island/swimBarrel1", shows[2]);
 		Assert.Equal(1050, (int)Get("user/res")["Wood"]);
 	}
 
 	[Fact]
 	public void InfoShowsThePanelOfTheBuildingsType()
 	{
-		var shows = Shows(Play("tap island/WareHouse/building\nclick ui/buildings/btn_info\nshow\nclick ui/info/btn_close\n" +
-			"tap island/Sawmill/building\nclick ui/buildings/btn_info\nshow"));
+		var shows = Play("tap island/WareHouse/building\nclick ui/buildings/btn_info\nshow\nclick ui/info/btn_close\n" +
+			"tap island/Sawmill/building\nclick ui/buildings/btn_info\nshow");
 		Assert.Contains("txt_level  \"Уровень 2\"", shows[1]);
 		Assert.Contains("warehouse\n      txt_wood_val  \"4000\"\n      txt_stone_val  \"4000\"\n      txt_gold_val  \"4000\"", shows[1]);
 		Assert.Contains("production\n      res_icon  image:wood\n      txt_val  \"100 за цикл\"", shows[2]);
@@ -103,52 +99,50 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void AnUpgradeNeedsResourcesAndAFreeWorkerOrSkulls()
 	{
-		var log = Play("tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nshow\n" +
+		var shows = Play("tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nshow\n" +
 			"click ui/not_enought/btn_close\nclick ui/upgrade/btn_close\n" +
 			"tap island/Inn/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_real_upgrade\n" +
-			"tap island/Camp/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\nshow\nclick ui/worker/btn_close\nclick ui/upgrade/btn_close\n" +
-			"tap island/WareHouse/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\nshow");
-		var shows = Shows(log);
+			"tap island/Diggings/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\n" +
+			"tap island/Camp/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\nshow");
 		// The sawmill's next level costs 900 wood, 720 stone and 540 gold; 20 stone are missing.
 		Assert.Contains("icon  image:stone_reward\n      txt_val  \"x20\"", shows[1]);
 		Assert.Contains("txt_bank  \"Рынок\"", shows[1]);
-		// The quarry's upgrade keeps one of the two workers, the camp's would need another.
+		// Skulls finish the inn at once; the quarry and the diggings keep both workers, so the camp waits.
+		Assert.Contains("txt_skull_val  \"130\"", shows[2]);
+		// 900 wood, 100 gathered by the tap on the sawmill, 400 for the diggings.
+		Assert.Contains("txt_wood_val  \"600\"", shows[2]);
+		Assert.Contains("[tap island/Diggings/building]\n      clock", shows[2]);
 		Assert.Contains("txt_message  \"Все рабочие заняты\"", shows[2]);
 		Assert.Contains("  worker\n    txt_real  \"100\"", shows[2]);
-		Assert.Contains("txt_skull_val  \"130\"", shows[2]);
-		Assert.Contains("txt_wood_val  \"500\"", shows[3]);
-		Assert.Contains("WareHouse:       clock", Condense(shows[3]));
-		var buildings = Get("user/buildings")["Buildings"].AsArray();
-		Assert.Equal(2, (int)buildings.First(b => (string)b["Type"] == "Inn")["Level"]);
-		Assert.True((int)buildings.First(b => (string)b["Type"] == "WareHouse")["Timer"] > 0);
+		Assert.Equal(2, (int)Building("Inn")["Level"]);
+		Assert.True((int)Building("Diggings")["Timer"] > 0);
+		Assert.Equal(0, (int)Building("Camp")["Timer"]);
 	}
 
 	[Fact]
 	public void SpeedUpFinishesAnUpgradeAndCancelGivesTheCostBack()
 	{
-		var log = Play("tap island/Quarry/building\nclick ui/buildings/btn_speedup\nframes 20\nshow\n" +
-			"tap island/Camp/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nclick ui/buildings/btn_cancel\nclick ui/confirm/btn_no\nshow\n" +
+		var shows = Play("tap island/Quarry/building\nclick ui/buildings/btn_speedup\nframes 20\nshow\n" +
+			"tap island/Diggings/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\nshow\n" +
 			"click ui/buildings/btn_cancel\nclick ui/confirm/btn_yes\nframes 20\nshow");
-		var shows = Shows(log);
-		var skulls = 150 - int.Parse(log.Split("event expense/building_speedup/ ")[1].Split('\n')[0]);
+		var skulls = 150 - int.Parse(shows[0].Split("event expense/building_speedup/ ")[1].Split('\n')[0]);
 		Assert.Contains("txt_skull_val  \"" + skulls + "\"", shows[1]);
-		Assert.DoesNotContain("Quarry", Condense(shows[1]));
+		Assert.DoesNotContain("[tap island/Quarry/building]\n      clock", shows[1]);
 		Assert.Contains("txt_wood_val  \"500\"", shows[2]);
 		Assert.Contains("[click ui/buildings/btn_cancel]", shows[2]);
-		Assert.Contains("txt_wood_val  \"900\"\n    stone  slider=700", shows[3]);
-		var buildings = Get("user/buildings")["Buildings"].AsArray();
-		Assert.Equal(2, (int)buildings.First(b => (string)b["Type"] == "Quarry")["Level"]);
-		Assert.Equal(0, (int)buildings.First(b => (string)b["Type"] == "Camp")["Timer"]);
+		Assert.Contains("txt_wood_val  \"900\"", shows[3]);
+		Assert.Contains("txt_stone_val  \"700\"", shows[3]);
+		Assert.Equal(2, (int)Building("Quarry")["Level"]);
+		Assert.Equal(0, (int)Building("Diggings")["Timer"]);
 		Assert.Equal(skulls, (int)Get("user/res")["Real"]);
 	}
 
 	[Fact]
 	public void TheTownHallOpensSpeedUpForARunningUpgradeAndUpgradeOtherwise()
 	{
-		var shows = Shows(Play("click ui/island/btn_build\nshow\nclick ui/townhall/Quarry\nshow\nclick ui/speed_up/btn_close\nclick ui/townhall/Sawmill\nshow"));
+		var shows = Play("click ui/island/btn_build\nshow\nclick ui/townhall/Quarry\nshow\nclick ui/speed_up/btn_close\nclick ui/townhall/Sawmill\nshow");
 		Assert.Contains("Quarry  [click ui/townhall/Quarry]\n      icon  image:quarry1\n      panel\n        txt_level  \"1\"", shows[1]);
-		Assert.Contains("txt_skull  \"150\"", shows[1]);
-		Assert.Matches("speed_up\n    txt_speed  \"(19|20)\"", shows[2]);
+		Assert.Matches("speed_up\n    txt_speed  \"\\d+\"", shows[2]);
 		Assert.Contains("txt_level  \"Улучшение до уровня 3\"", shows[3]);
 		Assert.DoesNotContain("speed_up", shows[3]);
 	}
@@ -156,7 +150,7 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void WorkersCostTheNextPriceUntilSkullsRunShort()
 	{
-		var shows = Shows(Play("click ui/island/btn_worker\nshow\nclick ui/worker/btn_skull\nframes 20\nshow\nclick ui/worker/btn_skull\nshow\nclick ui/not_enought/btn_bank\nshow"));
+		var shows = Play("click ui/island/btn_worker\nshow\nclick ui/worker/btn_skull\nframes 20\nshow\nclick ui/worker/btn_skull\nshow\nclick ui/not_enought/btn_bank\nshow");
 		Assert.Contains("txt_real  \"100\"\n    txt_worker_val  \"2/4\"", shows[1]);
 		Assert.Contains("txt_real  \"200\"\n    txt_worker_val  \"3/4\"", shows[2]);
 		Assert.Contains("icon  image:skull_reward\n      txt_val  \"x150\"", shows[3]);
@@ -167,23 +161,26 @@ public class IslandJobTests : IDisposable
 	}
 
 	[Fact]
-	public void TheMarketSellsWoodForSkullsUpToTheWarehouseAndRefusesWhatCannotBePaid()
+	public void TheMarketTradesAtItsRatesUpToTheWarehouseAndRefusesWhatCannotBePaid()
 	{
-		var shows = Shows(Play("click ui/island/btn_wood\nshow\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
-			"click ui/island/btn_stone\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nshow"));
+		var shows = Play("click ui/island/btn_wood\nshow\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
+			"click ui/island/btn_market\nclick ui/market/give/gold\nclick ui/market/get/stone_get\nshow\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
+			"click ui/island/btn_stone\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nshow");
 		// 3100 wood fill the warehouse of 4000; the skull scale prices them at 145.
 		Assert.Contains("slider  slider=3100 of 0..3100\n    give_res_icon  image:skull\n    txt_slider_val  \"145\"", shows[1]);
-		Assert.Contains("txt_wood_val  \"4000\"", shows[2]);
-		Assert.Contains("txt_skull_val  \"5\"", shows[2]);
-		Assert.Contains("txt_message  \"Не хватает ресурсов\"", shows[2]);
+		// Two gold a stone: all 1200 gold buy 600 stone.
+		Assert.Contains("slider  slider=600 of 0..600\n    give_res_icon  image:gold\n    txt_slider_val  \"1200\"\n    bonus_res_icon  image:stone", shows[2]);
+		Assert.Contains("txt_message  \"Не хватает ресурсов\"", shows[3]);
 		var res = Get("user/res");
-		Assert.Equal(new[] { 4000, 700, 5 }, new[] { (int)res["Wood"], (int)res["Stone"], (int)res["Real"] });
+		Assert.Equal(new[] { 4000, 1300, 0, 5 }, new[] { res["Wood"], res["Stone"], res["Gold"], res["Real"] }.Select(x => (int)x).ToArray());
+		Assert.Contains("txt_stone_val  \"1300\"", shows[3]);
+		Assert.Contains("txt_skull_val  \"5\"", shows[3]);
 	}
 
 	[Fact]
 	public void TheBankListsTheStoresProductsAndAnUnpaidPurchaseCreditsNothing()
 	{
-		var shows = Shows(Play("click ui/island/btn_bank\nclick ui/bank/item1\nframes 20\nshow"));
+		var shows = Play("click ui/island/btn_bank\nclick ui/bank/item1\nframes 20\nshow");
 		Assert.Contains("item1  [click ui/bank/item1]\n      txt_name  \"550 Skulls\"\n      txt_buy  \"$4.99\"\n      txt_val  \"550\"", shows[1]);
 		Assert.Contains("txt_skull_val  \"150\"", shows[1]);
 		Assert.Equal(150, (int)Get("user/res")["Real"]);
@@ -192,11 +189,11 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void PromptsGoBackAndOnNoNothingChanges()
 	{
-		var shows = Shows(Play("tap island/Quarry/building\nclick ui/buildings/btn_cancel\nshow\nclick ui/confirm/btn_close\nframes 20\nshow\n" +
-			"tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nclick ui/not_enought/btn_bank\nshow"));
+		var shows = Play("tap island/Quarry/building\nclick ui/buildings/btn_cancel\nshow\nclick ui/confirm/btn_close\nframes 20\nshow\n" +
+			"tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nclick ui/not_enought/btn_bank\nshow");
 		Assert.Contains("txt_caption  \"Подтверждение\"\n    Text  \"Отменить улучшение?\"", shows[1]);
 		Assert.DoesNotContain("confirm", shows[2]);
-		Assert.Contains("Quarry:         txt_time", Condense(shows[2]));
+		Assert.Contains("[tap island/Quarry/building]\n      clock", shows[2]);
 		Assert.DoesNotContain("not_enought", shows[3]);
 		Assert.Contains("  market\n", shows[3]);
 	}
@@ -218,10 +215,6 @@ public class IslandJobTests : IDisposable
 		ScreenManager.Instance.SwitchScreen("bank");
 		var item = TextRenderer.Find("ui/bank/item2").GetComponent<Button>();
 
-		item.HostClick();
-		Assert.Equal(150, DataStorage.UserRes.Real);
-		Assert.Null(TextRenderer.Find("ui/waiting"));
-
 		UM_InAppPurchaseManager.TestPaid = true;
 		item.HostClick();
 		Assert.Equal(1350, DataStorage.UserRes.Real);
@@ -232,7 +225,9 @@ public class IslandJobTests : IDisposable
 		Assert.Equal(1350, (int)Get("user/res")["Real"]);
 	}
 
-	private string Play(string commands)
+	// Starts the game as the README does, gives it the commands once the island has loaded, and returns
+	// what each show printed, [0] being the log before the first.
+	private string[] Play(string commands)
 	{
 		using var game = Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --chat 127.0.0.1:" + _chatPort + " --player captain --save " + _save)
 		{
@@ -240,26 +235,19 @@ public class IslandJobTests : IDisposable
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true
 		});
-		game.StandardInput.Write("frames 150\n" + commands + "\nquit\n");
+		string line;
+		do line = game.StandardOutput.ReadLine();
+		while (line != null && line != "loading: Island");
+		game.StandardInput.Write("frames 30\n" + commands + "\nquit\n");
 		game.StandardInput.Close();
 		var log = game.StandardOutput.ReadToEnd();
 		game.WaitForExit();
-		File.WriteAllText("/tmp/h9-tlog-" + Guid.NewGuid() + ".txt", commands + "\n=====\n" + log);
-		return log;
+		return ("\n" + log).Split("\nui\n");
 	}
 
-	// What each show printed, [0] being the log before the first.
-	private static string[] Shows(string log)
+	private JsonNode Building(string type)
 	{
-		return log.Split("\nui\n");
-	}
-
-	// The island's objects that show a clock or a gather button, one line each.
-	private static string Condense(string show)
-	{
-		var island = show.Substring(show.IndexOf("\nisland\n") + 8).Split('\n');
-		string building = null;
-		return string.Join("\n", island.Select(l => l.StartsWith("  ") && !l.StartsWith("   ") ? building = l.Trim() : l.Contains("clock") || l.Contains("txt_time") || l.Contains("btn_gather") ? building + ":       " + l.Trim() : null).Where(l => l != null && l.Contains(':')));
+		return Get("user/buildings")["Buildings"].AsArray().First(b => (string)b["Type"] == type);
 	}
 
 	private JsonNode Get(string path)

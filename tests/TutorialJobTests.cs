@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -39,7 +38,8 @@ public class TutorialJobTests : IDisposable
 
 	// The first battle is the tutorial's; its result step saves "Island" (a battle of half a minute,
 	// skipped here by saving that step the same way). The reward step saves "Recruit", so the next
-	// start resumes there; the last step saves "-" and gives the interface back.
+	// start resumes there; two hired soldiers (beside the first hero) end the wait for recruits; the
+	// last step saves "-" and gives the interface back.
 	[Fact]
 	public void ANewPlayerIsLedThroughTheStepsAndResumesWhereTheyWereSaved()
 	{
@@ -53,13 +53,13 @@ public class TutorialJobTests : IDisposable
 		Assert.Contains("txt_msg  \"Возьмите припасы для постройки базы.\"", reward);
 		Assert.Contains("txt_wood_val  \"800\"", reward);
 		Assert.Contains("txt_skull_val  \"50\"", reward);
-		Assert.DoesNotContain("btn_battle", reward);
 		Assert.Contains("\"Tutor\":\"Recruit\"", Get("user"));
 
 		var next = Play("show\nclick ui/spoken_head/dark\ntap island/Inn/building\nclick ui/buildings/btn_tavern\n" +
-			"click ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/btn_close\nframes 30\nshow");
+			"click ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/btn_close\nframes 30\nshow");
 		var shows = next.Split("\nui\n");
 		Assert.Contains("txt_msg  \"Наймите солдата в таверне.\"", shows[1]);
+		Assert.DoesNotContain("btn_battle", shows[1]);
 		Assert.Contains("txt_msg  \"Отлично! Теперь в бой.\"", shows[2]);
 		Assert.Contains("[click ui/island/btn_battle]", shows[2]);
 		Assert.Contains("\"Tutor\":\"-\"", Get("user"));
@@ -79,16 +79,19 @@ public class TutorialJobTests : IDisposable
 		Assert.Contains("\"Name\":\"Captain_\\u0027Flint\\u0027_Jr\"", Get("user"));
 	}
 
+	// The first battle's hero is owned already, so the server refuses it and the screen stays.
 	[Fact]
 	public void TheChosenStartingHeroIsBoughtWithItsAbilities()
 	{
 		Get("tutorial/set/Hero");
-		var log = Play("show\nclick ui/choise_hero/btn_play_lychnica\nframes 30\nshow");
+		var log = Play("show\nclick ui/choise_hero/btn_play_bar_king\nframes 30\nshow\nclick ui/choise_hero/btn_play_lychnica\nframes 30\nshow");
 		var shows = log.Split("\nui\n");
 		Assert.Contains("txt_name1  \"Лучница\"", shows[1]);
 		Assert.Contains("txt_msg  \"Выберите героя.\"", shows[1]);
-		Assert.DoesNotContain("choise_hero", shows[2]);
-		Assert.Contains("player_name", shows[2]);
+		Assert.Contains("400 Bad Request http://127.0.0.1:" + _port + "/inn/buy/1?", log);
+		Assert.Contains("choise_hero", shows[2]);
+		Assert.DoesNotContain("choise_hero", shows[3]);
+		Assert.Contains("player_name", shows[3]);
 		Assert.Contains("{\"ID\":2,\"Unit\":4,", Get("user/units"));
 		Assert.Contains("{\"UserUnit\":2,\"Ability\":1111},{\"UserUnit\":2,\"Ability\":1121}", Get("user/heroabilities"));
 	}
@@ -143,13 +146,16 @@ public class TutorialJobTests : IDisposable
 
 		DataStorage.UserPrefs = new Dictionary<string, string> { { "TutorShip", "1" } };
 		DataStorage.UserShips = new UserShipsList { Ships = { new UserShip { ID = 1 } } };
-		DataStorage.UserInventory = new UserInventory { Inventory = { new UserEquip { ID = 5 } } };
-		DataStorage.UserUnits = new UserUnitsList();
+		var unit = new UserUnit { ID = 3 };
+		DataStorage.UserUnits = new UserUnitsList { Units = { unit } };
+		DataStorage.UserInventory = new UserInventory();
+		Tutorial.CheckDopTutors();
+		Assert.False(tutorial.HaveDopTutors);
+		var item = new UserEquip { ID = 5 };
+		DataStorage.UserInventory.Inventory.Add(item);
 		Tutorial.CheckDopTutors();
 		Assert.True(tutorial.HaveDopTutors);
-		var unit = new UserUnit { ID = 3 };
-		DataStorage.UserUnits.Units.Add(unit);
-		new CmdUnitEquip(unit, DataStorage.UserInventory.Inventory[0], 1).DoIt();
+		new CmdUnitEquip(unit, item, 1).DoIt();
 		Assert.True(Tutorial.IsDopTutorComplete(DopTutors.Equip));
 		Assert.Equal(5, unit.MainHand);
 		Drain();

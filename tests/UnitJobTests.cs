@@ -56,9 +56,10 @@ public class UnitJobTests : IDisposable
 	}
 
 	[Fact]
-	public void TheHeroLairLeadsToTalentsTheShipAndTheSmithy()
+	public void TheHeroLairBuysAndRevivesHeroesAndLeadsToTalentsTheShipAndTheSmithy()
 	{
-		var log = Play("click ui/island/btn_hero\nshow\nclick ui/choice_captain/content/item(Clone)/btn_lv_up\nshow\nclick ui/ability_up/btn_back\n" +
+		var log = Play("click ui/island/btn_hero\nshow\nclick ui/choice_captain/content/item(Clone)#3/btn_buy_gold\nclick ui/choice_captain/content/item(Clone)#2/btn_resurrect\n" +
+			"frames 10\nclick ui/choice_captain/content/item(Clone)/btn_lv_up\nshow\nclick ui/ability_up/btn_back\n" +
 			"click ui/choice_captain/content/item(Clone)/btn_ship\nclick ui/map_ship/btn_close\nclick ui/choice_captain/content/item(Clone)/btn_shop\nshow");
 		var shows = log.Split("\nui\n");
 		// Owned heroes first (the dead one with its revive price), then the hero on sale.
@@ -67,6 +68,12 @@ public class UnitJobTests : IDisposable
 		Assert.Contains("screen map_ship", log);
 		Assert.Contains("hero_icon  image:bar_king_info", shows[3]);
 		Assert.Contains("filter_mainhands  toggle=on", shows[3]);
+		var units = Get("user/units")["Units"].AsArray();
+		Assert.Contains(units, u => (int)u["Unit"] == 4);
+		Assert.False((bool)units.First(u => (int)u["ID"] == 2)["Cadaver"]);
+		var res = Get("user/res");
+		Assert.Equal(700, (int)res["Gold"]);
+		Assert.Equal(145, (int)res["Real"]);
 	}
 
 	[Fact]
@@ -130,15 +137,20 @@ public class UnitJobTests : IDisposable
 	public void TheVoodooHutSellsPotionsUpToTheCapAndADrinkGivesExperience()
 	{
 		var log = Play("tap island/VooDoo/building\nclick ui/buildings/btn_unit_up\nclick ui/voodoo_units/expa1\nclick ui/voodoo_units/popup_buy/btn_max\nshow\n" +
-			"click ui/voodoo_units/popup_buy/btn_buy\nframes 20\nclick ui/voodoo_units/expa1\nclick ui/voodoo_units/content/item(Clone)/btn_flask1\nframes 20\nshow");
+			"click ui/voodoo_units/popup_buy/btn_buy\nframes 20\nclick ui/voodoo_units/expa1\nclick ui/voodoo_units/content/item(Clone)#3/btn_flask1\n" +
+			"click ui/voodoo_units/content/item(Clone)#3/btn_flask1\nframes 20\nshow");
 		var shows = log.Split("\nui\n");
 		Assert.Contains("txt_counter  \"3\"", shows[1]);
 		Assert.Contains("txt_skull  \"15\"", shows[1]);
 		// The cap is reached, so the second tap opens no purchase.
 		Assert.DoesNotContain("popup_buy", shows[2]);
-		Assert.Contains("txt_expa_val  \"120/200\"", shows[2]);
-		var potions = Get("user/potions");
-		Assert.Equal(3, (int)potions["MediumCount"]);
+		// 20 + 2 x 60 experience passes the 100 of level 1: a level-2 swordsman with 40.
+		Assert.Contains("txt_level  \"2\"\n        expa  slider=40 of 0..200", shows[2]);
+		var soldier = Get("user/units")["Units"].AsArray().First(u => (int)u["ID"] == 3);
+		Assert.Equal(12, (int)soldier["Unit"]);
+		Assert.Equal(40, (int)soldier["Exp"]);
+		var potions = Get("user/potions")["UserPotions"];
+		Assert.Equal(2, (int)potions["MediumCount"]);
 		Assert.Equal(3, (int)potions["MediumBuy"]);
 		Assert.Equal(135, (int)Get("user/res")["Real"]);
 	}

@@ -356,19 +356,19 @@ namespace GameServer
 
         /// <summary>
         /// inn/buy/{id}/1 hires for gold, /2 for crystals. inn/buy/{id} is the tutorial's free pick
-        /// of a hero in ChoiseHero, beside the hero the first battle was fought with.
+        /// of a hero in ChoiseHero, beside the hero the first battle was fought with; no hero twice.
         /// </summary>
         private JsonNode BuyUnit(Player p, int id, string mode)
         {
             var m = _t.Row("units", id);
             var units = p.List("Units");
             var hero = m.Str("UnitType") == "Hero";
+            if (hero && units.Any(u => p.UnitModel(u).Int("Avatar") == m.Int("Avatar")))
+                throw new GameError("hero already hired");
             if (mode != null)
             {
                 if (m.Str("ShopType") is not ("MainHeroes" or "InnSoldiers"))
                     throw new GameError("not for hire");
-                if (hero && units.Any(u => p.UnitModel(u).Int("Avatar") == m.Int("Avatar")))
-                    throw new GameError("hero already hired");
                 if (m.Str("RestrictionType") is "" or "NeedInn" && p.Level("Inn") < m.Int("RestrictionValue"))
                     throw new GameError("inn level too low");
                 if (!hero && units.Count(u => !p.IsHero(u.Int("ID"))) >= _t.Building("Camp", p.Level("Camp")).Int("CapacityUnits"))
@@ -836,6 +836,7 @@ namespace GameServer
                 p.GiveExp(u, exp);
             p.Inc(p.User, "Experience", exp);
             p.Data.Remove("Battle");
+            p.Data.Remove("Pvp");
             return Out("UserRes", p.Res, "Inventory", p.List("Inventory"), "ShipCrew", new JsonArray(crew.Select(u => u.DeepClone()).ToArray()),
                 "User", Out("Experience", p.User.Int("Experience")), "UserShip", ship, won != null ? "UserAdventure" : null, won,
                 "UserProgress", prog, "Exp", exp, "ExpFull", exp.ToString());
@@ -847,6 +848,10 @@ namespace GameServer
         /// </summary>
         private JsonNode Search(Player p, string[] a)
         {
+            // A search while an offered opponent is still unfought is a skip, paid at the price shown with it.
+            var price = (int)_t.Const("PvpSearchPrice");
+            if (p.Data["Pvp"] != null)
+                p.Spend("Gold", price);
             var next = p.Data.Int("PvpNext");
             p.Data["PvpNext"] = next + 1;
             var o = _opponents[next % _opponents.Count];
@@ -855,7 +860,7 @@ namespace GameServer
                 "ShipSkin", o.Int("ShipSkin"), "UserRes", p.Res,
                 "Reward", Out("WinRating", Math.Clamp(15 + (o.Int("Rating") - p.Progress.Int("Rating")) / 20, 5, 30), "LoseRating", 10,
                     "Exp", crew.Sum(c => _t.Row("units", c.Int("UnitID")).Int("ExpReward")), "Wood", o.Int("Wood") / 5, "Stone", o.Int("Stone") / 5, "Gold", o.Int("Gold") / 5),
-                "Crew", crew, "Support", o["Support"], "NextPrice", "0");
+                "Crew", crew, "Support", o["Support"], "NextPrice", price.ToString());
             p.Data["Pvp"] = answer.DeepClone();
             p.Data["PvpShip"] = Int(a[0]);
             return answer;

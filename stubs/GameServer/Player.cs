@@ -234,7 +234,7 @@ namespace GameServer
             {
                 foreach (var (key, v) in o.ToList())
                 {
-                    if ((key.EndsWith("Timer") || key == "ObjectivesReset") && o.Int(key) != 0)
+                    if ((key.Contains("Timer") || key == "ObjectivesReset") && o.Int(key) != 0)
                         o[key] = now + o.Int(key);
                     else
                         ShiftTimers(v, now);

@@ -73,7 +73,7 @@ namespace UnityEngine
             var slider = c as Slider;
             if (slider != null) return "slider=" + Number(slider.value) + " of " + Number(slider.minValue) + ".." + Number(slider.maxValue);
             var toggle = c as Toggle;
-            if (toggle != null) return "toggle=" + (toggle.isOn ? "on" : "off");
+            if (toggle != null) return "toggle=" + (toggle.isOn ? "on" : "off") + (toggle.interactable ? " [click " + path + "]" : "");
             var input = c as InputField;
             if (input != null) return "input=\"" + input.text + "\"";
             var button = c as Button;

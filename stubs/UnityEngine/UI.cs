@@ -119,6 +119,19 @@ namespace UnityEngine.UI
         public virtual void OnPointerUp(PointerEventData eventData) { }
         public virtual void OnPointerEnter(PointerEventData eventData) { }
         public virtual void OnPointerExit(PointerEventData eventData) { }
+
+        // The calls set in a view (the inspector's list for a click or a change): method m_Methods[i] of the object m_Targets[i].
+        [SerializeField]
+        private Object[] m_Targets = new Object[0];
+        [SerializeField]
+        private string[] m_Methods = new string[0];
+
+        protected void CallTargets()
+        {
+            for (var i = 0; i < m_Targets.Length; i++)
+                foreach (var c in ((GameObject)m_Targets[i]).GetComponents<Component>())
+                    c.GetType().GetMethod(m_Methods[i], System.Type.EmptyTypes)?.Invoke(c, null);
+        }
     }
 
     public class Button : Selectable
@@ -129,12 +142,6 @@ namespace UnityEngine.UI
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
-        // The click calls set in a view (the inspector's list): method m_Methods[i] of the object m_Targets[i].
-        [SerializeField]
-        private Object[] m_Targets = new Object[0];
-        [SerializeField]
-        private string[] m_Methods = new string[0];
-
         // Host: a tap on the button (down, up, click); only an active, enabled, interactable button fires.
         public bool HostClick()
         {
@@ -142,9 +149,7 @@ namespace UnityEngine.UI
             var data = new PointerEventData(EventSystem.current);
             OnPointerDown(data);
             OnPointerUp(data);
-            for (var i = 0; i < m_Targets.Length; i++)
-                foreach (var c in ((GameObject)m_Targets[i]).GetComponents<Component>())
-                    c.GetType().GetMethod(m_Methods[i], System.Type.EmptyTypes)?.Invoke(c, null);
+            CallTargets();
             onClick.Invoke();
             return true;
         }
@@ -173,7 +178,37 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn;
+        [SerializeField]
+        private bool m_IsOn;
+
+        public ToggleGroup group;
+
+        // As in the engine, a change switches the others of its group off and makes the view's calls.
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                if (value && group != null)
+                    foreach (var t in group.GetComponentsInChildren<Toggle>(true))
+                        if (t != this && t.group == group) t.isOn = false;
+                CallTargets();
+            }
+        }
+
+        // Host: a tap on the toggle; one in a group stays on.
+        public bool HostClick()
+        {
+            if (!gameObject.activeInHierarchy || !enabled || !interactable) return false;
+            isOn = group != null || !isOn;
+            return true;
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
     }
 
     public class InputField : Selectable

@@ -168,6 +168,12 @@ namespace UnityEngine
                 }
                 return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : go;
             }
+            if (type == typeof(Vector3))
+            {
+                // "x,y,z", for a position set in the inspector.
+                var xyz = raw.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                return new Vector3(xyz[0], xyz[1], xyz[2]);
+            }
             if (typeof(Object).IsAssignableFrom(type) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
             {
                 // Art by name: a blank placeholder, as Resources.Load gives.

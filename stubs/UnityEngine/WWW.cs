@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         private static readonly HttpClient Client = new HttpClient();
         private readonly Task _load;
+        private bool _polled;
 
         public WWW(string url)
         {
@@ -19,7 +20,17 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return _load.IsCompleted; } }
+
+        // As in the engine, a request is never done when first asked, so its answer comes in a later frame.
+        public bool isDone
+        {
+            get
+            {
+                var done = _polled && _load.IsCompleted;
+                _polled = true;
+                return done;
+            }
+        }
         public string error { get; private set; }
         public byte[] bytes { get; private set; } = new byte[0];
         public string text { get { return Encoding.UTF8.GetString(bytes); } }

@@ -1,0 +1,270 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Jobs 35-38 and 40-42 (battle modes, adventure map, adventure start, PvP, placement, the fight, the
+// result) played through the example in its own process, as the seasoned player, against the server
+// stand-in; then the placement rules on the battle field the scenes hold.
+[Collection("Game")]
+public class BattleJobTests : IDisposable
+{
+	private const string Battles = "click ui/island/btn_battle\n";
+	private const string Ship = "click ui/choiсe_ship/content/item(Clone)/btn_start\nframes 150\n";
+	// The first daily event (adventure 101: a pirate and a corsair) with the first ship, up to the placement.
+	private const string Daily = Battles + "click ui/choice_battle/bkg_battle\nclick ui/choice_event/daily0\nclick ui/adv_info/btn_start\n" + Ship;
+	private const string Fight = "click ui/placement/btn_start\nframes 500\n";
+	private readonly int _port = FreePort();
+	private GameServer.Host _server;
+
+	public BattleJobTests()
+	{
+		_server = new GameServer.Host(_port, FreePort(), "captain");
+	}
+
+	public void Dispose()
+	{
+		_server.Dispose();
+		foreach (var root in Engine.Roots)
+			Object.DestroyImmediate(root);
+	}
+
+	[Fact]
+	public void TheBattleModesShowProgressEventsAndWins()
+	{
+		var shows = Shows(Play(Battles + "show\nclick ui/choice_battle/bkg_battle\nshow\nclick ui/choice_event/btn_close\nclick ui/choice_battle/bkg_pvp\nshow"));
+		// Island 3 of act 1: 2 of 20 islands done; two of three events open; 2 PvP wins.
+		Assert.Contains("txt_adventure_done  \"Пройдено приключений: 10%\"", shows[1]);
+		Assert.Contains("txt_battle_open  \"Открыто: 2/3\"", shows[1]);
+		Assert.Contains("txt_pvp_win  \"Побед: 2\"", shows[1]);
+		var events = Screen(shows[2], "choice_event");
+		Assert.Contains("daily0  [click ui/choice_event/daily0]\n      ico  image:pirate\n      txt_caption  \"Налёт на обоз\"", events);
+		Assert.Contains("daily1  [button off]\n      ico  image:empty\n      txt_caption  \"\"\n      txt_task_open  \"\"\n      txt_timer  \"00:59:", events);
+		Assert.Contains("apvp  [click ui/choice_pvp/apvp]\n      txt_pvp_win  \"Побед: 2\"", shows[3]);
+		Assert.DoesNotContain("ui/choice_pvp/arena", shows[3]);
+	}
+
+	[Fact]
+	public void TheMapOpensTheInfoOfAnOpenIslandOnly()
+	{
+		var shows = Shows(Play(Battles + "click ui/choice_battle/bkg_adventure\nframes 100\nshow\ntap act/island4/model\nshow\ntap act/island3/model\nshow"));
+		var map = Screen(shows[1], "adventure");
+		Assert.Contains("road  slider=0.1 of 0..1", map);
+		Assert.Contains("btn_ship1  [click ui/adventure/btn_ship1]\n      ico  image:brig\n      shadow  image:shadow", map);
+		Assert.DoesNotContain("\n  adv_info\n", shows[2]);
+		var info = Screen(shows[3], "adv_info");
+		Assert.Contains("txt_name  \"Бухта контрабандистов\"", info);
+		Assert.Equal(2, info.Split("icon  image:pirate").Length - 1);
+		Assert.Contains("txt_expa_val  \"+60\"", info);
+		Assert.Contains("icon  image:gold_reward\n        txt_val  \"x150\"", info);
+	}
+
+	[Fact]
+	public void AnEventStartsWithARepairedShipIntoItsBattle()
+	{
+		var log = Play(Battles + "click ui/choice_battle/bkg_battle\nclick ui/choice_event/daily0\nclick ui/adv_info/btn_start\n" +
+			"click ui/choiсe_ship/content/item(Clone)#2/btn_start\n" + Ship + "show");
+		// The brig is under repair, so its card offers no start.
+		Assert.Contains("no button to click at ui/choiсe_ship/content/item(Clone)#2/btn_start", log);
+		Assert.Contains("Request: http://127.0.0.1:" + _port + "/adventure/start/101/1/1", log);
+		var placement = Screen(Shows(log).Last(), "placement");
+		Assert.Contains("text_enemy_name  \"Налёт на обоз\"", placement);
+		Assert.Contains("txt_hp  \"180\"", placement);
+	}
+
+	[Fact]
+	public void APvpSearchShowsTheOpponentAndASkipCostsItsPrice()
+	{
+		var log = Play(Battles + "click ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\n" + Ship + "show\nclick ui/start_pvp/btn_skip\nframes 20\nshow\n" +
+			"click ui/start_pvp/btn_start\nframes 150\nshow");
+		var shows = Shows(log);
+		var first = Screen(shows[1], "start_pvp");
+		Assert.Contains("txt_nick  \"Red_Beard\"", first);
+		Assert.Contains("txt_price_val  \"50\"", first);
+		Assert.Contains("captain\n      icon  image:bar_king_result", first);
+		Assert.Contains("txt_nick  \"Sea_Witch\"", shows[2]);
+		Assert.Equal(1150, (int)Get("user/res")["Gold"]);
+		Assert.Contains("/pvpa/select/2002", log);
+		var placement = Screen(shows[3], "placement");
+		Assert.Contains("text_enemy_name  \"Sea_Witch\"", placement);
+		Assert.Contains("text_win_medals  \"+19\"", placement);
+	}
+
+	[Fact]
+	public void PlacementPutsTheWholeCrewOnTheFieldAtTheStart()
+	{
+		var shows = Shows(Play(Daily + "show\nclick ui/placement/btn_start\nframes 2\nshow"));
+		var placement = Screen(shows[1], "placement");
+		Assert.Contains("text_name  \"Old_Salt\"", placement);
+		Assert.Contains("txt_hp  \"600\"", placement);
+		var battle = Screen(shows[2], "battle");
+		foreach (var unit in new[] { "Король таверны", "Мечник", "Лучник", "Пират", "Корсар" })
+			Assert.Contains("txt_name  \"" + unit + "\"", battle);
+	}
+
+	[Fact]
+	public void TheFightRunsUntilTheEnemyFallsAndEachDeathIsSent()
+	{
+		var log = Play(Daily + "click ui/placement/btn_start\nframes 30\nclick ui/battle/btn_ability0\nshow\nframes 500\nshow");
+		var battle = Screen(Shows(log)[1], "battle");
+		// Rage has no telegraph: a click casts it and its button waits out the cooldown.
+		Assert.Contains("btn_ability0  image:rage\n      cooldown  image:cooldown fill=0.9", battle);
+		Assert.Contains("/adventure/kill/enemy/1055", log);
+		Assert.Contains("/adventure/kill/enemy/1056", log);
+		Assert.True(log.IndexOf("/adventure/kill/enemy/", StringComparison.Ordinal) < log.IndexOf("/adventure/finish", StringComparison.Ordinal));
+		Assert.Contains("win  image:win", Shows(log).Last());
+		// Each kill counts for the objective of killing any enemy: 4 of 10 before.
+		Assert.Equal(6, (int)Get("user/objectives")["Objectives"].AsArray().First(o => (int)o["Avatar"] == 0)["Current"]);
+	}
+
+	[Fact]
+	public void TheResultPaysTheEventAndHomeOpensTheEventsWithItResting()
+	{
+		var shows = Shows(Play(Daily + Fight + "show\nclick ui/result/btn_home\nframes 100\nshow"));
+		var result = Screen(shows[1], "result");
+		Assert.Contains("txt_add_expa  \"+20\"", result);
+		Assert.Contains("icon  image:wood_reward\n        txt_val  \"x40\"", result);
+		Assert.Contains("txt_wood  \"940\"", result);
+		Assert.DoesNotContain("btn_next", result);
+		Assert.Contains("daily0  [button off]\n      ico  image:empty", Screen(shows[2], "choice_event"));
+		Assert.Equal(0, (int)Get("daily")["Ad1"]);
+	}
+
+	[Fact]
+	public void LeavingTheFightAsksFirstAndThenCountsAsALoss()
+	{
+		var shows = Shows(Play(Daily + "click ui/placement/btn_start\nclick ui/battle/btn_exit\nshow\nclick ui/confirm/btn_no\nshow\n" +
+			"click ui/battle/btn_exit\nclick ui/confirm/btn_yes\nframes 100\nshow"));
+		Assert.Contains("Text  \"Покинуть бой? Это будет поражение.\"", Screen(shows[1], "confirm"));
+		Assert.Contains("btn_exit  [click ui/battle/btn_exit]", shows[2]);
+		Assert.Contains("lose  image:lose", shows[3]);
+		Assert.True((long)Get("user/ships")["Ships"][0]["Timer"] > DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+	}
+
+	[Fact]
+	public void ASkipWithoutTheGoldForItKeepsTheOpponent()
+	{
+		var data = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+		CopyDirectory(Path.Combine(AppContext.BaseDirectory, "data"), data);
+		var file = Path.Combine(data, "player", "seasoned.json");
+		var player = JsonNode.Parse(File.ReadAllText(file));
+		player["UserRes"]["Gold"] = 40;
+		File.WriteAllText(file, player.ToJsonString());
+		_server.Dispose();
+		_server = new GameServer.Host(_port, FreePort(), "captain", data);
+		var shows = Shows(Play(Battles + "click ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\n" + Ship + "click ui/start_pvp/btn_skip\nframes 20\nshow"));
+		Directory.Delete(data, true);
+		Assert.Contains("Net error", shows[0]);
+		Assert.Contains("txt_nick  \"Red_Beard\"", shows[1]);
+		Assert.Equal(40, (int)Get("user/res")["Gold"]);
+	}
+
+	// In grid mode a unit dragged onto a free cell of its own strip stays there and its cell is to be
+	// saved; a drop on a taken cell or off the strip takes it back.
+	[Fact]
+	public void ADraggedUnitKeepsOnlyAFreeCellOfItsOwnStrip()
+	{
+		Engine.ContentRoot = null;
+		var roots = ViewLoader.Load("cells PlacementCells CellCorner=@cells/cell\n  cell Image\nground BoxCollider\ncamera Camera BattleCamera CameraRotate CameraZoom Ground=@ground\n");
+		var cells = roots[0].GetComponent<PlacementCells>();
+		var ground = roots[1].GetComponent<BoxCollider>();
+		cells.Init(20, 12, 4);
+		Host.Frames(1);
+		var unit = Unit(cells, 5);
+		Unit(cells, 6);
+		Func<Vector3, int> drag = to =>
+		{
+			Physics.HostTarget = unit.GetComponent<Collider>();
+			Input.PressMouse(0);
+			Host.Frames(1);
+			ground.transform.position = to;
+			Physics.HostTarget = ground;
+			Input.mousePosition += new Vector3(20, 20, 0);
+			Host.Frames(1);
+			Input.ReleaseMouse(0);
+			Host.Frames(1);
+			return cells.GetUnitCell(unit);
+		};
+		// Cells run to -x by column and to -z by row from the corner: cell 6 is column 2 of row 1.
+		Assert.Equal(5, drag(new Vector3(-2, 0, -1)));
+		Assert.Equal(5, drag(new Vector3(-10, 0, -1)));
+		Assert.False(cells.NeedStorePosition);
+		Assert.Equal(7, drag(new Vector3(-3, 0, -1)));
+		Assert.True(cells.NeedStorePosition);
+		Physics.HostTarget = null;
+	}
+
+	private static UnitView Unit(PlacementCells cells, int cell)
+	{
+		var unit = Object.Instantiate(Resources.Load<GameObject>("3D/Characters/swordsman")).GetComponent<UnitView>();
+		unit.CanDrag = true;
+		unit.Size = 1;
+		cells.PlaceUnit(cell, 1, unit);
+		return unit;
+	}
+
+	private static void CopyDirectory(string from, string to)
+	{
+		foreach (var dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+			Directory.CreateDirectory(dir.Replace(from, to));
+		Directory.CreateDirectory(to);
+		foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			File.Copy(f, f.Replace(from, to));
+	}
+
+	private string Play(string commands)
+	{
+		using var game = Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --player captain")
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true
+		});
+		game.StandardInput.Write("frames 150\n" + commands + "\nquit\n");
+		game.StandardInput.Close();
+		var log = game.StandardOutput.ReadToEnd();
+		game.WaitForExit();
+		File.WriteAllText("/tmp/h12/tlog-" + new StackTrace().GetFrame(1).GetMethod().Name + ".txt", log); // DEV
+		return log;
+	}
+
+	// What each show printed, [0] being the log before the first.
+	private static string[] Shows(string log)
+	{
+		return log.Split("\nui\n");
+	}
+
+	// One screen of a show: from its line to the next screen or scene root.
+	private static string Screen(string show, string name)
+	{
+		show = "\n" + show;
+		var start = show.IndexOf("\n  " + name + "\n", StringComparison.Ordinal);
+		var end = start;
+		do
+			end = show.IndexOf('\n', end + 1);
+		while (end > 0 && end + 4 < show.Length && show[end + 3] == ' ');
+		return end < 0 ? show.Substring(start) : show.Substring(start, end - start);
+	}
+
+	private JsonNode Get(string path)
+	{
+		using var http = new HttpClient();
+		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiocaptain")).Result);
+	}
+
+	private static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}

@@ -1,0 +1,210 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// Jobs 18-25 (buy, crew, repair, revive, toolboxes and supports, talents, sell, skins) played through
+// the example in its own process, as the seasoned player, against the server stand-in: each with more
+// than one item and a harmless mistake the game's code checks for.
+[Collection("Game")]
+public class ShipJobTests : IDisposable
+{
+	// The port's list as the island opens it: the two own ships, then the offers by gold price.
+	private const string Port = "tap island/Port/building\nclick ui/buildings/btn_port\n";
+	private const string Card = "click ui/choiсe_ship/content/item(Clone)";
+	private readonly int _port = FreePort();
+	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+	private readonly GameServer.Host _server;
+
+	public ShipJobTests()
+	{
+		_server = new GameServer.Host(_port, FreePort(), "captain");
+	}
+
+	public void Dispose()
+	{
+		_server.Dispose();
+		File.Delete(_save);
+		foreach (var root in Engine.Roots)
+			Object.DestroyImmediate(root);
+	}
+
+	[Fact]
+	public void AShipBoughtForSkullsTakesTheFreeBerthAndAFourthFindsNone()
+	{
+		var shows = Shows(Play(Port + Card + "#5/btn_build\nshow\nclick ui/not_enought/btn_close\n" + Card + "#3/btn_buy_real\nframes 20\n" +
+			Card + "#4/btn_build\nframes 20\nshow\nclick ui/choiсe_ship/btn_close\nshow"));
+		Assert.Contains("Net error: 400 Bad Request http://127.0.0.1:" + _port + "/port/buy/1/1/", shows[1]);
+		// 5000 gold asked, 1200 held.
+		Assert.Contains("image:gold_reward\n      txt_val  \"x3800\"", shows[1]);
+		Assert.Contains("[tap island/ship2/sloop(Clone)]", shows[3]);
+		Assert.Contains("txt_skull_val  \"130\"", shows[3]);
+		Assert.Contains("txt_gold_val  \"1200\"", shows[3]);
+		Assert.Equal(3, Get("user/ships")["Ships"].AsArray().Count);
+	}
+
+	[Fact]
+	public void CrewGoesToTheReserveAndBackAndLockedSlotsTakeNothing()
+	{
+		var shows = Shows(Play(Port + Card + "/btn_crew\nclick ui/map_ship/crew/crew_item(Clone)\nshow\n" +
+			"click ui/map_ship/crew/crew_item(Clone)#6\nclick ui/map_ship/scroller/reserve/reserve_item(Clone)\nshow\n" +
+			"click ui/map_ship/capitan\nshow\nclick ui/map_ship/scroller/reserve/reserve_item(Clone)\nshow"));
+		var ship = Screen(shows[1], "map_ship");
+		Assert.Contains("filter_units  toggle=on", ship);
+		Assert.Contains("reserve_item(Clone)  [click ui/map_ship/scroller/reserve/reserve_item(Clone)]\n          icon  image:swordsman", ship);
+		// Capacity 3 + 1 bought: slot 4 is open, 5 to 8 are locked, and a tap on one sends nothing.
+		Assert.Contains("#4]\n        txt_level  \"\"\n      crew_item(Clone)  [click ui/map_ship/crew/crew_item(Clone)#5]\n        txt_level  \"\"\n        locked", ship);
+		Assert.Single(shows[1].Split("Request: http://127.0.0.1:" + _port + "/crew/").Skip(1));
+		Assert.Contains("crew_item(Clone)  [click ui/map_ship/crew/crew_item(Clone)#2]\n        icon  image:swordsman", Screen(shows[2], "map_ship"));
+		Assert.Contains("reserve_item(Clone)  [click ui/map_ship/scroller/reserve/reserve_item(Clone)]\n          icon  image:bar_king", Screen(shows[3], "map_ship"));
+		Assert.Contains("capitan  [click ui/map_ship/capitan]\n      icon  image:bar_king_result", Screen(shows[4], "map_ship"));
+		var crew = Get("user/crew")["Crew"].AsArray().Where(c => (int)c["UserShip"] == 1 && (string)c["Type"] == "Unit").Select(c => (int)c["CrewID"]);
+		Assert.Equal(new[] { 1, 3, 4 }, crew.OrderBy(x => x));
+	}
+
+	[Fact]
+	public void ARepairCostsSkullsForTheTimeLeftAndNeedsThem()
+	{
+		const string Repair = "tap island/ship1/building\nclick ui/buildings/btn_upgrade\nshow\nclick ui/ship_up/ship/btn_resurrect\nframes 10\nshow";
+		// The frigate takes all 150 skulls first.
+		var broke = Shows(Play(Port + Card + "#5/btn_buy_real\nframes 20\nclick ui/choiсe_ship/btn_close\n" + Repair));
+		Assert.Contains("txt_message  \"Не хватает ресурсов\"", broke[2]);
+		Assert.Contains("[click ui/ship_up/ship/btn_resurrect]", broke[2]);
+		// 100 skulls bought from the store, then 600 s left of 300 s at 5 skulls: 1 + 10.
+		Get("pay/google/skulls0/token");
+		var shows = Shows(Play(Repair + "\nclick ui/ship_up/btn_close\nshow"));
+		Assert.Contains("txt_repair_timer  \"Ремонт: 00:09:", shows[1]);
+		Assert.Contains("btn_resurrect  [click ui/ship_up/ship/btn_resurrect]\n        txt_real  \"11\"", shows[1]);
+		Assert.DoesNotContain("btn_resurrect", shows[2]);
+		Assert.Contains("txt_skull_val  \"89\"", shows[3]);
+		Assert.Equal(0, (int)Get("user/ships")["Ships"][1]["Timer"]);
+	}
+
+	[Fact]
+	public void ADeadCaptainRevivesForGoldOrSkullsWhenTheyAreThere()
+	{
+		var shows = Shows(Play(Port + Card + "#5/btn_buy_real\nframes 20\n" + Card + "#2/btn_crew\nshow\n" +
+			"click ui/map_ship/capitan/btn_resurrect\nshow\nclick ui/not_enought/btn_close\nclick ui/map_ship/capitan\nshow\n" +
+			"click ui/map_ship/popup_resurrect_crew/btn_resurrect_gold\nframes 10\nshow"));
+		Assert.Contains("btn_resurrect  [click ui/map_ship/capitan/btn_resurrect]\n        txt_val  \"5\"", shows[1]);
+		// The frigate took all 150 skulls.
+		Assert.Contains("image:skull_reward\n      txt_val  \"x5\"", shows[2]);
+		Assert.Contains("btn_resurrect_gold  [click ui/map_ship/popup_resurrect_crew/btn_resurrect_gold]\n        txt_gold  \"100\"", shows[3]);
+		Assert.DoesNotContain("capitan/btn_resurrect", shows[4]);
+		Assert.False((bool)Get("user/units")["Units"][1]["Cadaver"]);
+		Assert.Equal(1100, (int)Get("user/res")["Gold"]);
+	}
+
+	[Fact]
+	public void ToolboxesAreBoughtUpToTheCapAndRaiseTheShipAndSupportsRecharge()
+	{
+		var shows = Shows(Play("tap island/Port/building\nclick ui/buildings/btn_ship_box\nclick ui/port_ship/expa0\nclick ui/port_ship/popup_buy/btn_max\n" +
+			"click ui/port_ship/popup_buy/btn_plus\nshow\nclick ui/port_ship/popup_buy/btn_buy\nframes 10\nclick ui/port_ship/expa0\n" +
+			"click ui/port_ship/content/item(Clone)/btn_up3\nframes 10\nclick ui/port_ship/content/item(Clone)/btn_up1\nframes 10\n" +
+			"click ui/port_ship/content/item(Clone)/btn_up1\nshow\nclick ui/port_ship/btn_close\n" + Port + Card + "/btn_crew\n" +
+			"click ui/map_ship/supports/support_item(Clone)/support_border\nshow\nclick ui/map_ship/popup_support_charge/btn_charge_gold\nframes 10\nshow"));
+		Assert.Contains("txt_counter  \"5\"", shows[1]);
+		Assert.Contains("txt_skull  \"250\"", shows[1]);
+		var boxes = Screen(shows[2], "port_ship");
+		Assert.DoesNotContain("popup_buy", boxes);
+		Assert.Contains("txt_timer  \"2", boxes);
+		// 40 + 150 + 20 passes level 2's 200; level 3 is the last and shows its skin.
+		Assert.Contains("txt_level  \"3\"\n        expa  slider=10 of 0..300", boxes);
+		Assert.Contains("icon  image:sloop_gold", boxes);
+		Assert.Contains("txt_message  \"Достигнут максимальный уровень\"", shows[2]);
+		Assert.Contains("txt_gold_val  \"950\"", shows[2]);
+		Assert.Contains("btn_charge_gold  [click ui/map_ship/popup_support_charge/btn_charge_gold]\n        gold  image:gold\n        txt_gold  \"20\"", shows[3]);
+		Assert.Contains("icon  image:cannon1\n        txt_level  \"5/5\"", shows[4]);
+		Assert.Equal(5, (int)Get("user/support")["Support"][0]["Count"]);
+		Assert.Equal(5, (int)Get("port/tools")["UserTools"]["SmallCount"]);
+	}
+
+	[Fact]
+	public void TalentsResetForSkullsAndArePaidForPointByPoint()
+	{
+		var shows = Shows(Play("tap island/ship0/building\nclick ui/buildings/btn_upgrade\nclick ui/ship_up/btn_up_gold\nshow\n" +
+			"click ui/ship_up/btn_up_skull\nframes 10\nshow\nclick ui/ship_up/abilities0/btn_up\nshow\nclick ui/ship_up/abilities0/btn_down\n" +
+			"click ui/ship_up/abilities3/btn_up\nclick ui/ship_up/btn_up_gold\nframes 10\nshow\nclick ui/ship_up/btn_close\n" + Port + "show"));
+		// One point left is too few for the next level of any (2 each).
+		Assert.DoesNotContain("[click ui/ship_up/abilities", shows[1]);
+		Assert.Contains("txt_points  \"3\"", shows[2]);
+		Assert.Contains("txt_points  \"1\"", shows[3]);
+		Assert.Contains("[click ui/ship_up/abilities0/btn_down]", shows[3]);
+		Assert.Contains("txt_level  \"1\"\n      txt_val  \"101\"", shows[4]);
+		var ship = Get("user/ships")["Ships"][0];
+		Assert.Equal(new[] { 1, 0, 1 }, new[] { (int)ship["Talents"], (int)ship["Capacity"], (int)ship["Hold"] });
+		Assert.Equal(145, (int)Get("user/res")["Real"]);
+		// The reset sent ship 1's soldiers ashore and left ship 2's crew aboard.
+		Assert.Contains("txt_capacity_hold  \"0/3\"", shows[5]);
+		Assert.Contains("txt_capacity_hold  \"1/5\"", shows[5]);
+	}
+
+	[Fact]
+	public void TheInfoWindowOpensSkinsAndSellsAllButTheLastShip()
+	{
+		var shows = Shows(Play("tap island/ship1/building\nclick ui/buildings/btn_info\nclick ui/info/btn_skin\nshow\nclick ui/ship_skins/btn_close\n" +
+			"tap island/ship1/building\nclick ui/buildings/btn_info\nclick ui/info/btn_sell\nshow\nclick ui/confirm/btn_yes\nframes 20\nshow\n" +
+			"tap island/ship0/building\nclick ui/buildings/btn_info\nclick ui/info/btn_sell\nclick ui/confirm/btn_yes\nframes 20\nshow"));
+		Assert.Contains("[click ui/ship_skins/btn_close]", shows[1]);
+		Assert.Contains("Text  \"Продать корабль?\"", shows[2]);
+		// Half of the brig's 2000 gold.
+		Assert.Contains("txt_gold_val  \"2200\"", shows[3]);
+		Assert.DoesNotContain("island/ship1/", shows[3]);
+		Assert.Contains("Net error: 400 Bad Request http://127.0.0.1:" + _port + "/port/sell/1", shows[3]);
+		Assert.Contains("[tap island/ship0/sloop(Clone)]", shows[4]);
+		Assert.Single(Get("user/ships")["Ships"].AsArray());
+	}
+
+	private string Play(string commands)
+	{
+		using var game = Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --player captain --save " + _save)
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true
+		});
+		game.StandardInput.Write("frames 150\n" + commands + "\nquit\n");
+		game.StandardInput.Close();
+		var log = game.StandardOutput.ReadToEnd();
+		game.WaitForExit();
+		return log;
+	}
+
+	// What each show printed, [0] being the log before the first.
+	private static string[] Shows(string log)
+	{
+		return log.Split("\nui\n");
+	}
+
+	// One screen of a show: from its line to the next screen under ui.
+	private static string Screen(string show, string name)
+	{
+		var start = show.IndexOf("\n  " + name + "\n");
+		var end = show.IndexOf("\n  ", start + name.Length + 4);
+		while (end > 0 && show[end + 3] == ' ')
+			end = show.IndexOf("\n  ", end + 3);
+		return end < 0 ? show.Substring(start) : show.Substring(start, end - start);
+	}
+
+	private JsonNode Get(string path)
+	{
+		using var http = new HttpClient();
+		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiocaptain")).Result);
+	}
+
+	private static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+}
