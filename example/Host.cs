@@ -67,6 +67,16 @@ public static class Host
 			case "tap":
 				Tap(words[1]);
 				break;
+			case "drag":
+				Drag(words[1], words.Length > 2 ? words[2] : string.Empty);
+				break;
+			case "slide":
+				var slider = Find<Slider>(words[1]);
+				if (slider == null)
+					Console.WriteLine("no slider at " + words[1]);
+				else
+					slider.value = float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture);
+				break;
 			case "type":
 				var input = Find<InputField>(words[1]);
 				if (input == null)
@@ -86,7 +96,7 @@ public static class Host
 			case "quit":
 				return false;
 			default:
-				Console.WriteLine("commands: click <path>, tap <path>, type <path> <text>, frames <n>, show, quit");
+				Console.WriteLine("commands: click <path>, tap <path>, drag <path> <path>, type <path> <text>, frames <n>, show, quit");
 				return true;
 		}
 		Frames(Settle);
@@ -112,6 +122,31 @@ public static class Host
 		Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 		Input.PressMouse(0);
 		Frames(1);
+		Input.ReleaseMouse(0);
+		Frames(1);
+		Physics.HostTarget = null;
+	}
+
+	// A drag as the game reads it: down on the first object (its 3D collider, or the 2D one of a button), moved onto the
+	// 3D collider of the second in the next frame, and up there a frame later.
+	private static void Drag(string from, string to)
+	{
+		var start = TextRenderer.Find(from);
+		var end = Find<Collider>(to);
+		if (start == null || end == null)
+		{
+			Console.WriteLine("nothing to drag from " + from + " to " + to);
+			return;
+		}
+		Physics.HostTarget = start.GetComponent<Collider>();
+		Physics.HostTarget2D = start.GetComponent<Collider2D>();
+		Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+		Input.PressMouse(0);
+		Frames(1);
+		Physics.HostTarget = end;
+		Physics.HostTarget2D = null;
+		Input.mousePosition += new Vector3(Screen.width / 10f, 0f, 0f);
+		Frames(2);
 		Input.ReleaseMouse(0);
 		Frames(1);
 		Physics.HostTarget = null;

@@ -20,14 +20,10 @@ public class BattleJobTests : IDisposable
 	private const string Ship = "click ui/choiсe_ship/content/item(Clone)/btn_start\nframes 150\n";
 	// The first daily event (adventure 101: a pirate and a corsair) with the first ship, up to the placement.
 	private const string Daily = Battles + "click ui/choice_battle/bkg_battle\nclick ui/choice_event/daily0\nclick ui/adv_info/btn_start\n" + Ship;
-	private const string Fight = "click ui/placement/btn_start\nframes 500\n";
 	private readonly int _port = FreePort();
 	private GameServer.Host _server;
 
-	public BattleJobTests()
-	{
-		_server = new GameServer.Host(_port, FreePort(), "captain");
-	}
+	public BattleJobTests() => _server = new GameServer.Host(_port, FreePort(), "captain");
 
 	public void Dispose()
 	{
@@ -98,24 +94,31 @@ public class BattleJobTests : IDisposable
 	}
 
 	[Fact]
-	public void PlacementPutsTheWholeCrewOnTheFieldAtTheStart()
+	public void APvpPlacementSavesTheCellsOnceAUnitWasDragged()
 	{
-		var shows = Shows(Play(Daily + "show\nclick ui/placement/btn_start\nframes 2\nshow"));
-		var placement = Screen(shows[1], "placement");
-		Assert.Contains("text_name  \"Old_Salt\"", placement);
-		Assert.Contains("txt_hp  \"600\"", placement);
-		var battle = Screen(shows[2], "battle");
-		foreach (var unit in new[] { "Король таверны", "Мечник", "Лучник", "Пират", "Корсар" })
-			Assert.Contains("txt_name  \"" + unit + "\"", battle);
+		var log = Play(Battles + "click ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\n" + Ship + "click ui/start_pvp/btn_start\nframes 150\n" +
+			"drag archer(Clone) ground\nclick ui/placement/btn_start\nframes 2\nshow");
+		// The ground's point is the strip's first cell; the archer is crew 4.
+		Assert.Contains("/crew/position/4/unit/0", log);
+		Assert.Equal(3, log.Split("/crew/position/").Length - 1);
+		Assert.Equal(0, (int)Get("user/crew")["Crew"].AsArray().First(c => (int)c["CrewID"] == 4)["Position"]);
+		// Both crews fight: a hero, a swordsman and an archer a side.
+		var battle = Screen(Shows(log).Last(), "battle");
+		Assert.Equal(2, battle.Split("txt_name  \"Король таверны\"").Length - 1);
+		Assert.Equal(2, battle.Split("txt_name  \"Лучник\"").Length - 1);
 	}
 
 	[Fact]
 	public void TheFightRunsUntilTheEnemyFallsAndEachDeathIsSent()
 	{
-		var log = Play(Daily + "click ui/placement/btn_start\nframes 30\nclick ui/battle/btn_ability0\nshow\nframes 500\nshow");
+		var log = Play(Daily + "click ui/placement/btn_start\nframes 30\nclick ui/battle/btn_ability0\ndrag ui/battle/btn_support0 ground\nshow\nframes 500\nshow");
 		var battle = Screen(Shows(log)[1], "battle");
 		// Rage has no telegraph: a click casts it and its button waits out the cooldown.
 		Assert.Contains("btn_ability0  image:rage\n      cooldown  image:cooldown fill=0.9", battle);
+		// The cannon is aimed by a drag; its charge is spent on the server.
+		Assert.Contains("btn_support0  image:cannon1\n      cooldown  image:cooldown fill=0.9", battle);
+		Assert.Contains("/adventure/support/1", log);
+		Assert.Equal(2, (int)Get("user/support")["Support"][0]["Count"]);
 		Assert.Contains("/adventure/kill/enemy/1055", log);
 		Assert.Contains("/adventure/kill/enemy/1056", log);
 		Assert.True(log.IndexOf("/adventure/kill/enemy/", StringComparison.Ordinal) < log.IndexOf("/adventure/finish", StringComparison.Ordinal));
@@ -127,7 +130,7 @@ public class BattleJobTests : IDisposable
 	[Fact]
 	public void TheResultPaysTheEventAndHomeOpensTheEventsWithItResting()
 	{
-		var shows = Shows(Play(Daily + Fight + "show\nclick ui/result/btn_home\nframes 100\nshow"));
+		var shows = Shows(Play(Daily + "click ui/placement/btn_start\nframes 500\nshow\nclick ui/result/btn_home\nframes 100\nshow"));
 		var result = Screen(shows[1], "result");
 		Assert.Contains("txt_add_expa  \"+20\"", result);
 		Assert.Contains("icon  image:wood_reward\n        txt_val  \"x40\"", result);
@@ -151,8 +154,13 @@ public class BattleJobTests : IDisposable
 	[Fact]
 	public void ASkipWithoutTheGoldForItKeepsTheOpponent()
 	{
-		var data = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-		CopyDirectory(Path.Combine(AppContext.BaseDirectory, "data"), data);
+		var from = Path.Combine(AppContext.BaseDirectory, "data");
+		var data = Directory.CreateTempSubdirectory().FullName;
+		foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(data + f.Substring(from.Length)));
+			File.Copy(f, data + f.Substring(from.Length));
+		}
 		var file = Path.Combine(data, "player", "seasoned.json");
 		var player = JsonNode.Parse(File.ReadAllText(file));
 		player["UserRes"]["Gold"] = 40;
@@ -177,20 +185,18 @@ public class BattleJobTests : IDisposable
 		var ground = roots[1].GetComponent<BoxCollider>();
 		cells.Init(20, 12, 4);
 		Host.Frames(1);
-		var unit = Unit(cells, 5);
-		Unit(cells, 6);
+		var units = new[] { 5, 6 }.Select(cell =>
+		{
+			var view = Object.Instantiate(Resources.Load<GameObject>("3D/Characters/swordsman")).GetComponent<UnitView>();
+			view.CanDrag = true;
+			cells.PlaceUnit(cell, view.Size = 1, view);
+			return view;
+		}).ToArray();
 		Func<Vector3, int> drag = to =>
 		{
-			Physics.HostTarget = unit.GetComponent<Collider>();
-			Input.PressMouse(0);
-			Host.Frames(1);
 			ground.transform.position = to;
-			Physics.HostTarget = ground;
-			Input.mousePosition += new Vector3(20, 20, 0);
-			Host.Frames(1);
-			Input.ReleaseMouse(0);
-			Host.Frames(1);
-			return cells.GetUnitCell(unit);
+			Host.Run("drag swordsman(Clone) ground");
+			return cells.GetUnitCell(units[0]);
 		};
 		// Cells run to -x by column and to -z by row from the corner: cell 6 is column 2 of row 1.
 		Assert.Equal(5, drag(new Vector3(-2, 0, -1)));
@@ -198,25 +204,6 @@ public class BattleJobTests : IDisposable
 		Assert.False(cells.NeedStorePosition);
 		Assert.Equal(7, drag(new Vector3(-3, 0, -1)));
 		Assert.True(cells.NeedStorePosition);
-		Physics.HostTarget = null;
-	}
-
-	private static UnitView Unit(PlacementCells cells, int cell)
-	{
-		var unit = Object.Instantiate(Resources.Load<GameObject>("3D/Characters/swordsman")).GetComponent<UnitView>();
-		unit.CanDrag = true;
-		unit.Size = 1;
-		cells.PlaceUnit(cell, 1, unit);
-		return unit;
-	}
-
-	private static void CopyDirectory(string from, string to)
-	{
-		foreach (var dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-			Directory.CreateDirectory(dir.Replace(from, to));
-		Directory.CreateDirectory(to);
-		foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-			File.Copy(f, f.Replace(from, to));
 	}
 
 	private string Play(string commands)
@@ -227,19 +214,15 @@ public class BattleJobTests : IDisposable
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true
 		});
-		game.StandardInput.Write("frames 150\n" + commands + "\nquit\n");
+		game.StandardInput.Write("frames 300\n" + commands + "\nquit\n");
 		game.StandardInput.Close();
 		var log = game.StandardOutput.ReadToEnd();
 		game.WaitForExit();
-		File.WriteAllText("/tmp/h12/tlog-" + new StackTrace().GetFrame(1).GetMethod().Name + ".txt", log); // DEV
 		return log;
 	}
 
 	// What each show printed, [0] being the log before the first.
-	private static string[] Shows(string log)
-	{
-		return log.Split("\nui\n");
-	}
+	private static string[] Shows(string log) => log.Split("\nui\n");
 
 	// One screen of a show: from its line to the next screen or scene root.
 	private static string Screen(string show, string name)

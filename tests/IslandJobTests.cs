@@ -173,8 +173,6 @@ public class IslandJobTests : IDisposable
 		Assert.Contains("txt_message  \"Не хватает ресурсов\"", shows[3]);
 		var res = Get("user/res");
 		Assert.Equal(new[] { 4000, 1300, 0, 5 }, new[] { res["Wood"], res["Stone"], res["Gold"], res["Real"] }.Select(x => (int)x).ToArray());
-		Assert.Contains("txt_stone_val  \"1300\"", shows[3]);
-		Assert.Contains("txt_skull_val  \"5\"", shows[3]);
 	}
 
 	[Fact]

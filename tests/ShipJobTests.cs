@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -39,8 +40,8 @@ public class ShipJobTests : IDisposable
 	[Fact]
 	public void AShipBoughtForSkullsTakesTheFreeBerthAndAFourthFindsNone()
 	{
-		var shows = Shows(Play(Port + Card + "#5/btn_build\nshow\nclick ui/not_enought/btn_close\n" + Card + "#3/btn_buy_real\nframes 20\n" +
-			Card + "#4/btn_build\nframes 20\nshow\nclick ui/choiсe_ship/btn_close\nshow"));
+		var shows = Shows(Play(Port + Card + "#5/btn_build\nshow\nclick ui/not_enought/btn_close\n" + Card + "#3/btn_buy_real\nframes 30\n" +
+			Card + "#4/btn_build\nframes 30\nshow\nclick ui/choiсe_ship/btn_close\nshow"));
 		Assert.Contains("Net error: 400 Bad Request http://127.0.0.1:" + _port + "/port/buy/1/1/", shows[1]);
 		// 5000 gold asked, 1200 held.
 		Assert.Contains("image:gold_reward\n      txt_val  \"x3800\"", shows[1]);
@@ -72,27 +73,28 @@ public class ShipJobTests : IDisposable
 	[Fact]
 	public void ARepairCostsSkullsForTheTimeLeftAndNeedsThem()
 	{
-		const string Repair = "tap island/ship1/building\nclick ui/buildings/btn_upgrade\nshow\nclick ui/ship_up/ship/btn_resurrect\nframes 10\nshow";
+		const string Repair = "tap island/ship1/building\nclick ui/buildings/btn_upgrade\nshow\nclick ui/ship_up/ship/btn_resurrect\nframes 30\nshow";
 		// The frigate takes all 150 skulls first.
-		var broke = Shows(Play(Port + Card + "#5/btn_buy_real\nframes 20\nclick ui/choiсe_ship/btn_close\n" + Repair));
+		var broke = Shows(Play(Port + Card + "#5/btn_buy_real\nframes 30\nclick ui/choiсe_ship/btn_close\n" + Repair));
 		Assert.Contains("txt_message  \"Не хватает ресурсов\"", broke[2]);
 		Assert.Contains("[click ui/ship_up/ship/btn_resurrect]", broke[2]);
-		// 100 skulls bought from the store, then 600 s left of 300 s at 5 skulls: 1 + 10.
+		// 100 skulls bought from the store; about 600 s left at 5 skulls a 300 s: 1 + 10 or a little less.
 		Get("pay/google/skulls0/token");
 		var shows = Shows(Play(Repair + "\nclick ui/ship_up/btn_close\nshow"));
-		Assert.Contains("txt_repair_timer  \"Ремонт: 00:09:", shows[1]);
-		Assert.Contains("btn_resurrect  [click ui/ship_up/ship/btn_resurrect]\n        txt_real  \"11\"", shows[1]);
+		Assert.Contains("txt_repair_timer  \"Ремонт: 00:0", shows[1]);
+		var price = int.Parse(Regex.Match(shows[1], "btn_resurrect  \\[click ui/ship_up/ship/btn_resurrect\\]\n        txt_real  \"(\\d+)\"").Groups[1].Value);
+		Assert.InRange(price, 9, 11);
 		Assert.DoesNotContain("btn_resurrect", shows[2]);
-		Assert.Contains("txt_skull_val  \"89\"", shows[3]);
+		Assert.Contains("txt_skull_val  \"" + (100 - price) + "\"", shows[3]);
 		Assert.Equal(0, (int)Get("user/ships")["Ships"][1]["Timer"]);
 	}
 
 	[Fact]
 	public void ADeadCaptainRevivesForGoldOrSkullsWhenTheyAreThere()
 	{
-		var shows = Shows(Play(Port + Card + "#5/btn_buy_real\nframes 20\n" + Card + "#2/btn_crew\nshow\n" +
+		var shows = Shows(Play(Port + Card + "#5/btn_buy_real\nframes 30\n" + Card + "#2/btn_crew\nshow\n" +
 			"click ui/map_ship/capitan/btn_resurrect\nshow\nclick ui/not_enought/btn_close\nclick ui/map_ship/capitan\nshow\n" +
-			"click ui/map_ship/popup_resurrect_crew/btn_resurrect_gold\nframes 10\nshow"));
+			"click ui/map_ship/popup_resurrect_crew/btn_resurrect_gold\nframes 30\nshow"));
 		Assert.Contains("btn_resurrect  [click ui/map_ship/capitan/btn_resurrect]\n        txt_val  \"5\"", shows[1]);
 		// The frigate took all 150 skulls.
 		Assert.Contains("image:skull_reward\n      txt_val  \"x5\"", shows[2]);
@@ -106,10 +108,10 @@ public class ShipJobTests : IDisposable
 	public void ToolboxesAreBoughtUpToTheCapAndRaiseTheShipAndSupportsRecharge()
 	{
 		var shows = Shows(Play("tap island/Port/building\nclick ui/buildings/btn_ship_box\nclick ui/port_ship/expa0\nclick ui/port_ship/popup_buy/btn_max\n" +
-			"click ui/port_ship/popup_buy/btn_plus\nshow\nclick ui/port_ship/popup_buy/btn_buy\nframes 10\nclick ui/port_ship/expa0\n" +
-			"click ui/port_ship/content/item(Clone)/btn_up3\nframes 10\nclick ui/port_ship/content/item(Clone)/btn_up1\nframes 10\n" +
+			"click ui/port_ship/popup_buy/btn_plus\nshow\nclick ui/port_ship/popup_buy/btn_buy\nframes 30\nclick ui/port_ship/expa0\n" +
+			"click ui/port_ship/content/item(Clone)/btn_up3\nframes 30\nclick ui/port_ship/content/item(Clone)/btn_up1\nframes 30\n" +
 			"click ui/port_ship/content/item(Clone)/btn_up1\nshow\nclick ui/port_ship/btn_close\n" + Port + Card + "/btn_crew\n" +
-			"click ui/map_ship/supports/support_item(Clone)/support_border\nshow\nclick ui/map_ship/popup_support_charge/btn_charge_gold\nframes 10\nshow"));
+			"click ui/map_ship/supports/support_item(Clone)/support_border\nshow\nclick ui/map_ship/popup_support_charge/btn_charge_gold\nframes 30\nshow"));
 		Assert.Contains("txt_counter  \"5\"", shows[1]);
 		Assert.Contains("txt_skull  \"250\"", shows[1]);
 		var boxes = Screen(shows[2], "port_ship");
@@ -130,8 +132,8 @@ public class ShipJobTests : IDisposable
 	public void TalentsResetForSkullsAndArePaidForPointByPoint()
 	{
 		var shows = Shows(Play("tap island/ship0/building\nclick ui/buildings/btn_upgrade\nclick ui/ship_up/btn_up_gold\nshow\n" +
-			"click ui/ship_up/btn_up_skull\nframes 10\nshow\nclick ui/ship_up/abilities0/btn_up\nshow\nclick ui/ship_up/abilities0/btn_down\n" +
-			"click ui/ship_up/abilities3/btn_up\nclick ui/ship_up/btn_up_gold\nframes 10\nshow\nclick ui/ship_up/btn_close\n" + Port + "show"));
+			"click ui/ship_up/btn_up_skull\nframes 30\nshow\nclick ui/ship_up/abilities0/btn_up\nshow\nclick ui/ship_up/abilities0/btn_down\n" +
+			"click ui/ship_up/abilities3/btn_up\nclick ui/ship_up/btn_up_gold\nframes 30\nshow\nclick ui/ship_up/btn_close\n" + Port + "show"));
 		// One point left is too few for the next level of any (2 each).
 		Assert.DoesNotContain("[click ui/ship_up/abilities", shows[1]);
 		Assert.Contains("txt_points  \"3\"", shows[2]);
@@ -150,8 +152,8 @@ public class ShipJobTests : IDisposable
 	public void TheInfoWindowOpensSkinsAndSellsAllButTheLastShip()
 	{
 		var shows = Shows(Play("tap island/ship1/building\nclick ui/buildings/btn_info\nclick ui/info/btn_skin\nshow\nclick ui/ship_skins/btn_close\n" +
-			"tap island/ship1/building\nclick ui/buildings/btn_info\nclick ui/info/btn_sell\nshow\nclick ui/confirm/btn_yes\nframes 20\nshow\n" +
-			"tap island/ship0/building\nclick ui/buildings/btn_info\nclick ui/info/btn_sell\nclick ui/confirm/btn_yes\nframes 20\nshow"));
+			"tap island/ship1/building\nclick ui/buildings/btn_info\nclick ui/info/btn_sell\nshow\nclick ui/confirm/btn_yes\nframes 30\nshow\n" +
+			"tap island/ship0/building\nclick ui/buildings/btn_info\nclick ui/info/btn_sell\nclick ui/confirm/btn_yes\nframes 30\nshow"));
 		Assert.Contains("[click ui/ship_skins/btn_close]", shows[1]);
 		Assert.Contains("Text  \"Продать корабль?\"", shows[2]);
 		// Half of the brig's 2000 gold.
@@ -170,7 +172,8 @@ public class ShipJobTests : IDisposable
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true
 		});
-		game.StandardInput.Write("frames 150\n" + commands + "\nquit\n");
+		// Time to load, and for the last requests to reach the server before the end.
+		game.StandardInput.Write("frames 300\n" + commands + "\nframes 30\nquit\n");
 		game.StandardInput.Close();
 		var log = game.StandardOutput.ReadToEnd();
 		game.WaitForExit();

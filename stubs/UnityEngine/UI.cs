@@ -166,7 +166,13 @@ namespace UnityEngine.UI
         public virtual float value
         {
             get { return _value; }
-            set { _value = Mathf.Clamp(value, minValue, maxValue); }
+            set
+            {
+                var v = Mathf.Clamp(value, minValue, maxValue);
+                if (v == _value) return;
+                _value = v;
+                CallTargets();
+            }
         }
 
         public float normalizedValue
