@@ -89,17 +89,19 @@ public static class Host
 				break;
 			case "frames":
 				Frames(int.Parse(words[1]));
-				return !Engine.QuitRequested;
+				break;
 			case "show":
 				Console.Write(TextRenderer.Render());
 				return true;
 			case "quit":
 				return false;
 			default:
-				Console.WriteLine("commands: click <path>, tap <path>, drag <path> <path>, type <path> <text>, frames <n>, show, quit");
+				Console.WriteLine("commands: click <path>, tap <path>, drag <path> <path>, slide <path> <value>, type <path> <text>, frames <n>, show, quit");
 				return true;
 		}
-		Frames(Settle);
+		// Then on while the server has not answered (a minute at most), so that the whole effect shows.
+		for (int quiet = 0, i = 0; quiet < Settle && i < 1800 && !Engine.QuitRequested; quiet = WWW.InFlight > 0 ? 0 : quiet + 1, i++)
+			Frames(1);
 		return !Engine.QuitRequested;
 	}
 

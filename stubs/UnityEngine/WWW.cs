@@ -10,14 +10,19 @@ namespace UnityEngine
     public class WWW
     {
         private static readonly HttpClient Client = new HttpClient();
+        private static int _inFlight;
         private readonly Task _load;
         private bool _polled;
 
         public WWW(string url)
         {
             this.url = url;
+            System.Threading.Interlocked.Increment(ref _inFlight);
             _load = Load();
         }
+
+        // Host: requests not answered yet.
+        public static int InFlight { get { return _inFlight; } }
 
         public string url { get; private set; }
 
@@ -63,6 +68,10 @@ namespace UnityEngine
             catch (Exception e)
             {
                 error = e.Message;
+            }
+            finally
+            {
+                System.Threading.Interlocked.Decrement(ref _inFlight);
             }
         }
     }
