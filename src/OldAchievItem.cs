@@ -43,7 +43,6 @@ internal class OldAchievItem : MonoBehaviour
 		_done    = Helper.GetChild<Image>(gameObject, "pic_done").gameObject;
 		_gray    = Helper.GetChild<Image>(gameObject, "btn_grey").gameObject;
 		_takeReward    = Helper.GetChild<Button>(gameObject, "btn_reward");
-		_takeReward.onClick.AddListener(OnRewardClick);
 	}
 
 	public void OnRewardClick()
