@@ -1,10 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -14,22 +10,15 @@ using Object = UnityEngine.Object;
 // result) played through the example in its own process, as the seasoned player, against the server
 // stand-in; then the placement rules on the battle field the scenes hold.
 [Collection("Game")]
-public class BattleJobTests : IDisposable
+public class BattleJobTests : GameRun
 {
 	private const string Battles = "click ui/island/btn_battle\n";
 	private const string Ship = "click ui/choiсe_ship/content/item(Clone)/btn_start\nframes 150\n";
 	// The first daily event (adventure 101: a pirate and a corsair) with the first ship, up to the placement.
 	private const string Daily = Battles + "click ui/choice_battle/bkg_battle\nclick ui/choice_event/daily0\nclick ui/adv_info/btn_start\n" + Ship;
-	private readonly int _port = FreePort();
-	private GameServer.Host _server;
 
-	public BattleJobTests() => _server = new GameServer.Host(_port, FreePort(), "captain");
-
-	public void Dispose()
+	public BattleJobTests() : base("captain")
 	{
-		_server.Dispose();
-		foreach (var root in Engine.Roots)
-			Object.DestroyImmediate(root);
 	}
 
 	[Fact]
@@ -113,8 +102,8 @@ public class BattleJobTests : IDisposable
 	{
 		var log = Play(Daily + "click ui/placement/btn_start\nframes 30\nclick ui/battle/btn_ability0\ndrag ui/battle/btn_support0 ground\nshow\nframes 500\nshow");
 		var battle = Screen(Shows(log)[1], "battle");
-		// Rage has no telegraph: a click casts it and its button waits out the cooldown.
-		Assert.Contains("btn_ability0  image:rage\n      cooldown  image:cooldown fill=0.9", battle);
+		// Whirlwind has no telegraph: a click casts it and its button waits out the cooldown.
+		Assert.Contains("btn_ability0  image:whirlwind\n      cooldown  image:cooldown fill=0.9", battle);
 		// The cannon is aimed by a drag; its charge is spent on the server.
 		Assert.Contains("btn_support0  image:cannon1\n      cooldown  image:cooldown fill=0.9", battle);
 		Assert.Contains("/adventure/support/1", log);
@@ -204,50 +193,5 @@ public class BattleJobTests : IDisposable
 		Assert.False(cells.NeedStorePosition);
 		Assert.Equal(7, drag(new Vector3(-3, 0, -1)));
 		Assert.True(cells.NeedStorePosition);
-	}
-
-	private string Play(string commands)
-	{
-		using var game = Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --player captain")
-		{
-			WorkingDirectory = AppContext.BaseDirectory,
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true
-		});
-		game.StandardInput.Write("frames 300\n" + commands + "\nquit\n");
-		game.StandardInput.Close();
-		var log = game.StandardOutput.ReadToEnd();
-		game.WaitForExit();
-		return log;
-	}
-
-	// What each show printed, [0] being the log before the first.
-	private static string[] Shows(string log) => log.Split("\nui\n");
-
-	// One screen of a show: from its line to the next screen or scene root.
-	private static string Screen(string show, string name)
-	{
-		show = "\n" + show;
-		var start = show.IndexOf("\n  " + name + "\n", StringComparison.Ordinal);
-		var end = start;
-		do
-			end = show.IndexOf('\n', end + 1);
-		while (end > 0 && end + 4 < show.Length && show[end + 3] == ' ');
-		return end < 0 ? show.Substring(start) : show.Substring(start, end - start);
-	}
-
-	private JsonNode Get(string path)
-	{
-		using var http = new HttpClient();
-		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiocaptain")).Result);
-	}
-
-	private static int FreePort()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 }

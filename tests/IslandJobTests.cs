@@ -1,46 +1,30 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 // Jobs 6-17 (island overview, buildings, production, barrels, upgrades, town hall, workers, market,
 // bank, prompts) played through the example in its own process, as the seasoned player, against the
 // server stand-in; then a paid purchase in-process, the one thing only a test may make succeed.
 [Collection("Game")]
-public class IslandJobTests : IDisposable
+public class IslandJobTests : GameRun
 {
-	private readonly int _port = FreePort();
-	private readonly int _chatPort = FreePort();
-	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-	private readonly GameServer.Host _server;
-
-	public IslandJobTests()
+	public IslandJobTests() : base("captain")
 	{
-		_server = new GameServer.Host(_port, _chatPort, "captain");
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		UM_InAppPurchaseManager.TestPaid = false;
-		_server.Dispose();
-		File.Delete(_save);
-		foreach (var root in Engine.Roots)
-			Object.DestroyImmediate(root);
+		base.Dispose();
 	}
 
 	[Fact]
 	public void TheHudShowsThePlayerAndEachButtonOpensItsScreen()
 	{
 		var buttons = new[] { "battle", "shield", "bank", "achiev", "achiev_old", "hero", "market", "inventory", "options", "build", "rating", "worker", "wood", "chat" };
-		var log = string.Concat(Play("show\n" + string.Concat(buttons.Select(b => "click ui/island/btn_" + b + "\n"))));
+		var log = Play("show\n" + string.Concat(buttons.Select(b => "click ui/island/btn_" + b + "\n")));
 		Assert.Contains("txt_name  \"Old_Salt\"\n    txt_rating  \"420\"", log);
 		Assert.Contains("txt_worker_val  \"2/4\"\n    wood  slider=900 of 0..4000\n    txt_wood_val  \"900\"\n    txt_wood_max  \"max 4000\"", log);
 		Assert.Contains("txt_skull_val  \"150\"", log);
@@ -51,7 +35,7 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void ATapSelectsABuildingWithItsButtonsAndWaterClearsIt()
 	{
-		var shows = Play("tap island/Main/building\nshow\ntap island/Port/building\nshow\ntap island/water\nshow");
+		var shows = Shows(Play("tap island/Main/building\nshow\ntap island/Port/building\nshow\ntap island/water\nshow"));
 		Assert.Contains("txt_selection  \"Ратуша\"", shows[1]);
 		Assert.Contains("[click ui/buildings/btn_heroes]", shows[1]);
 		Assert.Contains("txt_selection  \"Порт\"", shows[2]);
@@ -63,8 +47,8 @@ public class IslandJobTests : IDisposable
 	public void GatheringAddsABatchAndWarnsWhenTheWarehouseIsFull()
 	{
 		// Skulls for wood fill the warehouse first, so the sawmill's batch stays in the mine.
-		var shows = Play("click ui/island/btn_wood\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
-			"tap island/Sawmill/building/btn_gather\ntap island/Diggings/building/btn_gather\nframes 20\nshow");
+		var shows = Shows(Play("click ui/island/btn_wood\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
+			"tap island/Sawmill/building/btn_gather\ntap island/Diggings/building/btn_gather\nframes 20\nshow"));
 		Assert.Contains("txt_message  \"Склад переполнен\"", shows[1]);
 		Assert.Contains("txt_gold_val  \"1290\"", shows[1]);
 		Assert.Contains("island/Sawmill/building/btn_gather", shows[1]);
@@ -76,7 +60,7 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void EachBarrelGivesItsRewardOnce()
 	{
-		var shows = Play("tap island/swimBarrel1\nshow\nclick ui/garbage_reward/btn_collect\ntap island/swimBarrel2\nclick ui/garbage_reward/btn_collect\nframes 20\nshow\ntap island/swimBarrel1");
+		var shows = Shows(Play("tap island/swimBarrel1\nshow\nclick ui/garbage_reward/btn_collect\ntap island/swimBarrel2\nclick ui/garbage_reward/btn_collect\nframes 20\nshow\ntap island/swimBarrel1"));
 		Assert.Contains("icon  image:wood_reward\n      txt_val  \"x150\"", shows[1]);
 		Assert.Contains("txt_wood_val  \"1050\"", shows[2]);
 		Assert.Contains("txt_gold_val  \"1300\"", shows[2]);
@@ -88,8 +72,8 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void InfoShowsThePanelOfTheBuildingsType()
 	{
-		var shows = Play("tap island/WareHouse/building\nclick ui/buildings/btn_info\nshow\nclick ui/info/btn_close\n" +
-			"tap island/Sawmill/building\nclick ui/buildings/btn_info\nshow");
+		var shows = Shows(Play("tap island/WareHouse/building\nclick ui/buildings/btn_info\nshow\nclick ui/info/btn_close\n" +
+			"tap island/Sawmill/building\nclick ui/buildings/btn_info\nshow"));
 		Assert.Contains("txt_level  \"Уровень 2\"", shows[1]);
 		Assert.Contains("warehouse\n      txt_wood_val  \"4000\"\n      txt_stone_val  \"4000\"\n      txt_gold_val  \"4000\"", shows[1]);
 		Assert.Contains("production\n      res_icon  image:wood\n      txt_val  \"100 за цикл\"", shows[2]);
@@ -99,11 +83,11 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void AnUpgradeNeedsResourcesAndAFreeWorkerOrSkulls()
 	{
-		var shows = Play("tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nshow\n" +
+		var shows = Shows(Play("tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nshow\n" +
 			"click ui/not_enought/btn_close\nclick ui/upgrade/btn_close\n" +
 			"tap island/Inn/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_real_upgrade\n" +
 			"tap island/Diggings/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\n" +
-			"tap island/Camp/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\nshow");
+			"tap island/Camp/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\nshow"));
 		// The sawmill's next level costs 900 wood, 720 stone and 540 gold; 20 stone are missing.
 		Assert.Contains("icon  image:stone_reward\n      txt_val  \"x20\"", shows[1]);
 		Assert.Contains("txt_bank  \"Рынок\"", shows[1]);
@@ -122,9 +106,9 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void SpeedUpFinishesAnUpgradeAndCancelGivesTheCostBack()
 	{
-		var shows = Play("tap island/Quarry/building\nclick ui/buildings/btn_speedup\nframes 20\nshow\n" +
+		var shows = Shows(Play("tap island/Quarry/building\nclick ui/buildings/btn_speedup\nframes 20\nshow\n" +
 			"tap island/Diggings/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nframes 20\nshow\n" +
-			"click ui/buildings/btn_cancel\nclick ui/confirm/btn_yes\nframes 20\nshow");
+			"click ui/buildings/btn_cancel\nclick ui/confirm/btn_yes\nframes 20\nshow"));
 		var skulls = 150 - int.Parse(shows[0].Split("event expense/building_speedup/ ")[1].Split('\n')[0]);
 		Assert.Contains("txt_skull_val  \"" + skulls + "\"", shows[1]);
 		Assert.DoesNotContain("[tap island/Quarry/building]\n      clock", shows[1]);
@@ -140,7 +124,7 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void TheTownHallOpensSpeedUpForARunningUpgradeAndUpgradeOtherwise()
 	{
-		var shows = Play("click ui/island/btn_build\nshow\nclick ui/townhall/Quarry\nshow\nclick ui/speed_up/btn_close\nclick ui/townhall/Sawmill\nshow");
+		var shows = Shows(Play("click ui/island/btn_build\nshow\nclick ui/townhall/Quarry\nshow\nclick ui/speed_up/btn_close\nclick ui/townhall/Sawmill\nshow"));
 		Assert.Contains("Quarry  [click ui/townhall/Quarry]\n      icon  image:quarry1\n      panel\n        txt_level  \"1\"", shows[1]);
 		Assert.Matches("speed_up\n    txt_speed  \"\\d+\"", shows[2]);
 		Assert.Contains("txt_level  \"Улучшение до уровня 3\"", shows[3]);
@@ -150,7 +134,7 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void WorkersCostTheNextPriceUntilSkullsRunShort()
 	{
-		var shows = Play("click ui/island/btn_worker\nshow\nclick ui/worker/btn_skull\nframes 20\nshow\nclick ui/worker/btn_skull\nshow\nclick ui/not_enought/btn_bank\nshow");
+		var shows = Shows(Play("click ui/island/btn_worker\nshow\nclick ui/worker/btn_skull\nframes 20\nshow\nclick ui/worker/btn_skull\nshow\nclick ui/not_enought/btn_bank\nshow"));
 		Assert.Contains("txt_real  \"100\"\n    txt_worker_val  \"2/4\"", shows[1]);
 		Assert.Contains("txt_real  \"200\"\n    txt_worker_val  \"3/4\"", shows[2]);
 		Assert.Contains("icon  image:skull_reward\n      txt_val  \"x150\"", shows[3]);
@@ -163,9 +147,9 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void TheMarketTradesAtItsRatesUpToTheWarehouseAndRefusesWhatCannotBePaid()
 	{
-		var shows = Play("click ui/island/btn_wood\nshow\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
+		var shows = Shows(Play("click ui/island/btn_wood\nshow\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
 			"click ui/island/btn_market\nclick ui/market/give/gold\nclick ui/market/get/stone_get\nshow\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nclick ui/market/btn_close\n" +
-			"click ui/island/btn_stone\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nshow");
+			"click ui/island/btn_stone\nclick ui/market/btn_change\nclick ui/confirm/btn_yes\nframes 20\nshow"));
 		// 3100 wood fill the warehouse of 4000; the skull scale prices them at 145.
 		Assert.Contains("slider  slider=3100 of 0..3100\n    give_res_icon  image:skull\n    txt_slider_val  \"145\"", shows[1]);
 		// Two gold a stone: all 1200 gold buy 600 stone.
@@ -178,7 +162,7 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void TheBankListsTheStoresProductsAndAnUnpaidPurchaseCreditsNothing()
 	{
-		var shows = Play("click ui/island/btn_bank\nclick ui/bank/item1\nframes 20\nshow");
+		var shows = Shows(Play("click ui/island/btn_bank\nclick ui/bank/item1\nframes 20\nshow"));
 		Assert.Contains("item1  [click ui/bank/item1]\n      txt_name  \"550 Skulls\"\n      txt_buy  \"$4.99\"\n      txt_val  \"550\"", shows[1]);
 		Assert.Contains("txt_skull_val  \"150\"", shows[1]);
 		Assert.Equal(150, (int)Get("user/res")["Real"]);
@@ -187,8 +171,8 @@ public class IslandJobTests : IDisposable
 	[Fact]
 	public void PromptsGoBackAndOnNoNothingChanges()
 	{
-		var shows = Play("tap island/Quarry/building\nclick ui/buildings/btn_cancel\nshow\nclick ui/confirm/btn_close\nframes 20\nshow\n" +
-			"tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nclick ui/not_enought/btn_bank\nshow");
+		var shows = Shows(Play("tap island/Quarry/building\nclick ui/buildings/btn_cancel\nshow\nclick ui/confirm/btn_close\nframes 20\nshow\n" +
+			"tap island/Sawmill/building\nclick ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_upgrade\nclick ui/not_enought/btn_bank\nshow"));
 		Assert.Contains("txt_caption  \"Подтверждение\"\n    Text  \"Отменить улучшение?\"", shows[1]);
 		Assert.DoesNotContain("confirm", shows[2]);
 		Assert.Contains("[tap island/Quarry/building]\n      clock", shows[2]);
@@ -223,43 +207,8 @@ public class IslandJobTests : IDisposable
 		Assert.Equal(1350, (int)Get("user/res")["Real"]);
 	}
 
-	// Starts the game as the README does, gives it the commands once the island has loaded, and returns
-	// what each show printed, [0] being the log before the first.
-	private string[] Play(string commands)
-	{
-		using var game = Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --chat 127.0.0.1:" + _chatPort + " --player captain --save " + _save)
-		{
-			WorkingDirectory = AppContext.BaseDirectory,
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true
-		});
-		string line;
-		do line = game.StandardOutput.ReadLine();
-		while (line != null && line != "loading: Island");
-		game.StandardInput.Write("frames 30\n" + commands + "\nquit\n");
-		game.StandardInput.Close();
-		var log = game.StandardOutput.ReadToEnd();
-		game.WaitForExit();
-		return ("\n" + log).Split("\nui\n");
-	}
-
 	private JsonNode Building(string type)
 	{
 		return Get("user/buildings")["Buildings"].AsArray().First(b => (string)b["Type"] == type);
-	}
-
-	private JsonNode Get(string path)
-	{
-		using var http = new HttpClient();
-		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiocaptain")).Result);
-	}
-
-	private static int FreePort()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 }

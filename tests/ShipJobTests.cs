@@ -1,40 +1,20 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 // Jobs 18-25 (buy, crew, repair, revive, toolboxes and supports, talents, sell, skins) played through
 // the example in its own process, as the seasoned player, against the server stand-in: each with more
 // than one item and a harmless mistake the game's code checks for.
 [Collection("Game")]
-public class ShipJobTests : IDisposable
+public class ShipJobTests : GameRun
 {
 	// The port's list as the island opens it: the two own ships, then the offers by gold price.
 	private const string Port = "tap island/Port/building\nclick ui/buildings/btn_port\n";
 	private const string Card = "click ui/choiсe_ship/content/item(Clone)";
-	private readonly int _port = FreePort();
-	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-	private readonly GameServer.Host _server;
 
-	public ShipJobTests()
+	public ShipJobTests() : base("captain")
 	{
-		_server = new GameServer.Host(_port, FreePort(), "captain");
-	}
-
-	public void Dispose()
-	{
-		_server.Dispose();
-		File.Delete(_save);
-		foreach (var root in Engine.Roots)
-			Object.DestroyImmediate(root);
 	}
 
 	[Fact]
@@ -162,52 +142,5 @@ public class ShipJobTests : IDisposable
 		Assert.Contains("Net error: 400 Bad Request http://127.0.0.1:" + _port + "/port/sell/1", shows[3]);
 		Assert.Contains("[tap island/ship0/sloop(Clone)]", shows[4]);
 		Assert.Single(Get("user/ships")["Ships"].AsArray());
-	}
-
-	private string Play(string commands)
-	{
-		using var game = Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --player captain --save " + _save)
-		{
-			WorkingDirectory = AppContext.BaseDirectory,
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true
-		});
-		// Time to load, and for the last requests to reach the server before the end.
-		game.StandardInput.Write("frames 300\n" + commands + "\nframes 30\nquit\n");
-		game.StandardInput.Close();
-		var log = game.StandardOutput.ReadToEnd();
-		game.WaitForExit();
-		return log;
-	}
-
-	// What each show printed, [0] being the log before the first.
-	private static string[] Shows(string log)
-	{
-		return log.Split("\nui\n");
-	}
-
-	// One screen of a show: from its line to the next screen under ui.
-	private static string Screen(string show, string name)
-	{
-		var start = show.IndexOf("\n  " + name + "\n");
-		var end = show.IndexOf("\n  ", start + name.Length + 4);
-		while (end > 0 && show[end + 3] == ' ')
-			end = show.IndexOf("\n  ", end + 3);
-		return end < 0 ? show.Substring(start) : show.Substring(start, end - start);
-	}
-
-	private JsonNode Get(string path)
-	{
-		using var http = new HttpClient();
-		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiocaptain")).Result);
-	}
-
-	private static int FreePort()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 }

@@ -1,38 +1,17 @@
-using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 // Jobs 44-49 (objectives, achievements, rating, options, chat, shields) played through the example in
 // its own process, as a person would, against the server stand-in; then the chat rules in-process.
 [Collection("Game")]
-public class SocialJobTests : IDisposable
+public class SocialJobTests : GameRun
 {
-	private const string Start = "frames 300\n";
-	private readonly int _port = FreePort();
-	private readonly int _chatPort = FreePort();
-	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-	private readonly GameServer.Host _server;
-
-	public SocialJobTests()
+	public SocialJobTests() : base("salt")
 	{
-		_server = new GameServer.Host(_port, _chatPort, "salt");
-	}
-
-	public void Dispose()
-	{
-		_server.Dispose();
-		File.Delete(_save);
-		foreach (var root in Engine.Roots)
-			Object.DestroyImmediate(root);
 	}
 
 	[Fact]
@@ -49,7 +28,7 @@ public class SocialJobTests : IDisposable
 		Assert.Contains("avatar  image:corsair", shows[2]);
 		Assert.DoesNotContain("[click ui/achiev/content/item(Clone)/btn_delete]", shows[2]);
 		Assert.Contains("no button to click at ui/achiev/content/item(Clone)/btn_delete", log);
-		Assert.Contains("{\"ID\":5,\"Equip\":2", Get("user/inventory"));
+		Assert.Contains("{\"ID\":5,\"Equip\":2", Get("user/inventory").ToJsonString());
 	}
 
 	[Fact]
@@ -63,8 +42,8 @@ public class SocialJobTests : IDisposable
 		Assert.DoesNotContain("btn_reward", screen.Substring(done, screen.IndexOf("Охотник") - done));
 		Assert.Contains("txt_num  \"2.\"\n        txt_name  \"Строитель\"", screen);
 		Assert.Contains("no button to click", log);
-		Assert.Contains("{\"Achievement\":1,\"Value\":3,\"Done\":true}", Get("user/achievements"));
-		Assert.Contains("\"Experience\":400", Get("user"));
+		Assert.Contains("{\"Achievement\":1,\"Value\":3,\"Done\":true}", Get("user/achievements").ToJsonString());
+		Assert.Contains("\"Experience\":400", Get("user").ToJsonString());
 	}
 
 	[Fact]
@@ -101,7 +80,7 @@ public class SocialJobTests : IDisposable
 	[Fact]
 	public void ChatShowsWhatAnotherClientSays()
 	{
-		using var game = Launch();
+		using var game = Launch(Settings);
 		var output = new StringBuilder();
 		game.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
 		game.BeginOutputReadLine();
@@ -158,33 +137,6 @@ public class SocialJobTests : IDisposable
 		Assert.Equal(string.Empty, chat.GetChild<InputField>("edit_box_insert").text);
 	}
 
-	private Process Launch()
-	{
-		return Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --chat 127.0.0.1:" + _chatPort + " --player salt --save " + _save)
-		{
-			WorkingDirectory = AppContext.BaseDirectory,
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true
-		});
-	}
-
-	// Starts the game as the README does, gives it the commands after the island is up, and returns what it printed.
-	private string Play(string commands)
-	{
-		using var game = Launch();
-		game.StandardInput.Write(Start + commands + "\nquit\n");
-		game.StandardInput.Close();
-		var log = game.StandardOutput.ReadToEnd();
-		game.WaitForExit();
-		return log;
-	}
-
-	private string Get(string path)
-	{
-		using var http = new HttpClient();
-		return http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiosalt")).Result;
-	}
-
 	// A second chat client, as another player's game.
 	private TcpClient Join()
 	{
@@ -198,14 +150,5 @@ public class SocialJobTests : IDisposable
 		var body = Encoding.UTF8.GetBytes(json);
 		client.GetStream().Write(new[] { (byte)(body.Length >> 24), (byte)(body.Length >> 16), (byte)(body.Length >> 8), (byte)body.Length });
 		client.GetStream().Write(body);
-	}
-
-	private static int FreePort()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 }

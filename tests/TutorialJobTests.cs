@@ -1,39 +1,20 @@
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading;
 using StaticData;
 using UnityEngine;
 using UserData;
 using Xunit;
-using Object = UnityEngine.Object;
 
 // Jobs 2-5 (the main tutorial, the extra tutorials, the player's name, the starting hero) played
 // through the example in its own process by a player the server stand-in does not know; then the
 // rules they rest on, in-process.
 [Collection("Game")]
-public class TutorialJobTests : IDisposable
+public class TutorialJobTests : GameRun
 {
 	private const string Player = "rookie";
-	private readonly int _port = FreePort();
-	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-	private readonly GameServer.Host _server;
 
-	public TutorialJobTests()
+	public TutorialJobTests() : base("salt", Player)
 	{
-		_server = new GameServer.Host(_port, FreePort(), "salt");
-	}
-
-	public void Dispose()
-	{
-		_server.Dispose();
-		File.Delete(_save);
-		foreach (var root in Engine.Roots)
-			Object.DestroyImmediate(root);
 	}
 
 	// The first battle is the tutorial's; its result step saves "Island" (a battle of half a minute,
@@ -46,14 +27,14 @@ public class TutorialJobTests : IDisposable
 		var first = Play("show");
 		Assert.Contains("btn_start  [click ui/placement/btn_start]", first);
 		Assert.Contains("txt_msg  \"Расставьте команду на палубе и начните бой.\"", first);
-		Assert.Contains("\"Tutor\":\"Start\"", Get("user"));
+		Assert.Contains("\"Tutor\":\"Start\"", Get("user").ToJsonString());
 
 		Get("tutorial/set/Reward");
 		var reward = Play("show");
 		Assert.Contains("txt_msg  \"Возьмите припасы для постройки базы.\"", reward);
 		Assert.Contains("txt_wood_val  \"800\"", reward);
 		Assert.Contains("txt_skull_val  \"50\"", reward);
-		Assert.Contains("\"Tutor\":\"Recruit\"", Get("user"));
+		Assert.Contains("\"Tutor\":\"Recruit\"", Get("user").ToJsonString());
 
 		var next = Play("show\nclick ui/spoken_head/dark\ntap island/Inn/building\nclick ui/buildings/btn_tavern\n" +
 			"click ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/btn_close\nframes 30\nshow");
@@ -62,7 +43,7 @@ public class TutorialJobTests : IDisposable
 		Assert.DoesNotContain("btn_battle", shows[1]);
 		Assert.Contains("txt_msg  \"Отлично! Теперь в бой.\"", shows[2]);
 		Assert.Contains("[click ui/island/btn_battle]", shows[2]);
-		Assert.Contains("\"Tutor\":\"-\"", Get("user"));
+		Assert.Contains("\"Tutor\":\"-\"", Get("user").ToJsonString());
 	}
 
 	[Fact]
@@ -76,7 +57,7 @@ public class TutorialJobTests : IDisposable
 		Assert.Contains("edit_box  input=\"\"", shows[2]);
 		Assert.DoesNotContain("player_name", shows[3]);
 		Assert.Contains("txt_name  \"Captain_'Flint'_Jr\"", shows[3]);
-		Assert.Contains("\"Name\":\"Captain_\\u0027Flint\\u0027_Jr\"", Get("user"));
+		Assert.Contains("\"Name\":\"Captain_\\u0027Flint\\u0027_Jr\"", Get("user").ToJsonString());
 	}
 
 	// The first battle's hero is owned already, so the server refuses it and the screen stays.
@@ -92,8 +73,8 @@ public class TutorialJobTests : IDisposable
 		Assert.Contains("choise_hero", shows[2]);
 		Assert.DoesNotContain("choise_hero", shows[3]);
 		Assert.Contains("player_name", shows[3]);
-		Assert.Contains("{\"ID\":2,\"Unit\":4,", Get("user/units"));
-		Assert.Contains("{\"UserUnit\":2,\"Ability\":1111},{\"UserUnit\":2,\"Ability\":1121}", Get("user/heroabilities"));
+		Assert.Contains("{\"ID\":2,\"Unit\":4,", Get("user/units").ToJsonString());
+		Assert.Contains("{\"UserUnit\":2,\"Ability\":1111},{\"UserUnit\":2,\"Ability\":1121}", Get("user/heroabilities").ToJsonString());
 	}
 
 	// After the main tutorial the ship one shows the crew, then the supports; once done it is kept in
@@ -110,13 +91,13 @@ public class TutorialJobTests : IDisposable
 		Assert.Contains("filter_units  toggle=on", shows[2]);
 		Assert.Contains("txt_msg  \"Добавьте поддержку на корабль.\"", shows[3]);
 		Assert.Contains("filter_supports  toggle=on", shows[3]);
-		Assert.Contains("{\"Key\":\"TutorShip\",\"Value\":\"1\"}", Get("user/prefs"));
+		Assert.Contains("{\"Key\":\"TutorShip\",\"Value\":\"1\"}", Get("user/prefs").ToJsonString());
 
 		var next = Play("show\nclick ui/spoken_head/dark\nframes 30\nshow");
 		shows = next.Split("\nui\n");
 		Assert.Contains("txt_msg  \"Больше солдат — сильнее команда.\"", shows[1]);
 		Assert.DoesNotContain("spoken_head", shows[2]);
-		Assert.Contains("{\"Key\":\"TutorReqruit\",\"Value\":\"1\"}", Get("user/prefs"));
+		Assert.Contains("{\"Key\":\"TutorReqruit\",\"Value\":\"1\"}", Get("user/prefs").ToJsonString());
 	}
 
 	// The reward stops at the warehouse's capacity and needs a warehouse at all; saving at the last
@@ -175,37 +156,5 @@ public class TutorialJobTests : IDisposable
 			CommandsQueue.DoUpdate();
 			Thread.Sleep(5);
 		}
-	}
-
-	// Starts the game as the README does, gives it the commands once the first scene is up, and returns what it printed.
-	private string Play(string commands)
-	{
-		var start = new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --player " + Player + " --save " + _save)
-		{
-			WorkingDirectory = AppContext.BaseDirectory,
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true
-		};
-		using var game = Process.Start(start);
-		game.StandardInput.Write("frames 300\n" + commands + "\nquit\n");
-		game.StandardInput.Close();
-		var log = game.StandardOutput.ReadToEnd();
-		game.WaitForExit();
-		return log;
-	}
-
-	private string Get(string path)
-	{
-		using var http = new HttpClient();
-		return http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLio" + Player)).Result;
-	}
-
-	private static int FreePort()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 }

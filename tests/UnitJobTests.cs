@@ -1,10 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -12,23 +8,12 @@ using Xunit;
 // played through the example in its own process, as a person would, against the server stand-in; then the
 // capacity and price checks that stop a purchase before it is sent.
 [Collection("Game")]
-public class UnitJobTests : IDisposable
+public class UnitJobTests : GameRun
 {
-	private const string Start = "frames 300\n";
 	private static readonly JsonNode Lang = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "lang", "ru.json")))["Data"];
-	private readonly int _port = FreePort();
-	private readonly string _save = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-	private readonly GameServer.Host _server;
 
-	public UnitJobTests()
+	public UnitJobTests() : base("hand")
 	{
-		_server = new GameServer.Host(_port, FreePort(), "hand");
-	}
-
-	public void Dispose()
-	{
-		_server.Dispose();
-		File.Delete(_save);
 	}
 
 	[Fact]
@@ -190,35 +175,5 @@ public class UnitJobTests : IDisposable
 		Assert.Equal(200, (int)res["Gold"]);
 		Assert.Equal(60, (int)res["Real"]);
 		Assert.Equal(25, (int)res["Inventory"]);
-	}
-
-	private string Play(string commands)
-	{
-		using var game = Process.Start(new ProcessStartInfo("dotnet", "Example.dll --server http://127.0.0.1:" + _port + " --player hand --save " + _save)
-		{
-			WorkingDirectory = AppContext.BaseDirectory,
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true
-		});
-		game.StandardInput.Write(Start + commands + "\nquit\n");
-		game.StandardInput.Close();
-		var log = game.StandardOutput.ReadToEnd();
-		game.WaitForExit();
-		return log;
-	}
-
-	private JsonNode Get(string path)
-	{
-		using var http = new HttpClient();
-		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLiohand")).Result);
-	}
-
-	private static int FreePort()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
 	}
 }
