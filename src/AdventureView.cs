@@ -26,7 +26,7 @@ public class AdventureView : MonoBehaviour
         if (adventure == null) return;
 
         var prev = DataStorage.Adventures.Values.FirstOrDefault(x => x.Act == adventure.Act && x.Island == adventure.Island - 1);
-        CanClick = prev == null || DataStorage.UserAdventures.Adventures.Any(x => x.Adventure == prev.ID);
+        CanClick = prev == null || DataStorage.UserAdventures.Have(prev.ID, StaticData.AdvStars.None);
         Helper.GetChild<AdventureStars>(gameObject, "stars")
             .Setup(adventure, DataStorage.UserAdventures.Adventures.FirstOrDefault(x => x.Adventure == adventure.ID));
 

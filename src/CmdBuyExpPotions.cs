@@ -15,8 +15,7 @@ internal class CmdBuyExpPotions : NetCommand
     {
         _flask = flask;
         _count = count;
-        var size = flask == 1 ? "Small" : flask == 2 ? "Medium" : "Big";
-        _price = DataStorage.GetConstant("Potions" + size + "Price", 1);
+        _price = DataStorage.GetConstant("Potions" + UserData.UserPotions.SizeName(flask) + "Price", 1);
     }
 
     public override string GetUrl()
@@ -49,22 +48,7 @@ internal class CmdBuyExpPotions : NetCommand
     /// </summary>
     private void Add(int count)
     {
-        var p = DataStorage.UserPotions;
-        if (_flask == 1)
-        {
-            p.SmallCount += count;
-            p.SmallBuy += count;
-        }
-        else if (_flask == 2)
-        {
-            p.MediumCount += count;
-            p.MediumBuy += count;
-        }
-        else
-        {
-            p.BigCount += count;
-            p.BigBuy += count;
-        }
+        DataStorage.UserPotions.AddBought(_flask, count);
         DataStorage.UserRes.Real -= count*_price;
     }
 }

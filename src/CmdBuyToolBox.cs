@@ -15,8 +15,7 @@ internal class CmdBuyToolBox : NetCommand
     {
         _flask = flask;
         _count = count;
-        var size = flask == 1 ? "Small" : flask == 2 ? "Medium" : "Big";
-        _price = DataStorage.GetConstant("Tools" + size + "Price", 1);
+        _price = DataStorage.GetConstant("Tools" + UserData.UserPotions.SizeName(flask) + "Price", 1);
     }
 
     public override string GetUrl()
@@ -49,22 +48,7 @@ internal class CmdBuyToolBox : NetCommand
     /// </summary>
     private void Add(int count)
     {
-        var t = DataStorage.UserTools;
-        if (_flask == 1)
-        {
-            t.SmallCount += count;
-            t.SmallBuy += count;
-        }
-        else if (_flask == 2)
-        {
-            t.MediumCount += count;
-            t.MediumBuy += count;
-        }
-        else
-        {
-            t.BigCount += count;
-            t.BigBuy += count;
-        }
+        DataStorage.UserTools.AddBought(_flask, count);
         DataStorage.UserRes.Gold -= count*_price;
     }
 }

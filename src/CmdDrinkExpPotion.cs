@@ -17,7 +17,7 @@ internal class CmdDrinkExpPotion : NetCommand
         _unit = unit;
         _size = size;
         _onDone = onDone;
-        _exp = DataStorage.GetConstant(size == 1 ? "PotionsSmallExp" : size == 2 ? "PotionsMediumExp" : "PotionsBigExp", 0);
+        _exp = DataStorage.GetConstant("Potions" + UserData.UserPotions.SizeName(size) + "Exp", 0);
     }
 
     public override string GetUrl()

@@ -16,6 +16,8 @@ internal class Tutorial
 
 	private utils.JSONNode _script;
 
+	private utils.JSONArray _main;
+
 	/// <summary>
 	/// Index of the current main step; past the end once the main tutorial is done.
 	/// </summary>
@@ -44,7 +46,7 @@ internal class Tutorial
 
 	public bool IsMainTutorial
 	{
-		get { return IsLoaded && _step < _script.GetArray("Main").Count; }
+		get { return IsLoaded && _step < _main.Count; }
 	}
 
 	public bool HaveDopTutors
@@ -58,10 +60,10 @@ internal class Tutorial
 	public void Load()
 	{
 		_script = utils.JSON.Parse(Resources.Load<TextAsset>("Tutorial/main").text);
-		utils.JSONArray steps = _script.GetArray("Main");
+		_main = _script.GetArray("Main");
 		string saved = DataStorage.UserInfo.Tutor;
 		_step = 0;
-		while (!string.IsNullOrEmpty(saved) && _step < steps.Count && steps[_step].GetKey("Name") != saved)
+		while (!string.IsNullOrEmpty(saved) && _step < _main.Count && _main[_step].GetKey("Name") != saved)
 		{
 			_step++;
 		}
@@ -83,7 +85,7 @@ internal class Tutorial
 
 	private string GetMainStepName(int idx)
 	{
-		return IsMainTutorial && idx < _script.GetArray("Main").Count ? _script.GetArray("Main")[idx].GetKey("Name") : string.Empty;
+		return IsMainTutorial && idx < _main.Count ? _main[idx].GetKey("Name") : string.Empty;
 	}
 
 	public void DoUpdate()
@@ -124,7 +126,7 @@ internal class Tutorial
 
 	private utils.JSONNode GetCurStep()
 	{
-		utils.JSONArray steps = IsMainTutorial ? _script.GetArray("Main") : HaveDopTutors ? _script.GetArray(_dopTutors[0].ToString()) : null;
+		utils.JSONArray steps = IsMainTutorial ? _main : HaveDopTutors ? _script.GetArray(_dopTutors[0].ToString()) : null;
 		int idx = IsMainTutorial ? _step : _dopStep;
 		return steps != null && idx < steps.Count ? steps[idx] : null;
 	}

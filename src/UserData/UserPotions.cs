@@ -30,5 +30,35 @@ namespace UserData
 			MediumTimer = data.GetInt("MediumTimer");
 			BigTimer = data.GetInt("BigTimer");
 		}
+
+		/// <summary>
+		/// The name of a size in the constants: 1 "Small", 2 "Medium", anything else "Big".
+		/// </summary>
+		public static string SizeName(int size)
+		{
+			return size == 1 ? "Small" : size == 2 ? "Medium" : "Big";
+		}
+
+		/// <summary>
+		/// Adds count of a size to the held and bought counts; a negative count takes them back.
+		/// </summary>
+		public void AddBought(int size, int count)
+		{
+			if (size == 1)
+			{
+				SmallCount += count;
+				SmallBuy += count;
+			}
+			else if (size == 2)
+			{
+				MediumCount += count;
+				MediumBuy += count;
+			}
+			else
+			{
+				BigCount += count;
+				BigBuy += count;
+			}
+		}
 	}
 }
