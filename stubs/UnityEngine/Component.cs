@@ -40,11 +40,6 @@ namespace UnityEngine
             return _gameObject.GetComponentInChildren<T>();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>()
         {
             return _gameObject.GetComponentsInChildren<T>();
@@ -87,22 +82,26 @@ namespace UnityEngine
                 {
                     Sleep();
                 }
-                else if (_gameObject._inScene && _gameObject.activeInHierarchy)
+                else
                 {
                     Wake();
                 }
             }
         }
 
-        // Awake once, then OnEnable, as the component becomes active.
+        // Awake once, then OnEnable, as the component becomes active in the scene.
         internal void Wake()
         {
-            if (!_awake && _gameObject.activeInHierarchy)
+            if (!_gameObject._inScene || !_gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            if (!_awake)
             {
                 _awake = true;
                 Engine.Send(this, "Awake");
             }
-            if (_awake && _enabled && !_live && !_destroyed && _gameObject.activeInHierarchy)
+            if (_enabled && !_live && !_destroyed && _gameObject.activeInHierarchy)
             {
                 _live = true;
                 Engine.Send(this, "OnEnable");

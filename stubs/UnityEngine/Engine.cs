@@ -51,14 +51,6 @@ namespace UnityEngine
             SceneBuilder(name);
         }
 
-        public static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++)
-            {
-                Frame();
-            }
-        }
-
         // One frame: Start, FixedUpdate steps, Update, coroutine steps, then the deferred destroys and scene load.
         public static void Frame()
         {
@@ -90,7 +82,7 @@ namespace UnityEngine
                     Send(b, "Update");
                 }
             }
-            foreach (var m in Objects.Where(o => o && o.activeInHierarchy).SelectMany(o => o._components).OfType<MonoBehaviour>().ToList())
+            foreach (var m in Object.FindObjectsOfType<MonoBehaviour>())
             {
                 m._routines.ToList().ForEach(r => { if (m._routines.Contains(r)) m.Step(r); });
             }

@@ -87,10 +87,7 @@ namespace UnityEngine
                 return _transform;
             }
             var c = Attach(componentType);
-            if (c is Behaviour b && _inScene && activeInHierarchy)
-            {
-                b.Wake();
-            }
+            (c as Behaviour)?.Wake();
             return c;
         }
 
@@ -148,12 +145,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            return GetComponentsInChildren<T>(false).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>()

@@ -1,6 +1,5 @@
 // Stands in for the engine's input (Input, Touch, TouchPhase, KeyCode); the host sets what is pressed.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -31,7 +30,6 @@ namespace UnityEngine
         private static readonly bool[] Held = new bool[3];
         private static readonly bool[] Down = new bool[3];
         private static readonly bool[] Up = new bool[3];
-        private static readonly HashSet<KeyCode> Keys = new HashSet<KeyCode>();
 
         // Host-set state: the pointer, the scroll of this frame, the touches (when touchSupported).
         public static Vector3 mousePosition { get; set; }
@@ -44,7 +42,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return Held[button]; }
         public static bool GetMouseButtonDown(int button) { return Down[button]; }
         public static bool GetMouseButtonUp(int button) { return Up[button]; }
-        public static bool GetKeyDown(KeyCode key) { return Keys.Contains(key); }
+        // No keyboard: the host presses no keys.
+        public static bool GetKeyDown(KeyCode key) { return false; }
 
         // Host: the button goes down this frame and stays held.
         public static void PressMouse(int button)
@@ -59,18 +58,11 @@ namespace UnityEngine
             Up[button] = true;
         }
 
-        // Host: the key is pressed this frame.
-        public static void PressKey(KeyCode key)
-        {
-            Keys.Add(key);
-        }
-
-        // Host: after each frame, clears what lasts one frame (downs, ups, keys, scroll).
+        // Host: after each frame, clears what lasts one frame (downs, ups, scroll).
         public static void EndFrame()
         {
             Array.Clear(Down);
             Array.Clear(Up);
-            Keys.Clear();
             mouseScrollDelta = Vector2.zero;
         }
     }

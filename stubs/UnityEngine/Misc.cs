@@ -40,7 +40,7 @@ namespace UnityEngine
         public int layer;
     }
 
-    // Holds the clips a view lists (copies keep them) and those the host adds; playing only records the clip name.
+    // Holds the clips a view lists (copies keep them); playing only records the clip name.
     public class Animation : Behaviour
     {
         [SerializeField]
@@ -63,11 +63,6 @@ namespace UnityEngine
         public AnimationState this[string name]
         {
             get { return States.TryGetValue(name, out var state) ? state : null; }
-        }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            States[newName] = new AnimationState { clip = clip };
         }
 
         public AnimationClip GetClip(string name)

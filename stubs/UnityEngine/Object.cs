@@ -132,10 +132,7 @@ namespace UnityEngine
         {
             var go = new GameObject(source.name, false);
             go._activeSelf = source._activeSelf;
-            if (go.transform.GetType() != source.transform.GetType())
-            {
-                go.SetTransform((Transform)Activator.CreateInstance(source.transform.GetType(), true));
-            }
+            go.AddComponent(source.transform.GetType());
             go.transform.CopyFrom(source.transform);
             map[source] = go;
             foreach (var c in source._components)
@@ -144,9 +141,7 @@ namespace UnityEngine
             }
             foreach (var child in source.transform._children)
             {
-                var t = CopyTree(child.gameObject, map).transform;
-                t._parent = go.transform;
-                go.transform._children.Add(t);
+                CopyTree(child.gameObject, map).transform.SetParent(go.transform, false);
             }
             return go;
         }

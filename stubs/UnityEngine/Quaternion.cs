@@ -43,7 +43,7 @@ namespace UnityEngine
             get
             {
                 var sx = 2 * (w * x - y * z);
-                var ex = Math.Asin(Math.Max(-1f, Math.Min(1f, sx)));
+                var ex = Math.Asin(Mathf.Clamp(sx, -1, 1));
                 var ey = Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
                 var ez = Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
                 return new Vector3(Deg(ex), Deg(ey), Deg(ez));

@@ -113,7 +113,7 @@ namespace UnityEngine
                 rotation = rot;
                 _localScale = parent is null ? scale : Divide(scale, parent.lossyScale);
             }
-            if (go._inScene && was != go.activeInHierarchy)
+            if (was != go.activeInHierarchy)
             {
                 go.Propagate(!was);
             }

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> _listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { _listeners.Add(call); }
-        public void RemoveAllListeners() { _listeners.Clear(); }
 
         public void Invoke()
         {

@@ -55,9 +55,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    var parent = paths[stack[depth - 1]].transform;
-                    go.transform._parent = parent;
-                    parent._children.Add(go.transform);
+                    go.transform.SetParent(paths[stack[depth - 1]].transform, false);
                 }
                 var path = depth == 0 ? go.name : stack[depth - 1] + "/" + go.name;
                 stack.Add(path);
