@@ -11,10 +11,12 @@ namespace GameServer
         private static readonly string[] Res3 = { "Wood", "Stone", "Gold" };
         private static readonly string[] Stars = { "None", "First", "Second", "Third", "Fourth" };
         private readonly Tables _t;
-        private readonly string _dir;
         private readonly string _seasonedDevice;
         private readonly JsonArray _opponents;
         private readonly JsonNode _store;
+        private readonly JsonNode _newPlayer;
+        private readonly JsonNode _seasonedPlayer;
+        private readonly Dictionary<string, string> _lang;
         private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
         private readonly List<(string[] Pattern, Func<Player, string[], JsonNode> Handler)> _routes = new List<(string[], Func<Player, string[], JsonNode>)>();
         private int _now;
@@ -25,10 +27,13 @@ namespace GameServer
         /// </summary>
         public Game(string dir, string seasonedPlayerId)
         {
-            _dir = dir;
+            JsonNode Read(string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(dir, file)));
             _t = new Tables(dir);
-            _opponents = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "pvp.json"))).AsArray();
-            _store = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "store.json")));
+            _opponents = Read("pvp.json").AsArray();
+            _store = Read("store.json");
+            _newPlayer = Read("player/new.json");
+            _seasonedPlayer = Read("player/seasoned.json");
+            _lang = Directory.GetFiles(Path.Combine(dir, "lang"), "*.json").ToDictionary(Path.GetFileNameWithoutExtension, File.ReadAllText);
             if (seasonedPlayerId != null)
                 _seasonedDevice = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes("BriveLio" + seasonedPlayerId)));
 
@@ -104,7 +109,7 @@ namespace GameServer
             Route("*/finish", Finish);
             Route("*/support/*", (p, a) =>
             {
-                var s = p.List("Support").ById(Int(a[1])) ?? throw new GameError("no support");
+                var s = p.Support(Int(a[1]));
                 s["Count"] = Math.Max(0, s.Int("Count") - 1);
                 return null;
             });
@@ -171,11 +176,8 @@ namespace GameServer
                 if (s.Length == 2 && s[0] == "static")
                     return (_t.Reply(s[1]) ?? throw new GameError("no table " + s[1], 404)).ToJsonString();
                 if (s.Length == 2 && s[0] == "lang")
-                {
-                    var file = Path.Combine(_dir, "lang", s[1] + ".json");
-                    return File.ReadAllText(File.Exists(file) ? file : Path.Combine(_dir, "lang", "en.json"));
-                }
-                if (path.Trim('/') == "server/time")
+                    return _lang.GetValueOrDefault(s[1]) ?? _lang["en"];
+                if (s.Length == 2 && s[0] == "server" && s[1] == "time")
                     return Out("Time", _now).ToJsonString();
 
                 var p = GetPlayer(deviceId ?? string.Empty);
@@ -203,8 +205,7 @@ namespace GameServer
         {
             if (!_players.TryGetValue(deviceId, out var p))
             {
-                var file = string.Equals(deviceId, _seasonedDevice, StringComparison.OrdinalIgnoreCase) ? "seasoned.json" : "new.json";
-                var data = JsonNode.Parse(File.ReadAllText(Path.Combine(_dir, "player", file))).AsObject();
+                var data = (string.Equals(deviceId, _seasonedDevice, StringComparison.OrdinalIgnoreCase) ? _seasonedPlayer : _newPlayer).DeepClone().AsObject();
                 _players[deviceId] = p = new Player(_t, data, _players.Count + 1, _now);
             }
             return p;
@@ -232,7 +233,27 @@ namespace GameServer
             return o;
         }
 
+        /// <summary>Mode "2" pays the model's crystal price, any other its gold price.</summary>
+        private static void Pay(Player p, string mode, JsonNode model, string crystals, string gold)
+        {
+            if (mode == "2")
+                p.Spend("Real", model.Int(crystals));
+            else
+                p.Spend("Gold", model.Int(gold));
+        }
+
+        /// <summary>Size 1 small, 2 medium, else big.</summary>
+        private static string Size(string number)
+        {
+            return Player.Sizes[Math.Clamp(Int(number), 1, 3) - 1];
+        }
+
         #region Buildings and resources
+
+        private static JsonNode Building(Player p, string type)
+        {
+            return p.Building(type) ?? throw new GameError("no building " + type);
+        }
 
         private JsonNode NextBuilding(Player p, string type)
         {
@@ -241,7 +262,7 @@ namespace GameServer
 
         private JsonNode Upgrade(Player p, string[] a)
         {
-            var b = p.Building(a[0]) ?? throw new GameError("no building " + a[0]);
+            var b = Building(p, a[0]);
             var next = NextBuilding(p, a[0]);
             if (b.Int("Timer") > 0)
                 throw new GameError("upgrade running");
@@ -265,19 +286,25 @@ namespace GameServer
 
         private JsonNode Speedup(Player p, string[] a)
         {
-            var b = p.Building(a[0]) ?? throw new GameError("no building " + a[0]);
+            var b = Building(p, a[0]);
             var next = NextBuilding(p, a[0]);
             if (b.Int("Timer") == 0)
                 throw new GameError("no upgrade running");
-            // The price of SpeedupWindow: 1 + the part of SpeedUpCost for the time left.
-            p.Spend("Real", 1 + (int)Math.Round((float)((b.Int("Timer") - _now) * next.Int("SpeedUpCost")) / next.Int("BuildingTime")));
+            // The price of SpeedupWindow.
+            p.Spend("Real", Rush(b.Int("Timer"), next.Int("SpeedUpCost"), next.Int("BuildingTime")));
             p.LevelUp(b);
             return Out("UserBuilding", b, "UserRes", p.Res);
         }
 
+        /// <summary>The skulls to finish at once: 1 + the part of the cost for the time left of the whole time.</summary>
+        private int Rush(int timer, int cost, int time)
+        {
+            return 1 + (int)Math.Round((float)((timer - _now) * cost) / time);
+        }
+
         private JsonNode Cancel(Player p, string[] a)
         {
-            var b = p.Building(a[0]) ?? throw new GameError("no building " + a[0]);
+            var b = Building(p, a[0]);
             if (b.Int("Timer") == 0)
                 throw new GameError("no upgrade running");
             var next = NextBuilding(p, a[0]);
@@ -373,10 +400,7 @@ namespace GameServer
                     throw new GameError("inn level too low");
                 if (!hero && units.Count(u => !p.IsHero(u.Int("ID"))) >= _t.Building("Camp", p.Level("Camp")).Int("CapacityUnits"))
                     throw new GameError("camp full");
-                if (mode == "2")
-                    p.Spend("Real", m.Int("PriceCrystals"));
-                else
-                    p.Spend("Gold", m.Int("PriceGold"));
+                Pay(p, mode, m, "PriceCrystals", "PriceGold");
             }
             var unit = new JsonObject
             {
@@ -406,10 +430,7 @@ namespace GameServer
             if (!u.Bool("Cadaver"))
                 throw new GameError("unit is alive");
             var m = p.UnitModel(u);
-            if (a[1] == "2")
-                p.Spend("Real", m.Int("ResPriceCrystals"));
-            else
-                p.Spend("Gold", m.Int("ResPriceGold"));
+            Pay(p, a[1], m, "ResPriceCrystals", "ResPriceGold");
             u["Cadaver"] = false;
             u["ResTimer"] = 0;
             return Out("Unit", u, "UserRes", p.Res);
@@ -418,7 +439,7 @@ namespace GameServer
         private JsonNode Drink(Player p, string[] a)
         {
             var u = p.Unit(Int(a[0]));
-            var size = Player.Sizes[Math.Clamp(Int(a[1]), 1, 3) - 1];
+            var size = Size(a[1]);
             var potions = p.Data["UserPotions"];
             if (potions.Int(size + "Count") <= 0)
                 throw new GameError("no potion");
@@ -427,10 +448,10 @@ namespace GameServer
             return Out("UserUnit", u, "UserPotions", potions);
         }
 
-        /// <summary>Potions (crystals) and tool boxes (gold): size 1 small, 2 medium, else big; capped per day by MaxBuy.</summary>
+        /// <summary>Potions (crystals) and tool boxes (gold), capped per day by MaxBuy.</summary>
         private JsonNode BuyBoxes(Player p, string key, string prefix, string currency, string[] a)
         {
-            var size = Player.Sizes[Math.Clamp(Int(a[0]), 1, 3) - 1];
+            var size = Size(a[0]);
             var count = Int(a[1]);
             var box = p.Data[key];
             if (count <= 0 || box.Int(size + "Buy") + count > _t.Const(prefix + size + "MaxBuy"))
@@ -443,11 +464,16 @@ namespace GameServer
             return Out(key, box, "UserRes", p.Res);
         }
 
+        private void PayReset(Player p, int level)
+        {
+            p.Spend("Real", (int)_t.Const("TalentsResetPricePerLevel", 1) * (level - 1));
+        }
+
         private JsonNode ResetTalents(Player p, string[] a)
         {
             var u = p.Unit(Int(a[0]));
             var level = p.UnitModel(u).Int("Level");
-            p.Spend("Real", (int)_t.Const("TalentsResetPricePerLevel", 1) * (level - 1));
+            PayReset(p, level);
             foreach (var h in p.List("HeroAbilities").Where(x => x.Int("UserUnit") == u.Int("ID")))
             {
                 var cur = _t.Row("abilities", h.Int("Ability"));
@@ -544,10 +570,7 @@ namespace GameServer
             var m = _t.Row("ships", Int(a[0]));
             if (p.List("Ships").Count >= new[] { "ShipPlace1", "ShipPlace2", "ShipPlace3" }.Count(x => p.Level(x) > 0))
                 throw new GameError("no free berth");
-            if (a[1] == "2")
-                p.Spend("Real", m.Int("RealCost"));
-            else
-                p.Spend("Gold", m.Int("GoldCost"));
+            Pay(p, a[1], m, "RealCost", "GoldCost");
             var ship = new JsonObject
             {
                 ["ID"] = p.NewId("Ships"), ["Ship"] = m.Int("ID"), ["Name"] = Int(a[2]), ["Level"] = 1, ["Exp"] = 0, ["Talents"] = 0, ["Capacity"] = 0,
@@ -570,14 +593,14 @@ namespace GameServer
             return Out("UserRes", p.Res);
         }
 
-        /// <summary>The price of ShipItem: 1 + the part of RepairCost for the repair time left.</summary>
+        /// <summary>The price of ShipItem.</summary>
         private JsonNode Repair(Player p, string[] a)
         {
             var ship = p.Ship(Int(a[0]));
             if (ship.Int("Timer") > _now)
             {
                 var e = _t.ShipExp(ship.Int("Ship"), ship.Int("Level"));
-                p.Spend("Real", 1 + (int)Math.Round((float)((ship.Int("Timer") - _now) * e.Int("RepairCost")) / e.Int("RepairTime")));
+                p.Spend("Real", Rush(ship.Int("Timer"), e.Int("RepairCost"), e.Int("RepairTime")));
             }
             ship["Timer"] = 0;
             return Out("UserRes", p.Res);
@@ -619,7 +642,7 @@ namespace GameServer
         {
             var ship = p.Ship(Int(a[0]));
             var level = ship.Int("Level");
-            p.Spend("Real", (int)_t.Const("TalentsResetPricePerLevel", 1) * (level - 1));
+            PayReset(p, level);
             ship["Talents"] = 3 * (level - 1);
             foreach (var k in new[] { "Capacity", "Support", "RepairBonus", "Hold" })
                 ship[k] = 0;
@@ -647,8 +670,7 @@ namespace GameServer
         {
             var id = Int(a[0]);
             var ship = p.Ship(Int(a[1]));
-            if (p.List("Support").ById(id) == null)
-                throw new GameError("no support " + id);
+            p.Support(id);
             var crew = p.List("Crew");
             crew.RemoveAll(c => c.Str("Type") == "Support" && c.Int("CrewID") == id && c.Int("UserShip") == ship.Int("ID"));
             if (crew.Count(c => c.Str("Type") == "Support" && c.Int("UserShip") == ship.Int("ID")) >= _t.Row("ships", ship.Int("Ship")).Int("Support") + ship.Int("Support"))
@@ -674,7 +696,7 @@ namespace GameServer
         /// <summary>CmdUpgradeSupport's price: the largest unit cost (or RealCost) times Capacity times the coefficient.</summary>
         private JsonNode UpgradeSupport(Player p, string[] a)
         {
-            var s = p.List("Support").ById(Int(a[0])) ?? throw new GameError("no support " + a[0]);
+            var s = p.Support(Int(a[0]));
             var next = _t.Next("support", _t.Row("support", s.Int("Support"))) ?? throw new GameError("max level");
             if (p.Level("Armory") < next.Int("RestrictionValue"))
                 throw new GameError("armory level too low");

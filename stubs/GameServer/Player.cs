@@ -74,6 +74,11 @@ namespace GameServer
             return u != null && UnitModel(u).Str("UnitType") == "Hero";
         }
 
+        public JsonNode Support(int id)
+        {
+            return List("Support").ById(id) ?? throw new GameError("no support " + id);
+        }
+
         public JsonNode Ship(int id)
         {
             return List("Ships").ById(id) ?? throw new GameError("no ship " + id);
