@@ -14,8 +14,11 @@ public class BattleJobTests : GameRun
 {
 	private const string Battles = "click ui/island/btn_battle\n";
 	private const string Ship = "click ui/choiсe_ship/content/item(Clone)/btn_start\nframes 150\n";
-	// The first daily event (adventure 101: a pirate and a corsair) with the first ship, up to the placement.
-	private const string Daily = Battles + "click ui/choice_battle/bkg_battle\nclick ui/choice_event/daily0\nclick ui/adv_info/btn_start\n" + Ship;
+	// The first daily event (adventure 101: a pirate and a corsair) up to the choice of ship; Daily goes on with the first ship to the placement.
+	private const string Event = Battles + "click ui/choice_battle/bkg_battle\nclick ui/choice_event/daily0\nclick ui/adv_info/btn_start\n";
+	private const string Daily = Event + Ship;
+	// A PvP search with the first ship, up to the first opponent.
+	private const string Pvp = Battles + "click ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\n" + Ship;
 
 	public BattleJobTests() : base("captain")
 	{
@@ -54,8 +57,7 @@ public class BattleJobTests : GameRun
 	[Fact]
 	public void AnEventStartsWithARepairedShipIntoItsBattle()
 	{
-		var log = Play(Battles + "click ui/choice_battle/bkg_battle\nclick ui/choice_event/daily0\nclick ui/adv_info/btn_start\n" +
-			"click ui/choiсe_ship/content/item(Clone)#2/btn_start\n" + Ship + "show");
+		var log = Play(Event + "click ui/choiсe_ship/content/item(Clone)#2/btn_start\n" + Ship + "show");
 		// The brig is under repair, so its card offers no start.
 		Assert.Contains("no button to click at ui/choiсe_ship/content/item(Clone)#2/btn_start", log);
 		Assert.Contains("Request: http://127.0.0.1:" + _port + "/adventure/start/101/1/1", log);
@@ -67,7 +69,7 @@ public class BattleJobTests : GameRun
 	[Fact]
 	public void APvpSearchShowsTheOpponentAndASkipCostsItsPrice()
 	{
-		var log = Play(Battles + "click ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\n" + Ship + "show\nclick ui/start_pvp/btn_skip\nframes 20\nshow\n" +
+		var log = Play(Pvp + "show\nclick ui/start_pvp/btn_skip\nframes 20\nshow\n" +
 			"click ui/start_pvp/btn_start\nframes 150\nshow");
 		var shows = Shows(log);
 		var first = Screen(shows[1], "start_pvp");
@@ -85,7 +87,7 @@ public class BattleJobTests : GameRun
 	[Fact]
 	public void APvpPlacementSavesTheCellsOnceAUnitWasDragged()
 	{
-		var log = Play(Battles + "click ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\n" + Ship + "click ui/start_pvp/btn_start\nframes 150\n" +
+		var log = Play(Pvp + "click ui/start_pvp/btn_start\nframes 150\n" +
 			"drag archer(Clone) ground\nclick ui/placement/btn_start\nframes 2\nshow");
 		// The ground's point is the strip's first cell; the archer is crew 4.
 		Assert.Contains("/crew/position/4/unit/0", log);
@@ -156,7 +158,7 @@ public class BattleJobTests : GameRun
 		File.WriteAllText(file, player.ToJsonString());
 		_server.Dispose();
 		_server = new GameServer.Host(_port, FreePort(), "captain", data);
-		var shows = Shows(Play(Battles + "click ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\n" + Ship + "click ui/start_pvp/btn_skip\nframes 20\nshow"));
+		var shows = Shows(Play(Pvp + "click ui/start_pvp/btn_skip\nframes 20\nshow"));
 		Directory.Delete(data, true);
 		Assert.Contains("Net error", shows[0]);
 		Assert.Contains("txt_nick  \"Red_Beard\"", shows[1]);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -122,10 +121,7 @@ public class CoreTests
 
         public Listener()
         {
-            var tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-            tcp.Stop();
+            Url = "http://127.0.0.1:" + GameRun.FreePort() + "/";
             _http.Prefixes.Add(Url);
             _http.Start();
             new Thread(Serve) { IsBackground = true }.Start();

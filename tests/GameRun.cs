@@ -73,11 +73,14 @@ public abstract class GameRun : IDisposable
 		return Run(Settings, Start + commands + "\nquit\n");
 	}
 
+	// The DeviceID the game sends for the player.
+	protected string DeviceId => "?DeviceID=" + Net.Md5Sum("BriveLio" + _player);
+
 	// The server's tables for the player.
 	protected JsonNode Get(string path)
 	{
 		using var http = new HttpClient();
-		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + "?DeviceID=" + Net.Md5Sum("BriveLio" + _player)).Result);
+		return JsonNode.Parse(http.GetStringAsync("http://127.0.0.1:" + _port + "/" + path + DeviceId).Result);
 	}
 
 	// What each show printed, [0] being the log before the first.

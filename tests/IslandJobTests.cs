@@ -189,7 +189,7 @@ public class IslandJobTests : GameRun
 		Engine.Frame();
 		// Joined as DataLoader joins them: the server and player, and one handler of purchase results.
 		Net.BaseUrl = "http://127.0.0.1:" + _port + "/";
-		Net.DeviceId = "?DeviceID=" + Net.Md5Sum("BriveLiocaptain");
+		Net.DeviceId = DeviceId;
 		Net.MonoObject = ScreenManager.Instance;
 		DataStorage.UserRes = new UserData.UserRes { Real = 150 };
 		UM_InAppPurchaseManager.OnPurchaseFlowFinishedAction -= BankItem.OnPurchaseComplete;

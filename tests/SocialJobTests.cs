@@ -19,7 +19,7 @@ public class SocialJobTests : GameRun
 	{
 		var log = Play("click ui/island/btn_achiev\nclick ui/achiev/content/item(Clone)/btn_reward\nframes 20\nshow\n" +
 			"click ui/achiev/content/item(Clone)/btn_delete\nframes 20\nshow\nclick ui/achiev/content/item(Clone)/btn_delete");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		// The done objective (a bow, second tier) gives way to the one the player lacks; points 2 + 2.
 		Assert.Contains("txt_achiev_points  \"4\"", shows[1]);
 		Assert.Contains("txt_achiev_count  \"0/3\"\n        ico_reward  image:wood", shows[1]);
@@ -36,7 +36,7 @@ public class SocialJobTests : GameRun
 	{
 		var log = Play("click ui/island/btn_achiev_old\nclick ui/achiev_old/content/item(Clone)/btn_reward\nframes 20\nshow\n" +
 			"click ui/achiev_old/content/item(Clone)/btn_reward");
-		var screen = log.Split("\nui\n")[1];
+		var screen = Shows(log)[1];
 		Assert.Contains("txt_skull_val  \"155\"", screen);
 		var done = screen.IndexOf("Победитель");
 		Assert.DoesNotContain("btn_reward", screen.Substring(done, screen.IndexOf("Охотник") - done));
@@ -102,7 +102,7 @@ public class SocialJobTests : GameRun
 	public void ShieldsOpenOverTheIslandThatCountsTheShieldDown()
 	{
 		var log = Play("click ui/island/btn_shield\nshow\nclick ui/shields/btn_close\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		Assert.Contains("txt_shield_time  \"59m", shows[1]);
 		Assert.Contains("[click ui/shields/btn_close]", shows[1]);
 		Assert.DoesNotContain("shields", shows[2]);

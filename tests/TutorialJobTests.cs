@@ -38,7 +38,7 @@ public class TutorialJobTests : GameRun
 
 		var next = Play("show\nclick ui/spoken_head/dark\ntap island/Inn/building\nclick ui/buildings/btn_tavern\n" +
 			"click ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/btn_close\nframes 30\nshow");
-		var shows = next.Split("\nui\n");
+		var shows = Shows(next);
 		Assert.Contains("txt_msg  \"Наймите солдата в таверне.\"", shows[1]);
 		Assert.DoesNotContain("btn_battle", shows[1]);
 		Assert.Contains("txt_msg  \"Отлично! Теперь в бой.\"", shows[2]);
@@ -52,7 +52,7 @@ public class TutorialJobTests : GameRun
 		Get("tutorial/set/PlayerName");
 		var log = Play("show\ntype ui/player_name/edit_box\nclick ui/player_name/btn_ok\nshow\n" +
 			"type ui/player_name/edit_box Captain \"Flint\" Jr\nclick ui/player_name/btn_ok\nframes 30\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		Assert.Contains("edit_box  input=\"" + Player + "\"", shows[1]);
 		Assert.Contains("edit_box  input=\"\"", shows[2]);
 		Assert.DoesNotContain("player_name", shows[3]);
@@ -66,7 +66,7 @@ public class TutorialJobTests : GameRun
 	{
 		Get("tutorial/set/Hero");
 		var log = Play("show\nclick ui/choise_hero/btn_play_bar_king\nframes 30\nshow\nclick ui/choise_hero/btn_play_lychnica\nframes 30\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		Assert.Contains("txt_name1  \"Лучница\"", shows[1]);
 		Assert.Contains("txt_msg  \"Выберите героя.\"", shows[1]);
 		Assert.Contains("400 Bad Request http://127.0.0.1:" + _port + "/inn/buy/1?", log);
@@ -85,7 +85,7 @@ public class TutorialJobTests : GameRun
 		Get("tutorial/set/-");
 		var log = Play("show\nclick ui/spoken_head/dark\nclick ui/island/btn_hero\nclick ui/choice_captain/content/item(Clone)/btn_ship\nshow\n" +
 			"click ui/spoken_head/dark\nshow\nclick ui/spoken_head/dark\nframes 30");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		Assert.Contains("txt_msg  \"Корабль готов. Нажмите на него, чтобы выбрать команду.\"", shows[1]);
 		Assert.Contains("txt_msg  \"Посадите бойцов на корабль.\"", shows[2]);
 		Assert.Contains("filter_units  toggle=on", shows[2]);
@@ -94,7 +94,7 @@ public class TutorialJobTests : GameRun
 		Assert.Contains("{\"Key\":\"TutorShip\",\"Value\":\"1\"}", Get("user/prefs").ToJsonString());
 
 		var next = Play("show\nclick ui/spoken_head/dark\nframes 30\nshow");
-		shows = next.Split("\nui\n");
+		shows = Shows(next);
 		Assert.Contains("txt_msg  \"Больше солдат — сильнее команда.\"", shows[1]);
 		Assert.DoesNotContain("spoken_head", shows[2]);
 		Assert.Contains("{\"Key\":\"TutorReqruit\",\"Value\":\"1\"}", Get("user/prefs").ToJsonString());

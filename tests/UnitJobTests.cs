@@ -31,7 +31,7 @@ public class UnitJobTests : GameRun
 	{
 		var log = Play("tap island/Camp/building\nclick ui/buildings/btn_all_units\nclick ui/units/scroller/content/item(Clone)/btn_info\nshow\n" +
 			"click ui/unit_info/btn_delete\nframes 20\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		Assert.Contains("big_pic  image:archer_info", shows[1]);
 		Assert.Contains("txt_expa_val  \"0/100\"", shows[1]);
 		Assert.DoesNotContain("image:archer", shows[2]);
@@ -46,7 +46,7 @@ public class UnitJobTests : GameRun
 		var log = Play("click ui/island/btn_hero\nshow\nclick ui/choice_captain/content/item(Clone)#3/btn_buy_gold\nclick ui/choice_captain/content/item(Clone)#2/btn_resurrect\n" +
 			"frames 10\nclick ui/choice_captain/content/item(Clone)/btn_lv_up\nshow\nclick ui/ability_up/btn_back\n" +
 			"click ui/choice_captain/content/item(Clone)/btn_ship\nclick ui/map_ship/btn_close\nclick ui/choice_captain/content/item(Clone)/btn_shop\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		// Owned heroes first (the dead one with its revive price), then the hero on sale.
 		Assert.Matches("(?s)bar_king_result.*boec_result.*btn_resurrect.*txt_real  \"5\".*lychnica_result.*btn_buy_gold.*txt_gold  \"500\"", shows[1]);
 		Assert.Contains("txt_points  \"4\"", shows[2]);
@@ -67,7 +67,7 @@ public class UnitJobTests : GameRun
 		var log = Play("click ui/island/btn_hero\nclick ui/choice_captain/content/item(Clone)/btn_eq_item0\nshow\n" +
 			"click ui/choice_captain/inventory/scroller/content/item(Clone)\nframes 10\nclick ui/choice_captain/content/item(Clone)/btn_info\n" +
 			"click ui/unit_info/equip/btn_eq_item2\nclick ui/unit_info/inventory/content/item(Clone)\nframes 10\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		// The slot's list: the empty cell that takes the item off, then the free blade the hero's level allows.
 		Assert.Matches("(?s)inventory.*icon  image:MainHand.*icon  image:poison_blade", shows[1]);
 		Assert.Matches("(?s)btn_eq_item0[^\n]*\n *icon  image:MainHand.*btn_eq_item2[^\n]*\n *icon  image:Armor", shows[2]);
@@ -80,7 +80,7 @@ public class UnitJobTests : GameRun
 	public void TheSmithyAsksBeforeADuplicateAndSellsIt()
 	{
 		var log = Play("tap island/Smithy/building\nclick ui/buildings/btn_smithy\nshow\nclick ui/shop/btn_buy_real\nshow\nclick ui/confirm/btn_yes\nframes 20");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		Assert.Contains("txt_sel_name  \"" + Lang["equip_poison_blade"] + "\"", shows[1]);
 		Assert.Contains("txt_real  \"20\"", shows[1]);
 		Assert.Contains("\"" + Lang["confirm_buy_same_equip"] + "\"", shows[2]);
@@ -93,7 +93,7 @@ public class UnitJobTests : GameRun
 	{
 		var log = Play("click ui/island/btn_inventory\nclick ui/inventory/content/item(Clone)\nshow\nclick ui/inventory/popup/btn_sell\n" +
 			"click ui/confirm/btn_yes\nframes 20\nclick ui/inventory/btn_buy\nclick ui/inventory/resize/btn_yes\nframes 20\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		Assert.Contains("txt_name  \"" + Lang["equip_wooden_shield"] + "\"", shows[1]);
 		Assert.Contains("txt_price  \"30\"", shows[1]);
 		Assert.Contains("txt_capacity  \"1/15\"", shows[2]);
@@ -109,7 +109,7 @@ public class UnitJobTests : GameRun
 		var log = Play("tap island/Armory/building\nclick ui/buildings/btn_armory\nshow\nclick ui/armory/btn_close\ntap island/Armory/building\n" +
 			"click ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_real_upgrade\nframes 20\nclick ui/upgrade/btn_close\ntap island/Armory/building\n" +
 			"click ui/buildings/btn_armory\nclick ui/armory/btn_up\nframes 20\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		Assert.Contains("btn_up_grey\n      gold  image:gold\n      txt_price_gold  \"300\"", shows[1]);
 		Assert.DoesNotContain("[click ui/armory/btn_up]", shows[1]);
 		Assert.Contains("icon  image:cannon2", shows[2]);
@@ -124,7 +124,7 @@ public class UnitJobTests : GameRun
 		var log = Play("tap island/VooDoo/building\nclick ui/buildings/btn_unit_up\nclick ui/voodoo_units/expa1\nclick ui/voodoo_units/popup_buy/btn_max\nshow\n" +
 			"click ui/voodoo_units/popup_buy/btn_buy\nframes 20\nclick ui/voodoo_units/expa1\nclick ui/voodoo_units/content/item(Clone)#3/btn_flask1\n" +
 			"click ui/voodoo_units/content/item(Clone)#3/btn_flask1\nframes 20\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		Assert.Contains("txt_counter  \"3\"", shows[1]);
 		Assert.Contains("txt_skull  \"15\"", shows[1]);
 		// The cap is reached, so the second tap opens no purchase.
@@ -146,7 +146,7 @@ public class UnitJobTests : GameRun
 		var log = Play("click ui/island/btn_hero\nclick ui/choice_captain/content/item(Clone)/btn_lv_up\nclick ui/ability_up/content/abilities(Clone)/btn_up\n" +
 			"click ui/ability_up/btn_back\nshow\nclick ui/choice_captain/content/item(Clone)/btn_lv_up\nclick ui/ability_up/content/abilities(Clone)/btn_up\n" +
 			"click ui/ability_up/btn_up_gold\nframes 20\nshow\nclick ui/ability_up/btn_up_skull\nframes 20\nshow");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		// Leaving gives back the pending points; a level costs 1 + level / 2.
 		Assert.Contains("txt_lv_up_points  \"4\"", shows[1]);
 		Assert.Matches("txt_points  \"2\"(?s).*txt_level  \"3\"", shows[2]);
@@ -164,7 +164,7 @@ public class UnitJobTests : GameRun
 		var log = Play("tap island/Inn/building\nclick ui/buildings/btn_tavern\n" + buy + "show\nclick ui/tavern/btn_close\n" +
 			"tap island/Smithy/building\nclick ui/buildings/btn_smithy\nclick ui/shop/btn_buy_real\nclick ui/confirm/btn_yes\nclick ui/shop/btn_close\n" +
 			"click ui/island/btn_inventory\n" + grow + grow + grow + grow + "show");
-		var shows = log.Split("\nui\n");
+		var shows = Shows(log);
 		// Eight soldiers fill the camp; the sixth hire is refused with no charge.
 		Assert.Contains("txt_message  \"" + Lang["inn_overflow_message"] + "\"", shows[1]);
 		Assert.Equal(8, Get("user/units")["Units"].AsArray().Count(u => (int)u["Unit"] > 9));
