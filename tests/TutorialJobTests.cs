@@ -35,6 +35,7 @@ public class TutorialJobTests : GameRun
 		Assert.Contains("txt_wood_val  \"800\"", reward);
 		Assert.Contains("txt_skull_val  \"50\"", reward);
 		Assert.Contains("\"Tutor\":\"Recruit\"", Get("user").ToJsonString());
+		Assert.StartsWith("{\"Wood\":800,\"Stone\":700,\"Gold\":1100,\"Real\":50,", Get("user/res").ToJsonString());
 
 		var next = Play("show\nclick ui/spoken_head/dark\ntap island/Inn/building\nclick ui/buildings/btn_tavern\n" +
 			"click ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/content/item(Clone)/btn_buy\nframes 30\nclick ui/tavern/btn_close\nframes 30\nshow");
@@ -60,21 +61,19 @@ public class TutorialJobTests : GameRun
 		Assert.Contains("\"Name\":\"Captain_\\u0027Flint\\u0027_Jr\"", Get("user").ToJsonString());
 	}
 
-	// The first battle's hero is owned already, so the server refuses it and the screen stays.
+	// Each of the three heroes can be chosen, the first battle's hero being none of them.
 	[Fact]
 	public void TheChosenStartingHeroIsBoughtWithItsAbilities()
 	{
 		Get("tutorial/set/Hero");
-		var log = Play("show\nclick ui/choise_hero/btn_play_bar_king\nframes 30\nshow\nclick ui/choise_hero/btn_play_lychnica\nframes 30\nshow");
+		var log = Play("show\nclick ui/choise_hero/btn_play_bar_king\nframes 30\nshow");
 		var shows = Shows(log);
 		Assert.Contains("txt_name1  \"Лучница\"", shows[1]);
 		Assert.Contains("txt_msg  \"Выберите героя.\"", shows[1]);
-		Assert.Contains("400 Bad Request http://127.0.0.1:" + _port + "/inn/buy/1?", log);
-		Assert.Contains("choise_hero", shows[2]);
-		Assert.DoesNotContain("choise_hero", shows[3]);
-		Assert.Contains("player_name", shows[3]);
-		Assert.Contains("{\"ID\":2,\"Unit\":4,", Get("user/units").ToJsonString());
-		Assert.Contains("{\"UserUnit\":2,\"Ability\":1111},{\"UserUnit\":2,\"Ability\":1121}", Get("user/heroabilities").ToJsonString());
+		Assert.DoesNotContain("choise_hero", shows[2]);
+		Assert.Contains("player_name", shows[2]);
+		Assert.Contains("{\"ID\":2,\"Unit\":1,", Get("user/units").ToJsonString());
+		Assert.Contains("{\"UserUnit\":2,\"Ability\":1011},{\"UserUnit\":2,\"Ability\":1021}", Get("user/heroabilities").ToJsonString());
 	}
 
 	// After the main tutorial the ship one shows the crew, then the supports; once done it is kept in
@@ -86,7 +85,7 @@ public class TutorialJobTests : GameRun
 		var log = Play("show\nclick ui/spoken_head/dark\nclick ui/island/btn_hero\nclick ui/choice_captain/content/item(Clone)/btn_ship\nshow\n" +
 			"click ui/spoken_head/dark\nshow\nclick ui/spoken_head/dark\nframes 30");
 		var shows = Shows(log);
-		Assert.Contains("txt_msg  \"Корабль готов. Нажмите на него, чтобы выбрать команду.\"", shows[1]);
+		Assert.Contains("txt_msg  \"Корабль готов. Нажмите на героев и выберите корабль героя, чтобы собрать команду.\"", shows[1]);
 		Assert.Contains("txt_msg  \"Посадите бойцов на корабль.\"", shows[2]);
 		Assert.Contains("filter_units  toggle=on", shows[2]);
 		Assert.Contains("txt_msg  \"Добавьте поддержку на корабль.\"", shows[3]);

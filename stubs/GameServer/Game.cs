@@ -16,6 +16,7 @@ namespace GameServer
         private readonly JsonNode _store;
         private readonly JsonNode _newPlayer;
         private readonly JsonNode _seasonedPlayer;
+        private readonly JsonArray _tutorial;
         private readonly Dictionary<string, string> _lang;
         private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
         private readonly List<(string[] Pattern, Func<Player, string[], JsonNode> Handler)> _routes = new List<(string[], Func<Player, string[], JsonNode>)>();
@@ -33,6 +34,7 @@ namespace GameServer
             _store = Read("store.json");
             _newPlayer = Read("player/new.json");
             _seasonedPlayer = Read("player/seasoned.json");
+            _tutorial = Read("tutorial.json").Arr("Main");
             _lang = Directory.GetFiles(Path.Combine(dir, "lang"), "*.json").ToDictionary(Path.GetFileNameWithoutExtension, File.ReadAllText);
             if (seasonedPlayerId != null)
                 _seasonedDevice = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes("BriveLio" + seasonedPlayerId)));
@@ -138,6 +140,13 @@ namespace GameServer
             });
             Route("tutorial/set/*", (p, a) =>
             {
+                // The steps passed since the one saved last give the rewards that the game's tutorial script adds on the client.
+                var steps = _tutorial.Select(x => x.Str("Name")).ToList();
+                var from = steps.IndexOf(p.User.Str("Tutor"));
+                var to = a[0] == "-" ? steps.Count : steps.IndexOf(a[0]);
+                foreach (var reward in _tutorial.Take(to).Skip(from < 0 ? steps.Count : from).Where(x => x["Actions"] != null).SelectMany(x => x.Arr("Actions")).Where(x => x.Str("Type") == "Reward"))
+                    foreach (var k in Res3.Append("Real"))
+                        p.Add(k, reward.Int(k));
                 p.User["Tutor"] = a[0];
                 return null;
             });
