@@ -115,6 +115,10 @@ class InfoWindow : GuiScreen
         {
             ShowPort();
         }
+        else if (_showTag == "ship")
+        {
+            Ship.SetActive(true);
+        }
     }
 
     void HideAllRightWindows()

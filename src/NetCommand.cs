@@ -1,3 +1,4 @@
+using System.Collections;
 using utils;
 
 /// <summary>
@@ -25,7 +26,7 @@ internal abstract class NetCommand
     public void SendRequest()
     {
         if (NeedLock)
-            ScreenManager.Instance.SwitchScreen("waiting server");
+            Net.MonoObject.StartCoroutine(Lock());
         Net.Request(GetUrl(), OnComplete, string.Empty, () =>
         {
             Unlock();
@@ -47,6 +48,17 @@ internal abstract class NetCommand
     public virtual void OnError(string error)
     {
         Undo();
+    }
+
+    /// <summary>
+    /// Opens the "waiting" screen a frame later, once the caller has closed or switched its own screen,
+    /// unless the answer came first.
+    /// </summary>
+    private IEnumerator Lock()
+    {
+        yield return null;
+        if (!IsComplete && !IsFailed)
+            ScreenManager.Instance.SwitchScreen("waiting server");
     }
 
     private void Unlock()

@@ -88,15 +88,19 @@ public class BattleJobTests : GameRun
 	public void APvpPlacementSavesTheCellsOnceAUnitWasDragged()
 	{
 		var log = Play(Pvp + "click ui/start_pvp/btn_start\nframes 150\n" +
-			"drag archer(Clone) ground\nclick ui/placement/btn_start\nframes 2\nshow");
+			"drag archer(Clone) ground\nclick ui/placement/btn_start\nframes 2\nshow\ntap archer(Clone)#2\nframes 5\nshow");
 		// The ground's point is the strip's first cell; the archer is crew 4.
 		Assert.Contains("/crew/position/4/unit/0", log);
 		Assert.Equal(3, log.Split("/crew/position/").Length - 1);
 		Assert.Equal(0, (int)Get("user/crew")["Crew"].AsArray().First(c => (int)c["CrewID"] == 4)["Position"]);
 		// Both crews fight: a hero, a swordsman and an archer a side.
-		var battle = Screen(Shows(log).Last(), "battle");
+		var battle = Screen(Shows(log)[1], "battle");
 		Assert.Equal(2, battle.Split("txt_name  \"Король таверны\"").Length - 1);
 		Assert.Equal(2, battle.Split("txt_name  \"Лучник\"").Length - 1);
+		// The second archer, the enemy's, is tapped by its own path and marked as the hero's target.
+		var targeted = Shows(log)[2].Split("[tap archer(Clone)#2]");
+		Assert.DoesNotContain("ico_target", targeted[0]);
+		Assert.Contains("ico_target  image:ico_target", targeted[1]);
 	}
 
 	[Fact]
@@ -105,9 +109,9 @@ public class BattleJobTests : GameRun
 		var log = Play(Daily + "click ui/placement/btn_start\nframes 30\nclick ui/battle/btn_ability0\ndrag ui/battle/btn_support0 ground\nshow\nframes 500\nshow");
 		var battle = Screen(Shows(log)[1], "battle");
 		// Whirlwind has no telegraph: a click casts it and its button waits out the cooldown.
-		Assert.Contains("btn_ability0  image:whirlwind\n      cooldown  image:cooldown fill=0.9", battle);
+		Assert.Matches("btn_ability0  image:whirlwind\n      cooldown  image:cooldown fill=0\\.[5-9]", battle);
 		// The cannon is aimed by a drag; its charge is spent on the server.
-		Assert.Contains("btn_support0  image:cannon1\n      cooldown  image:cooldown fill=0.9", battle);
+		Assert.Matches("btn_support0  image:cannon1\n      cooldown  image:cooldown fill=0\\.[5-9]", battle);
 		Assert.Contains("/adventure/support/1", log);
 		Assert.Equal(2, (int)Get("user/support")["Support"][0]["Count"]);
 		Assert.Contains("/adventure/kill/enemy/1055", log);

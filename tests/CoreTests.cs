@@ -112,12 +112,14 @@ public class CoreTests
         public override void Undo() { _log.Add("undo " + _name); }
     }
 
-    // A loopback server that records each URL and fails the paths starting with /fail.
-    private sealed class Listener : IDisposable
+    // A loopback server that records each URL and fails the paths starting with /fail; while Hold is
+    // set, the answers wait.
+    internal sealed class Listener : IDisposable
     {
         private readonly HttpListener _http = new HttpListener();
         public readonly List<string> Urls = new List<string>();
         public readonly string Url;
+        public volatile bool Hold;
 
         public Listener()
         {
@@ -135,6 +137,8 @@ public class CoreTests
                 while (true)
                 {
                     var ctx = _http.GetContext();
+                    while (Hold)
+                        Thread.Sleep(5);
                     Urls.Add(ctx.Request.RawUrl);
                     ctx.Response.StatusCode = ctx.Request.RawUrl.StartsWith("/fail") ? 500 : 200;
                     ctx.Response.Close(Encoding.UTF8.GetBytes("{\"Time\":\"5\"}"), false);

@@ -126,6 +126,8 @@ public class IslandJobTests : GameRun
 	{
 		var shows = Shows(Play("click ui/island/btn_build\nshow\nclick ui/townhall/Quarry\nshow\nclick ui/speed_up/btn_close\nclick ui/townhall/Sawmill\nshow"));
 		Assert.Contains("Quarry  [click ui/townhall/Quarry]\n      icon  image:quarry1\n      panel\n        txt_level  \"1\"", shows[1]);
+		Assert.Contains("Castle  [click ui/townhall/Castle]\n      icon  image:castle0", shows[1]);
+		Assert.Contains("Barracks  [click ui/townhall/Barracks]\n      icon  image:barracks1", shows[1]);
 		Assert.Matches("speed_up\n    txt_speed  \"\\d+\"", shows[2]);
 		Assert.Contains("txt_level  \"Улучшение до уровня 3\"", shows[3]);
 		Assert.DoesNotContain("speed_up", shows[3]);
@@ -200,7 +202,8 @@ public class IslandJobTests : GameRun
 		UM_InAppPurchaseManager.TestPaid = true;
 		item.HostClick();
 		Assert.Equal(1350, DataStorage.UserRes.Real);
-		Assert.NotNull(TextRenderer.Find("ui/waiting"));
+		// The waiting screen opens in the next frame and closes with the answer.
+		Host.Frames(1);
 		for (var i = 0; i < 300 && TextRenderer.Find("ui/waiting") != null; i++)
 			Host.Frames(1);
 		Assert.Null(TextRenderer.Find("ui/waiting"));

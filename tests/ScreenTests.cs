@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 using UserData;
 using Xunit;
@@ -53,6 +54,45 @@ public class ScreenTests : IDisposable
 		Assert.NotSame(waiting, again);
 		Assert.False(again.Visible);
 		Assert.Equal(string.Empty, _ui.GetPrevScreen());
+	}
+
+	// A command that locks is sent at once, and the waiting screen follows a frame later, once the window
+	// that sent it has closed; it stays until the answer comes.
+	[Fact]
+	public void ALockingCommandWaitsBehindTheWaitingScreenOnceItsWindowHasClosed()
+	{
+		using var server = new CoreTests.Listener { Hold = true };
+		Net.BaseUrl = server.Url;
+		Net.MonoObject = _ui;
+		_ui.SwitchScreen("choice_adventure");
+		MessagesController.ShowConfirm("sure?", null);
+		var cmd = new LockingCmd();
+		cmd.DoIt();
+		_ui.MoveScreenBack();
+		Engine.Frame();
+		Assert.Equal("waiting", _ui.GetCurScreen().name);
+
+		server.Hold = false;
+		for (var i = 0; i < 1000 && !cmd.IsComplete; i++)
+		{
+			Engine.Frame();
+			Thread.Sleep(5);
+		}
+		Assert.True(cmd.IsComplete);
+		Assert.Equal("choice_adventure", _ui.GetCurScreen().name);
+	}
+
+	private class LockingCmd : NetCommand
+	{
+		public LockingCmd()
+		{
+			NeedLock = true;
+		}
+
+		public override string GetUrl()
+		{
+			return "lock";
+		}
 	}
 
 	[Fact]

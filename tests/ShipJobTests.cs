@@ -131,9 +131,10 @@ public class ShipJobTests : GameRun
 	[Fact]
 	public void TheInfoWindowOpensSkinsAndSellsAllButTheLastShip()
 	{
-		var shows = Shows(Play("tap island/ship1/building\nclick ui/buildings/btn_info\nclick ui/info/btn_skin\nshow\nclick ui/ship_skins/btn_close\n" +
-			"tap island/ship1/building\nclick ui/buildings/btn_info\nclick ui/info/btn_sell\nshow\nclick ui/confirm/btn_yes\nframes 30\nshow\n" +
-			"tap island/ship0/building\nclick ui/buildings/btn_info\nclick ui/info/btn_sell\nclick ui/confirm/btn_yes\nframes 30\nshow"));
+		var shows = Shows(Play("tap island/ship1/building\nclick ui/buildings/btn_info\nclick ui/info/ship/btn_skin\nshow\nclick ui/ship_skins/btn_close\n" +
+			"tap island/ship1/building\nclick ui/buildings/btn_info\nclick ui/info/ship/btn_sell\nshow\nclick ui/confirm/btn_yes\nframes 30\nshow\n" +
+			"tap island/ship0/building\nclick ui/buildings/btn_info\nclick ui/info/ship/btn_sell\nclick ui/confirm/btn_yes\nframes 30\nshow\n" +
+			"click ui/info/btn_close\ntap island/Main/building\nclick ui/buildings/btn_info\nshow"));
 		Assert.Contains("[click ui/ship_skins/btn_close]", shows[1]);
 		Assert.Contains("Text  \"Продать корабль?\"", shows[2]);
 		// Half of the brig's 2000 gold.
@@ -142,5 +143,8 @@ public class ShipJobTests : GameRun
 		Assert.Contains("Net error: 400 Bad Request http://127.0.0.1:" + _port + "/port/sell/1", shows[3]);
 		Assert.Contains("[tap island/ship0/sloop(Clone)]", shows[4]);
 		Assert.Single(Get("user/ships")["Ships"].AsArray());
+		// Only a berth's info offers them.
+		Assert.Contains("txt_name  \"Ратуша\"", Screen(shows[5], "info"));
+		Assert.DoesNotContain("btn_s", Screen(shows[5], "info"));
 	}
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -17,9 +18,13 @@ public class SocialJobTests : GameRun
 	[Fact]
 	public void ObjectivesPayTheirRewardAndResetOnlyWhenTheTimerAllows()
 	{
-		var log = Play("click ui/island/btn_achiev\nclick ui/achiev/content/item(Clone)/btn_reward\nframes 20\nshow\n" +
+		var log = Play("click ui/island/btn_achiev\nshow\nclick ui/achiev/content/item(Clone)/btn_reward\nframes 20\nshow\n" +
 			"click ui/achiev/content/item(Clone)/btn_delete\nframes 20\nshow\nclick ui/achiev/content/item(Clone)/btn_delete");
-		var shows = Shows(log);
+		var shows = Shows(log).Skip(1).ToArray();
+		// A done objective marks its button on the island and its row.
+		Assert.Contains("btn_achiev  [click ui/island/btn_achiev]\n      ico_notification  image:notification", shows[0]);
+		Assert.Contains("item(Clone)\n        bkg_done  image:bkg_done", shows[0]);
+		Assert.DoesNotContain("ico_notification", shows[1]);
 		// The done objective (a bow, second tier) gives way to the one the player lacks; points 2 + 2.
 		Assert.Contains("txt_achiev_points  \"4\"", shows[1]);
 		Assert.Contains("txt_achiev_count  \"0/3\"\n        ico_reward  image:wood", shows[1]);
@@ -40,6 +45,7 @@ public class SocialJobTests : GameRun
 		Assert.Contains("txt_skull_val  \"155\"", screen);
 		var done = screen.IndexOf("Победитель");
 		Assert.DoesNotContain("btn_reward", screen.Substring(done, screen.IndexOf("Охотник") - done));
+		Assert.Contains("pic_done  image:pic_done", screen.Substring(done, screen.IndexOf("Охотник") - done));
 		Assert.Contains("txt_num  \"2.\"\n        txt_name  \"Строитель\"", screen);
 		Assert.Contains("no button to click", log);
 		Assert.Contains("{\"Achievement\":1,\"Value\":3,\"Done\":true}", Get("user/achievements").ToJsonString());
@@ -60,7 +66,7 @@ public class SocialJobTests : GameRun
 	[Fact]
 	public void OptionsAndLanguageAreKeptForTheNextStart()
 	{
-		var first = Play("click ui/island/btn_options\nclick ui/option/options/btn_music_off\nclick ui/option/options/btn_effect_off\n" +
+		var first = Play("click ui/island/btn_options\nslide ui/option/options/slider_music 0\nslide ui/option/options/slider_sound 0\n" +
 			"click ui/option/options/btn_notification_off\nclick ui/option/options/btn_language\nclick ui/option/lang_popup/btn_lang_en\nframes 20\nshow\n" +
 			"click ui/option/options/btn_name\ntype ui/option/name_popup/edit_box Jack \"Sparrow\"\nclick ui/option/name_popup/btn_apply\n" +
 			"click ui/option/btn_close");

@@ -107,7 +107,7 @@ public class UnitJobTests : GameRun
 	public void TheArmoryUpgradesASupportOnceItsLevelAllows()
 	{
 		var log = Play("tap island/Armory/building\nclick ui/buildings/btn_armory\nshow\nclick ui/armory/btn_close\ntap island/Armory/building\n" +
-			"click ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_real_upgrade\nframes 20\nclick ui/upgrade/btn_close\ntap island/Armory/building\n" +
+			"click ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_real_upgrade\nframes 20\ntap island/Armory/building\n" +
 			"click ui/buildings/btn_armory\nclick ui/armory/btn_up\nframes 20\nshow");
 		var shows = Shows(log);
 		Assert.Contains("btn_up_grey\n      gold  image:gold\n      txt_price_gold  \"300\"", shows[1]);

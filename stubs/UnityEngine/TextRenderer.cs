@@ -1,4 +1,5 @@
 // Stands in for the screen: lists the active objects of the scene and what they show, as an indented tree.
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -13,28 +14,38 @@ namespace UnityEngine
         public static string Render()
         {
             var sb = new StringBuilder();
-            foreach (var root in Engine.Roots.Where(r => r.activeInHierarchy))
-                Write(sb, root.transform, root.name, 0);
+            foreach (var (root, name) in Named(Engine.Roots.Select(r => r.transform)))
+                Write(sb, root, name, 0);
             return sb.ToString();
         }
 
         // The active object at a path of names ("a/b/btn") from a scene root, or null. "name#2" is the second
-        // active child of that name, as Render prints it.
+        // active object of that name at its level, as Render prints it.
         public static GameObject Find(string path)
         {
-            var parts = path.Split('/');
-            foreach (var root in Engine.Roots.Where(r => r.activeInHierarchy && r.name == parts[0]))
+            var level = Engine.Roots.Select(r => r.transform);
+            Transform t = null;
+            foreach (var part in path.Split('/'))
             {
-                var t = root.transform;
-                for (var i = 1; t != null && i < parts.Length; i++)
-                {
-                    var name = parts[i].Split('#');
-                    var skip = name.Length > 1 ? int.Parse(name[1]) - 1 : 0;
-                    t = t.Cast<Transform>().Where(c => c.gameObject.activeSelf && c.name == name[0]).Skip(skip).FirstOrDefault();
-                }
-                if (t != null) return t.gameObject;
+                var name = part.Split('#');
+                var skip = name.Length > 1 ? int.Parse(name[1]) - 1 : 0;
+                t = level.Where(c => c.gameObject.activeSelf && c.name == name[0]).Skip(skip).FirstOrDefault();
+                if (t == null) return null;
+                level = t.Cast<Transform>();
             }
-            return null;
+            return t.gameObject;
+        }
+
+        // The active ones of these objects, each with its name in a path: "name#2" for the second of that name.
+        private static IEnumerable<(Transform, string)> Named(IEnumerable<Transform> level)
+        {
+            var seen = new Dictionary<string, int>();
+            foreach (var t in level.Where(t => t.gameObject.activeSelf))
+            {
+                int n;
+                seen[t.name] = n = seen.TryGetValue(t.name, out n) ? n + 1 : 1;
+                yield return (t, t.name + (n > 1 ? "#" + n : ""));
+            }
         }
 
         // Writes the object and its children; false when the subtree shows nothing, leaving sb as it was.
@@ -51,14 +62,8 @@ namespace UnityEngine
                 shows = true;
             }
             sb.AppendLine();
-            var seen = new System.Collections.Generic.Dictionary<string, int>();
-            foreach (Transform child in t)
-            {
-                if (!child.gameObject.activeSelf) continue;
-                int n;
-                seen[child.name] = n = seen.TryGetValue(child.name, out n) ? n + 1 : 1;
-                shows |= Write(sb, child, path + "/" + child.name + (n > 1 ? "#" + n : ""), depth + 1);
-            }
+            foreach (var (child, name) in Named(t.Cast<Transform>()))
+                shows |= Write(sb, child, path + "/" + name, depth + 1);
             if (!shows) sb.Length = start;
             return shows;
         }
