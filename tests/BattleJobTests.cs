@@ -42,7 +42,8 @@ public class BattleJobTests : GameRun
 	[Fact]
 	public void TheMapOpensTheInfoOfAnOpenIslandOnly()
 	{
-		var shows = Shows(Play(Battles + "click ui/choice_battle/bkg_adventure\nframes 100\nshow\ntap act/island4/model\nshow\ntap act/island3/model\nshow"));
+		var shows = Shows(Play(Battles + "click ui/choice_battle/bkg_adventure\nframes 100\nshow\ntap act/island4/model\nshow\ntap act/island3/model\nshow\n" +
+			"click ui/adv_info/btn_close\ntap act/island1/model\nshow"));
 		var map = Screen(shows[1], "adventure");
 		Assert.Contains("road  slider=0.1 of 0..1", map);
 		Assert.Contains("btn_ship1  [click ui/adventure/btn_ship1]\n      ico  image:brig\n      shadow  image:shadow", map);
@@ -52,6 +53,8 @@ public class BattleJobTests : GameRun
 		Assert.Equal(2, info.Split("icon  image:pirate").Length - 1);
 		Assert.Contains("txt_expa_val  \"+60\"", info);
 		Assert.Contains("icon  image:gold_reward\n        txt_val  \"x150\"", info);
+		// Island 1, won at the second tier, opens its third.
+		Assert.Contains("icon  image:pirate\n        shadow\n          txt_level  \"2\"", Screen(shows[4], "adv_info"));
 	}
 
 	[Fact]

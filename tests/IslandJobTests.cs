@@ -76,7 +76,7 @@ public class IslandJobTests : GameRun
 			"tap island/Sawmill/building\nclick ui/buildings/btn_info\nshow"));
 		Assert.Contains("txt_level  \"Уровень 2\"", shows[1]);
 		Assert.Contains("warehouse\n      txt_wood_val  \"4000\"\n      txt_stone_val  \"4000\"\n      txt_gold_val  \"4000\"", shows[1]);
-		Assert.Contains("production\n      res_icon  image:wood\n      txt_val  \"100 за цикл\"", shows[2]);
+		Assert.Contains("production\n      res_icon  image:wood\n      txt_val  \"100 за цикл\"\n      res_icon_capacity  image:wood\n      txt_val_capacity  \"1000\"", shows[2]);
 		Assert.DoesNotContain("warehouse", shows[2]);
 	}
 

@@ -79,8 +79,11 @@ public class UnitJobTests : GameRun
 	[Fact]
 	public void TheSmithyAsksBeforeADuplicateAndSellsIt()
 	{
-		var log = Play("tap island/Smithy/building\nclick ui/buildings/btn_smithy\nshow\nclick ui/shop/btn_buy_real\nshow\nclick ui/confirm/btn_yes\nframes 20");
+		var log = Play("tap island/Smithy/building\nclick ui/buildings/btn_smithy\nshow\nclick ui/shop/btn_buy_real\nshow\nclick ui/confirm/btn_yes\nframes 20\n" +
+			"click ui/shop/btn_close\ntap island/Smithy/building\nclick ui/buildings/btn_upgrade\nshow");
 		var shows = Shows(log);
+		// The armour that the smithy's next level unlocks.
+		Assert.Contains("smithy\n      content\n        item(Clone)  toggle=off [click ui/upgrade/smithy/content/item(Clone)]\n          icon  image:leather_armor", shows[3]);
 		Assert.Contains("txt_sel_name  \"" + Lang["equip_poison_blade"] + "\"", shows[1]);
 		Assert.Contains("txt_real  \"20\"", shows[1]);
 		Assert.Contains("\"" + Lang["confirm_buy_same_equip"] + "\"", shows[2]);

@@ -125,7 +125,7 @@ namespace GameServer
                 {
                     ["Mode"] = "pvpa", ["Ship"] = p.Data["PvpShip"].DeepClone(),
                     ["Enemies"] = new JsonArray(o.Arr("Crew").Select(c => (JsonNode)new JsonObject { ["ID"] = c.Int("CrewID"), ["Unit"] = c.Int("UnitID") }).ToArray()),
-                    ["Killed"] = new JsonArray()
+                    ["Killed"] = new JsonArray(), ["Fallen"] = new JsonArray()
                 };
                 return o;
             });
@@ -318,7 +318,7 @@ namespace GameServer
                 throw new GameError("no upgrade running");
             var next = NextBuilding(p, a[0]);
             foreach (var k in Res3)
-                p.Inc(p.Res, k, next.Int(k + "Cost"));
+                p.Add(k, next.Int(k + "Cost"));
             b["Timer"] = 0;
             return Out("UserRes", p.Res);
         }
@@ -745,7 +745,7 @@ namespace GameServer
         {
             return p.Data["Battle"] ??= new JsonObject
             {
-                ["Mode"] = mode, ["Ship"] = p.List("Ships")[0].Int("ID"), ["Enemies"] = new JsonArray(), ["Killed"] = new JsonArray()
+                ["Mode"] = mode, ["Ship"] = p.List("Ships")[0].Int("ID"), ["Enemies"] = new JsonArray(), ["Killed"] = new JsonArray(), ["Fallen"] = new JsonArray()
             };
         }
 
@@ -771,6 +771,7 @@ namespace GameServer
                 var m = p.UnitModel(u);
                 u["Cadaver"] = true;
                 u["ResTimer"] = m.Int("ResTimer") > 0 ? _now + m.Int("ResTimer") : 0;
+                battle.Arr("Fallen").Add(id);
                 return null;
             }
             if (battle.Arr("Enemies").Count == 0 && a[0] == "adventure")
@@ -791,7 +792,7 @@ namespace GameServer
 
         /// <summary>
         /// The battle is won when every enemy was reported killed. A win pays the tier's rewards (or
-        /// the opponent's), a lost battle sends the ship for repair. Living crew gets the experience.
+        /// the opponent's), a lost battle sends the ship for repair. The crew that was alive when it began gets the experience.
         /// </summary>
         private JsonNode Finish(Player p, string[] a)
         {
@@ -863,7 +864,7 @@ namespace GameServer
             else
                 ship["Timer"] = _now + _t.ShipExp(ship.Int("Ship"), ship.Int("Level")).Int("RepairTime");
             var crew = p.List("Crew").Where(c => c.Str("Type") == "Unit" && c.Int("UserShip") == ship.Int("ID")).Select(c => p.Unit(c.Int("CrewID"))).ToList();
-            foreach (var u in crew.Where(u => !u.Bool("Cadaver")))
+            foreach (var u in crew.Where(u => !u.Bool("Cadaver") || battle.Arr("Fallen").Any(f => (int)f == u.Int("ID"))))
                 p.GiveExp(u, exp);
             p.Inc(p.User, "Experience", exp);
             p.Data.Remove("Battle");
