@@ -92,7 +92,13 @@ public class SocialJobTests : GameRun
 		game.BeginOutputReadLine();
 		game.StandardInput.Write(Start + "click ui/island/btn_chat\n");
 		game.StandardInput.Flush();
-		for (var i = 0; i < 200 && !output.ToString().Contains("<<<<< {\"login\":1}"); i++)
+		// The output grows on another thread, so it is read under its lock.
+		bool LoggedIn()
+		{
+			lock (output)
+				return output.ToString().Contains("<<<<< {\"login\":1}");
+		}
+		for (var i = 0; i < 200 && !LoggedIn(); i++)
 			Thread.Sleep(50);
 		using (var other = Join())
 		{
