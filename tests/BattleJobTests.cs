@@ -97,11 +97,12 @@ public class BattleJobTests : GameRun
 		Assert.Equal(3, log.Split("/crew/position/").Length - 1);
 		Assert.Equal(0, (int)Get("user/crew")["Crew"].AsArray().First(c => (int)c["CrewID"] == 4)["Position"]);
 		// Both crews fight: a hero, a swordsman and an archer a side.
-		var battle = Screen(Shows(log)[1], "battle");
+		var shows = Shows(log);
+		var battle = Screen(shows[1], "battle");
 		Assert.Equal(2, battle.Split("txt_name  \"Король таверны\"").Length - 1);
 		Assert.Equal(2, battle.Split("txt_name  \"Лучник\"").Length - 1);
 		// The second archer, the enemy's, is tapped by its own path and marked as the hero's target.
-		var targeted = Shows(log)[2].Split("[tap archer(Clone)#2]");
+		var targeted = shows[2].Split("[tap archer(Clone)#2]");
 		Assert.DoesNotContain("ico_target", targeted[0]);
 		Assert.Contains("ico_target  image:ico_target", targeted[1]);
 	}
