@@ -42,8 +42,7 @@ public class BattleJobTests : GameRun
 	[Fact]
 	public void TheMapOpensTheInfoOfAnOpenIslandOnly()
 	{
-		var shows = Shows(Play(Battles + "click ui/choice_battle/bkg_adventure\nframes 100\nshow\ntap act/island4/model\nshow\ntap act/island3/model\nshow\n" +
-			"click ui/adv_info/btn_close\ntap act/island1/model\nshow"));
+		var shows = Shows(Play(Battles + "click ui/choice_battle/bkg_adventure\nframes 100\nshow\ntap act/island4/model\nshow\ntap act/island3/model\nshow"));
 		var map = Screen(shows[1], "adventure");
 		Assert.Contains("road  slider=0.1 of 0..1", map);
 		Assert.Contains("btn_ship1  [click ui/adventure/btn_ship1]\n      ico  image:brig\n      shadow  image:shadow", map);
@@ -53,8 +52,18 @@ public class BattleJobTests : GameRun
 		Assert.Equal(2, info.Split("icon  image:pirate").Length - 1);
 		Assert.Contains("txt_expa_val  \"+60\"", info);
 		Assert.Contains("icon  image:gold_reward\n        txt_val  \"x150\"", info);
-		// Island 1, won at the second tier, opens its third.
-		Assert.Contains("icon  image:pirate\n        shadow\n          txt_level  \"2\"", Screen(shows[4], "adv_info"));
+	}
+
+	// A normal island's second tier is the one that repeats: won at its first, island 1 opens the second, and won
+	// there the map opens the second again.
+	[Fact]
+	public void AnIslandWonAtItsRepeatTierOpensThatTierAgain()
+	{
+		var shows = Shows(Play(Battles + "click ui/choice_battle/bkg_adventure\nframes 100\ntap act/island1/model\nshow\nclick ui/adv_info/btn_start\n" + Ship + "click ui/placement/btn_start\nframes 1500\nshow\n" +
+			"click ui/result/btn_map\nframes 100\ntap act/island1/model\nshow"));
+		Assert.Contains("txt_expa_val  \"+40\"", Screen(shows[1], "adv_info"));
+		Assert.Contains("win  image:win", shows[2]);
+		Assert.Contains("txt_expa_val  \"+40\"", Screen(shows[3], "adv_info"));
 	}
 
 	[Fact]

@@ -806,6 +806,7 @@ namespace GameServer
             {
                 var r = p.Data["Pvp"]?["Reward"];
                 var div = _t.Row("divisions", prog.Int("Division"));
+                var before = prog.Int("Rating");
                 p.Inc(p.Stats, "PvpaAttacks");
                 if (win && r != null)
                 {
@@ -818,6 +819,7 @@ namespace GameServer
                 else if (r != null)
                     prog["Rating"] = Math.Max(0, prog.Int("Rating") - r.Int("LoseRating"));
                 prog["Division"] = _t.Rows("divisions").FirstOrDefault(d => d.Int("PointsMin") <= prog.Int("Rating") && prog.Int("Rating") <= d.Int("PointsMax"))?.Int("ID") ?? prog.Int("Division");
+                p.Data["RatingChange"] = prog.Int("Rating") - before;
             }
             else if (win)
             {
@@ -830,12 +832,15 @@ namespace GameServer
                     else
                         p.Add(r.Str("Type"), r.Int("Value"));
                 }
+                var adv = _t.Row("adventures", id);
+                // The map opens the tier after the record and a win's repeat plays Second (a boss's Fourth) again,
+                // so the record stays one below it.
+                stars = Stars[Math.Min(Array.IndexOf(Stars, stars), adv.Str("Type") == "Boss" ? 3 : 1)];
                 won = p.List("Adventures").ById(id, "Adventure");
                 if (won == null)
                     p.List("Adventures").Add(won = new JsonObject { ["Adventure"] = id, ["Stars"] = stars });
                 else if (Array.IndexOf(Stars, stars) > Array.IndexOf(Stars, won.Str("Stars")))
                     won["Stars"] = stars;
-                var adv = _t.Row("adventures", id);
                 if (adv.Int("Act") == prog.Int("Act") && adv.Int("Island") == prog.Int("Island"))
                 {
                     var sameAct = _t.Rows("adventures").Any(x => x.Int("Act") == prog.Int("Act") && x.Int("Island") == prog.Int("Island") + 1);
@@ -938,7 +943,8 @@ namespace GameServer
                 .Append(me).OrderByDescending(x => x.Int("Rating")).ToList();
             foreach (var r in rows)
             {
-                r["Change"] = 0;
+                // The opponents play no battles here; the player's row shows what its last PvP battle made.
+                r["Change"] = r == me ? p.Data.Int("RatingChange") : 0;
                 r["Clan"] = string.Empty;
                 r["Siege"] = 0;
             }
