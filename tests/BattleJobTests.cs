@@ -18,7 +18,7 @@ public class BattleJobTests : GameRun
 	private const string Event = Battles + "click ui/choice_battle/bkg_battle\nclick ui/choice_event/daily0\nclick ui/adv_info/btn_start\n";
 	private const string Daily = Event + Ship;
 	// A PvP search with the first ship, up to the first opponent.
-	private const string Pvp = Battles + "click ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\n" + Ship;
+	internal const string Pvp = Battles + "click ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\n" + Ship;
 
 	public BattleJobTests() : base("captain")
 	{

@@ -56,8 +56,7 @@ public class SocialJobTests : GameRun
 	public void RatingListsPlayersByRatingUnderTheLeagueHeader()
 	{
 		// A PvP battle left at once is lost: the player's row shows the rating it cost.
-		var log = Play("click ui/island/btn_battle\nclick ui/choice_battle/bkg_pvp\nclick ui/choice_pvp/apvp\nclick ui/choiсe_ship/content/item(Clone)/btn_start\nframes 150\n" +
-			"click ui/start_pvp/btn_start\nframes 150\nclick ui/placement/btn_start\nclick ui/battle/btn_exit\nclick ui/confirm/btn_yes\nframes 100\nclick ui/result/btn_home\nframes 100\n" +
+		var log = Play(BattleJobTests.Pvp + "click ui/start_pvp/btn_start\nframes 150\nclick ui/placement/btn_start\nclick ui/battle/btn_exit\nclick ui/confirm/btn_yes\nframes 100\nclick ui/result/btn_home\nframes 100\n" +
 			"click ui/island/btn_rating\nframes 20\nshow");
 		var screen = log.Substring(log.IndexOf("\n  rating\n"));
 		Assert.Contains("txt_name_league  \"Морская лига Бронза\"", screen);
