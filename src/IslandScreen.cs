@@ -246,19 +246,18 @@ internal class IslandScreen : GuiScreen
 
         StaticData.BuildingModel model = HelperDataStorage.GetBuildinModel(StaticData.BuildingType.WareHouse);
 
-        // A missing warehouse model shows "max 0" in text, but the slider lines after it
-        // dereference model and would throw.
+        // A missing warehouse model shows "max 0" and empty sliders.
         _woodMax.text = "max " + (model != null ? model.CapacityWood : 0);
         _stoneMax.text = "max " + (model != null ? model.CapacityStone : 0);
         _goldMax.text = "max " + (model != null ? model.CapacityGold : 0);
 
-        _wood.maxValue = model.CapacityWood;
+        _wood.maxValue = model != null ? model.CapacityWood : 0;
         _wood.value = DataStorage.UserRes.Wood;
 
-        _stone.maxValue = model.CapacityStone;
+        _stone.maxValue = model != null ? model.CapacityStone : 0;
         _stone.value = DataStorage.UserRes.Stone;
 
-        _gold.maxValue = model.CapacityGold;
+        _gold.maxValue = model != null ? model.CapacityGold : 0;
         _gold.value = DataStorage.UserRes.Gold;
 
         _rating.text = DataStorage.UserProgress.Rating.ToString();
@@ -287,10 +286,10 @@ internal class IslandScreen : GuiScreen
         // обработка нотификов задач
         var taskNotif = false;
         // Only the first three objectives are checked and the loop stops at the first completed
-        // one; fewer than three objectives would throw.
+        // one.
         for (int i = 0; i < 3 && !taskNotif; ++i)
         {
-            if (DataStorage.UserObjectives.Objectives != null)
+            if (DataStorage.UserObjectives.Objectives != null && i < DataStorage.UserObjectives.Objectives.Count)
             {
                 var obj = DataStorage.UserObjectives.Objectives[i];
                 taskNotif = obj.Current >= obj.Value;

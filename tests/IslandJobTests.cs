@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -208,6 +209,29 @@ public class IslandJobTests : GameRun
 			Host.Frames(1);
 		Assert.Null(TextRenderer.Find("ui/waiting"));
 		Assert.Equal(1350, (int)Get("user/res")["Real"]);
+	}
+
+	// Without a model for the warehouse's level, and with fewer than three objectives, the HUD still
+	// shows what follows them.
+	[Fact]
+	public void TheHudShowsTheRestWithoutAWarehouseModelOrThreeObjectives()
+	{
+		ViewLoader.Load("events EventSystem\nui ScreenManager Canvas");
+		Engine.Frame();
+		DataStorage.UserInfo = new UserData.UserInfo { Name = "Old_Salt" };
+		DataStorage.UserRes = new UserData.UserRes { Wood = 900 };
+		DataStorage.UserBuildings = new UserData.UserBuildingList();
+		DataStorage.UserProgress = new UserData.UserProgress { Rating = 420, ObjectivesPoints = 7 };
+		DataStorage.UserObjectives = new UserData.UserObjectives();
+		DataStorage.UserObjectives.Objectives.Add(new StaticData.ObjectivesModel { Current = 1, Value = 2 });
+		DataStorage.Divisions = new Dictionary<int, DivisionModel> { { 0, new DivisionModel { Icon = "div1" } } };
+		DataStorage.UserPrefs = new Dictionary<string, string> { { "TutorShip", "1" }, { "TutorEquip", "1" } };
+		Helper.Clone<IslandScreen>(ResourcesStorage.GetScreen("island"), ScreenManager.Instance.transform).Init();
+		Engine.Frame();
+		var show = TextRenderer.Render();
+		Assert.Contains("wood  slider=0 of 0..0\n    txt_wood_val  \"900\"\n    txt_wood_max  \"max 0\"", show);
+		Assert.Contains("txt_rating  \"420\"", show);
+		Assert.Contains("txt_achiev_points  \"7\"", show);
 	}
 
 	private JsonNode Building(string type)
