@@ -287,19 +287,19 @@ class Market : GuiScreen
 
     private float GetPriceForValue(int val)
     {
-        int price = (int)(_slider.value * _curPrice);
+        int price = (int)(val * _curPrice);
 
         if (giveRes == 3)
         {
-            if (_slider.value < 91)
+            if (val < 91)
             {
                 price = 1;
             }
-            else if (_slider.value < 6001)
+            else if (val < 6001)
             {
                 price = (int)(0.047377326f * (val - 90) + 1);
             }
-            else if (_slider.value < 51001)
+            else if (val < 51001)
             {
                 price = (int)(0.007688889f * (val - 6000) + 281);
             }

@@ -234,6 +234,22 @@ public class IslandJobTests : GameRun
 		Assert.Contains("txt_achiev_points  \"7\"", show);
 	}
 
+	// At a rate below 1 the price follows the amount to get: 3300 stone fill the warehouse.
+	[Fact]
+	public void TheMarketPricesARateBelowOneByTheAmountToGet()
+	{
+		ViewLoader.Load("events EventSystem\ncamera Camera\nui ScreenManager Canvas");
+		Engine.Frame();
+		DataStorage.UserRes = new UserData.UserRes { Wood = 900, Stone = 700, Gold = 1200, Real = 150 };
+		DataStorage.Constants = new Dictionary<string, string> { { "wood_stone", "0.5" } };
+		DataStorage.Buildings = new Dictionary<int, StaticData.BuildingModel> { { 62, new StaticData.BuildingModel { Type = StaticData.BuildingType.WareHouse, Level = 2, CapacityWood = 4000, CapacityStone = 4000, CapacityGold = 4000 } } };
+		DataStorage.UserBuildings = new UserData.UserBuildingList();
+		DataStorage.UserBuildings.Buildings.Add(new UserData.UserBuilding { Type = StaticData.BuildingType.WareHouse, Level = 2 });
+		ScreenManager.Instance.SwitchScreen("market");
+		TextRenderer.Find("ui/market/give/wood").GetComponent<Toggle>().HostClick();
+		Assert.Contains("slider  slider=3300 of 0..3300\n    give_res_icon  image:wood\n    txt_slider_val  \"33\"", TextRenderer.Render());
+	}
+
 	private JsonNode Building(string type)
 	{
 		return Get("user/buildings")["Buildings"].AsArray().First(b => (string)b["Type"] == type);
