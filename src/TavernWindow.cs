@@ -83,6 +83,7 @@ class TavernWindow : GuiScreen
             {
                 ic = Helper.Clone(_sampleItem.gameObject).GetComponent<ShopCell>();
                 ic.OnInfo += OnInfo;
+                ic.OnBuy += OnBuy;
                 _shopCells.Add(ic);
             }
             else ic = _shopCells[counter];

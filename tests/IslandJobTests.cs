@@ -250,6 +250,26 @@ public class IslandJobTests : GameRun
 		Assert.Contains("slider  slider=3300 of 0..3300\n    give_res_icon  image:wood\n    txt_slider_val  \"33\"", TextRenderer.Render());
 	}
 
+	// Cells that padded a shorter list sell the units they show once the list grows.
+	[Fact]
+	public void ATavernCellThatPaddedAShorterListSellsItsUnitLater()
+	{
+		ViewLoader.Load("events EventSystem\nground BoxCollider\ncamera Camera CameraIsland Ground=@ground\nui ScreenManager Canvas");
+		Engine.Frame();
+		DataStorage.Units = Enumerable.Range(1, 9).ToDictionary(i => (long)i, i => new StaticData.UnitModel { ID = i, Title = "unit" + i, PriceGold = 100, UnitType = StaticData.UnitType.Hero, ShopType = i <= 6 ? StaticData.ShopType.InnSoldiers : StaticData.ShopType.MainHeroes });
+		DataStorage.UserBuildings = new UserData.UserBuildingList();
+		DataStorage.UserRes = new UserData.UserRes();
+		var ui = ScreenManager.Instance;
+		var tavern = Helper.Clone<TavernWindow>(ResourcesStorage.GetScreen("tavern"), ui.transform);
+		tavern.name = "tavern";
+		ui.Add("tavern", tavern);
+		ui.SwitchScreen("tavern units");
+		Assert.Null(TextRenderer.Find("ui/tavern/content/item(Clone)#7/btn_buy"));
+		ui.SwitchScreen("tavern");
+		TextRenderer.Find("ui/tavern/content/item(Clone)#7/btn_buy").GetComponent<Button>().HostClick();
+		Assert.Equal("not_enought", ui.GetCurScreen().name);
+	}
+
 	private JsonNode Building(string type)
 	{
 		return Get("user/buildings")["Buildings"].AsArray().First(b => (string)b["Type"] == type);
