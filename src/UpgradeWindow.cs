@@ -225,6 +225,7 @@ internal class UpgradeWindow : GuiScreen
                 ShowResources();
                 break;
             case BuildingType.VooDoo:
+                ShowVooDoo();
                 break;
             case BuildingType.Inn:
                 ShowInn();

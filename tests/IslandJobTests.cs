@@ -211,6 +211,35 @@ public class IslandJobTests : GameRun
 		Assert.Equal(1350, (int)Get("user/res")["Real"]);
 	}
 
+	// The voodoo hut's upgrade lists the units its next level unlocks.
+	[Fact]
+	public void TheVooDooUpgradeListsTheUnitsItUnlocks()
+	{
+		ViewLoader.Load("events EventSystem\nground BoxCollider\ncamera Camera CameraIsland Ground=@ground\nui ScreenManager Canvas");
+		Engine.Frame();
+		DataStorage.Buildings = new Dictionary<int, StaticData.BuildingModel>
+		{
+			{ 121, new StaticData.BuildingModel { Type = StaticData.BuildingType.VooDoo, Level = 1 } },
+			{ 122, new StaticData.BuildingModel { Type = StaticData.BuildingType.VooDoo, Level = 2, Sprite = "voodoo2" } }
+		};
+		DataStorage.UserBuildings = new UserData.UserBuildingList();
+		DataStorage.UserBuildings.Buildings.Add(new UserData.UserBuilding { Type = StaticData.BuildingType.VooDoo, Level = 1 });
+		DataStorage.Units = new Dictionary<long, StaticData.UnitModel>
+		{
+			{ 30, new StaticData.UnitModel { ID = 30, Prefub = "zombie", RestrictionType = StaticData.RestrictionType.NeedVooDoo, RestrictionValue = 2 } },
+			{ 31, new StaticData.UnitModel { ID = 31, Prefub = "ghoul", RestrictionType = StaticData.RestrictionType.NeedVooDoo, RestrictionValue = 3 } }
+		};
+		var ui = ScreenManager.Instance;
+		var upgrade = Helper.Clone<UpgradeWindow>(ResourcesStorage.GetScreen("upgrade"), ui.transform);
+		upgrade.name = "upgrade";
+		ui.Add("upgrade", upgrade);
+		upgrade.Setup(DataStorage.UserBuildings.Buildings[0]);
+		ui.SwitchScreen("upgrade");
+		var show = TextRenderer.Render();
+		Assert.Contains("image:zombie", show);
+		Assert.DoesNotContain("image:ghoul", show);
+	}
+
 	// Without a model for the warehouse's level, and with fewer than three objectives, the HUD still
 	// shows what follows them.
 	[Fact]
