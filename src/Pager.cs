@@ -48,7 +48,7 @@ class Pager : MonoBehaviour
 	/// </summary>
 	public void Highlight(int idx)
 	{
-		if(_highlight == idx)
+		if(_highlight == Math.Max(Math.Min(idx, _spots.Count - 1), 0))
 			return;
 
 		if(idx > _spots.Count - 1)

@@ -56,6 +56,24 @@ public class ScreenTests : IDisposable
 		Assert.Equal(string.Empty, _ui.GetPrevScreen());
 	}
 
+	// At the scroller's end the index passes the last spot; the pager highlights that spot once.
+	[Fact]
+	public void APagerAtTheScrollersEndChangesItsSpotOnce()
+	{
+		var root = ViewLoader.Load("pager Pager Scroller=@scroll\n  spot Image\n  scroll ScrollRect RectTransform content=@scroll/content\n    content RectTransform")[0];
+		var pager = root.GetComponent<Pager>();
+		pager.Scroller.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 100);
+		pager.Scroller.content.sizeDelta = new Vector2(800, 100);
+		pager.Scroller.horizontalNormalizedPosition = 1;
+		var changes = 0;
+		pager.OnChangeCurrent += () => changes++;
+		for (var i = 0; i < 3; i++)
+			Engine.Frame();
+		Object.DestroyImmediate(root);
+		Assert.Equal(1, pager.Current);
+		Assert.Equal(1, changes);
+	}
+
 	// A command that locks is sent at once, and the waiting screen follows a frame later, once the window
 	// that sent it has closed; it stays until the answer comes.
 	[Fact]
