@@ -247,14 +247,17 @@ internal class ScreenManager : MonoBehaviour
 		}
 		BackGuiScreen backGuiScreen = _backList[_backList.Count - 1];
 		_backList.Remove(backGuiScreen);
-		// Entries whose screen was destroyed are skipped. If every entry is null, the last one is
-		// still used.
+		// Entries whose screen was destroyed are skipped. If every entry is null, no screen is shown.
 		while (backGuiScreen.Screen == null && _backList.Count > 0)
 		{
 			backGuiScreen = _backList[_backList.Count - 1];
 			_backList.Remove(backGuiScreen);
 		}
 		CurScreen = backGuiScreen.Screen;
+		if (CurScreen == null)
+		{
+			return;
+		}
 		CurScreen.Visible = true;
 		_lastArgs = backGuiScreen.NameAndArgs;
 		// Screen parameters come from the stored string, with tokens split on spaces: name, data,

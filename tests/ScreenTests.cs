@@ -56,6 +56,32 @@ public class ScreenTests : IDisposable
 		Assert.Equal(string.Empty, _ui.GetPrevScreen());
 	}
 
+	// A screen opened over itself has only itself below; back destroys it and shows no screen again.
+	[Fact]
+	public void BackOverAScreenOpenedTwiceShowsNoDestroyedScreen()
+	{
+		var counted = new GameObject("counted").AddComponent<CountedScreen>();
+		counted.transform.SetParent(_ui.transform);
+		_ui.Add("counted", counted);
+		_ui.SwitchScreen("counted");
+		_ui.SwitchScreen("counted");
+		_ui.MoveScreenBack();
+		Assert.True(_ui.GetCurScreen() == null);
+		Assert.Equal(2, counted.Shows);
+		_ui.SwitchScreen("choice_adventure");
+		Assert.True(_ui.GetCurScreen().Visible);
+	}
+
+	private class CountedScreen : GuiScreen
+	{
+		public int Shows;
+
+		public override void OnShow()
+		{
+			Shows++;
+		}
+	}
+
 	// At the scroller's end the index passes the last spot; the pager highlights that spot once.
 	[Fact]
 	public void APagerAtTheScrollersEndChangesItsSpotOnce()
