@@ -408,7 +408,7 @@ internal class ScreenManager : MonoBehaviour
 			// cleared.
 			if (screen.Key != "loading")
 			{
-				UnityEngine.Object.DestroyImmediate(screen.Value);
+				UnityEngine.Object.DestroyImmediate(screen.Value.gameObject);
 			}
 		}
 		Screens.Clear();
