@@ -275,14 +275,14 @@ public class IslandCanvas : MonoBehaviour
                     var obj = hit.collider.transform.parent;
                     if (obj != null)
                     {
-                        // The view may sit up to three levels above the collider; past the first
-                        // parent, a missing grandparent throws on the dereference.
+                        // The view may sit up to three levels above the collider; the search stops at
+                        // the scene root.
                         var buildView = obj.GetComponentInChildren<BuildingView>();
-                        if (buildView == null)
+                        if (buildView == null && obj.parent != null)
                         {
                             obj = obj.parent;
                             buildView = obj.GetComponentInChildren<BuildingView>();
-                            if (buildView == null)
+                            if (buildView == null && obj.parent != null)
                             {
                                 obj = obj.parent;
                                 buildView = obj.GetComponentInChildren<BuildingView>();
@@ -387,11 +387,11 @@ public class IslandCanvas : MonoBehaviour
                 if (obj != null)
                 {
                     var buildView = obj.GetComponentInChildren<BuildingView>();
-                    if (buildView == null)
+                    if (buildView == null && obj.parent != null)
                     {
                         obj = obj.parent;
                         buildView = obj.GetComponentInChildren<BuildingView>();
-                        if (buildView == null)
+                        if (buildView == null && obj.parent != null)
                         {
                             obj = obj.parent;
                             buildView = obj.GetComponentInChildren<BuildingView>();
