@@ -53,7 +53,10 @@ class MessagesController : GuiScreen
     /// </summary>
     public static void Hide()
     {
-        _instance._hideText = 0f;
+        if (_instance != null)
+        {
+            _instance._hideText = 0f;
+        }
     }
 
     /// <summary>
