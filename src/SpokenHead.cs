@@ -205,6 +205,16 @@ internal partial class SpokenHead : GuiScreen
                 Arrow2.GetComponentInChildren<Animator>().SetFloat("dir", 1);
                 _arrow2Offset = Vector3.right * offset;
             }
+            else if (side == ArrowSide.LeftTop)
+            {
+                Arrow2.GetComponentInChildren<Animator>().SetFloat("dir", 2);
+                _arrow2Offset = new Vector3(-1, 1, 0) * offset;
+            }
+            else if (side == ArrowSide.Bottom)
+            {
+                Arrow2.GetComponentInChildren<Animator>().SetFloat("dir", 3);
+                _arrow2Offset = -Vector3.up * offset;
+            }
         }
         // Uses the world flag from the last SetArrow, so the second arrow shares the first arrow's
         // space.
