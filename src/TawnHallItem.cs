@@ -101,7 +101,7 @@ class TawnHallItem : MonoBehaviour
     {
         if (_building == null) return;
 
-        if (_building.Level != _model.Level)
+        if (_model == null || _building.Level != _model.Level)
         {
           _model =  DataStorage.Buildings.Values.FirstOrDefault(x => x.Type == _building.Type && x.Level == _building.Level);
         }
