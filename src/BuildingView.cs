@@ -85,8 +85,10 @@ public class BuildingView : MonoBehaviour
 		if (_loadedPrefab == prefab) 
 			return;
 		
-		// The list is rebuilt because it held renderers of the model destroyed just below.
-		_meshes.Clear();
+		// The renderers of the model destroyed just below leave the list; the siblings' stay, whatever
+		// shader SetOutline left them with.
+		if (_mesh != null)
+			_meshes.RemoveAll(_mesh.GetComponentsInChildren<MeshRenderer>().Contains);
 		
 		// DestroyImmediate removes the old model at once, so the renderer search below cannot find
 		// its renderers again.
@@ -115,7 +117,7 @@ public class BuildingView : MonoBehaviour
 		MeshRenderer[] components = gameObject.transform.parent.gameObject.GetComponentsInChildren<MeshRenderer>();
 		foreach (MeshRenderer item in components) 
 		{
-			if (item.material.shader.name == "Mobile/DiffuseGain") {
+			if (item.material.shader.name == "Mobile/DiffuseGain" && !_meshes.Contains(item)) {
 				_meshes.Add (item);
 			}
 		}
