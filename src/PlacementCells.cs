@@ -210,7 +210,8 @@ public class PlacementCells : MonoBehaviour, IBattleCells
 			// target.
 			RemoveUnit(_dragUnit);
 			var cell = GetCellByPos(_dragUnit.transform.position);
-			if (cell < 0 || cell >= GameFieldHeight*PlacementWidth || IsCellBusy(cell, size) || IsCellEnemy(cell))
+			if (cell < 0 || cell >= GameFieldHeight*PlacementWidth || IsCellBusy(cell, size) || IsCellEnemy(cell) ||
+				(size == 4 && (IsCellEnemy(cell + 1) || IsCellEnemy(cell + PlacementWidth) || IsCellEnemy(cell + PlacementWidth + 1))))
 			{
 				// An invalid drop returns the unit to where the drag began.
 				cell = _dragFrom;
@@ -443,7 +444,7 @@ public class PlacementCells : MonoBehaviour, IBattleCells
 	public int GetEnemyRandomPlace()
 	{
 		if (!_heapMode)
-			return Random.Range(0, GameFieldWidth*PlacementWidth);
+			return Random.Range(0, GameFieldHeight*PlacementWidth);
 		var w = GameFieldWidth - 8;
 		var h = GameFieldHeight - 8;
 		// Picks a cell inside the centred enemy block, offset four rows and four columns from the
@@ -455,9 +456,9 @@ public class PlacementCells : MonoBehaviour, IBattleCells
 	public int GetPlayerRandomPlace()
 	{
 		if (!_heapMode)
-			return Random.Range(0, GameFieldWidth*PlacementWidth);
+			return Random.Range(0, GameFieldHeight*PlacementWidth);
 		var w = Random.Range(0, GameFieldWidth);
-		var h = Random.Range(0, GameFieldHeight) + w;
+		var h = Random.Range(0, GameFieldHeight)*GameFieldWidth + w;
 		// The while returns on its first pass, so it acts as an if that re-rolls until a non-enemy
 		// cell comes up.
 		while (IsCellEnemy(h))
@@ -467,8 +468,9 @@ public class PlacementCells : MonoBehaviour, IBattleCells
 
 	public int GetEnemyCenterPlace()
 	{
+		// Outside heap mode: the middle cell of the strip, which GetPos mirrors onto the enemy side.
 		if (!_heapMode)
-			return Random.Range(0, GameFieldWidth*PlacementWidth)/2;
+			return PlacementWidth/2 + PlacementWidth*(GameFieldHeight/2);
 		var w = GameFieldWidth - 8;
 		var h = GameFieldHeight - 8;
 		var cell = 4 + 4*GameFieldWidth + w/2 + GameFieldWidth*h/2;
@@ -478,11 +480,11 @@ public class PlacementCells : MonoBehaviour, IBattleCells
 	public int GetPlayerCenterPlace()
 	{
 		if (!_heapMode)
-			return Random.Range(0, GameFieldWidth*PlacementWidth)/2;
-		var w = Random.Range(0, GameFieldWidth);
-		var h = Random.Range(0, GameFieldHeight) + w;
-		while (IsCellEnemy(h))
-			return GetPlayerRandomPlace();
+			return PlacementWidth/2 + PlacementWidth*(GameFieldHeight/2);
+		// In heap mode the player's grid is the whole field around the enemy block, so its centre
+		// is the field's.
+		var w = GameFieldWidth/2;
+		var h = GameFieldHeight/2*GameFieldWidth + w;
 		return h;
 	}
 

@@ -213,4 +213,55 @@ public class BattleJobTests : GameRun
 		Assert.Equal(7, drag(new Vector3(-3, 0, -1)));
 		Assert.True(cells.NeedStorePosition);
 	}
+
+	// In grid mode both strips count their cells alike from 0 (the enemy's offset is its caller's), and
+	// the centres are the strip's middle; in heap mode the player's grid is the whole field around the
+	// enemy block.
+	[Fact]
+	public void TheRandomAndCentreCellsKeepToTheirSide()
+	{
+		Engine.ContentRoot = null;
+		var grid = ViewLoader.Load("cells PlacementCells CellCorner=@cells/cell\n  cell Image\n")[0].GetComponent<PlacementCells>();
+		var heap = ViewLoader.Load("cells PlacementCells CellCorner=@cells/cell\n  cell Image\n")[0].GetComponent<PlacementCells>();
+		grid.Init(20, 12, 4);
+		heap.Init(28, 20, 28);
+		var draws = Enumerable.Range(0, 300).ToArray();
+		Assert.All(draws.Select(_ => grid.GetEnemyRandomPlace()), c => Assert.InRange(c, 0, 47));
+		Assert.All(draws.Select(_ => grid.GetPlayerRandomPlace()), c => Assert.InRange(c, 0, 47));
+		// Column 2 of row 6, at every call.
+		Assert.Equal(new[] { 26 }, draws.Select(_ => grid.GetEnemyCenterPlace()).Distinct());
+		Assert.Equal(new[] { 26 }, draws.Select(_ => grid.GetPlayerCenterPlace()).Distinct());
+		// The enemy block is columns 4..23 of rows 4..15; the player's cells lie all round it.
+		var player = draws.Select(_ => heap.GetPlayerRandomPlace()).ToArray();
+		Assert.All(player, c => Assert.InRange(c, 0, 28*20 - 1));
+		Assert.DoesNotContain(player, c => c%28 >= 4 && c%28 < 24 && c/28 >= 4 && c/28 < 16);
+		Assert.Contains(player, c => c/28 >= 16);
+		Assert.Equal(new[] { 14 + 28*10 }, draws.Select(_ => heap.GetPlayerCenterPlace()).Distinct());
+	}
+
+	// In heap mode a four-cell unit dropped where part of it would lie in the enemy block goes back.
+	[Fact]
+	public void AFourCellUnitKeepsOutOfTheEnemyBlock()
+	{
+		Engine.ContentRoot = null;
+		var roots = ViewLoader.Load("cells PlacementCells CellCorner=@cells/cell\n  cell Image\nground BoxCollider\ncamera Camera BattleCamera CameraRotate CameraZoom Ground=@ground\n");
+		var cells = roots[0].GetComponent<PlacementCells>();
+		var ground = roots[1].GetComponent<BoxCollider>();
+		cells.Init(28, 20, 28);
+		Host.Frames(1);
+		var view = Object.Instantiate(Resources.Load<GameObject>("3D/Characters/swordsman")).GetComponent<UnitView>();
+		view.CanDrag = true;
+		cells.PlaceUnit(0, view.Size = 4, view);
+		Func<Vector3, int> drag = to =>
+		{
+			ground.transform.position = to;
+			Host.Run("drag swordsman(Clone) ground");
+			return cells.GetUnitCell(view);
+		};
+		// Columns 2-3 of rows 2-3 are the player's; the block starts at column 4 of row 4.
+		Assert.Equal(58, drag(new Vector3(-2, 0, -2)));
+		Assert.Equal(58, drag(new Vector3(-3, 0, -4)));
+		Assert.Equal(58, drag(new Vector3(-5, 0, -3)));
+		Assert.Equal(58, drag(new Vector3(-3, 0, -3)));
+	}
 }
