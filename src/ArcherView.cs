@@ -18,10 +18,10 @@ class ArcherView : UnitView
         {
             var vec = target - Position;
             vec = vec.normalized*abilModel.TelegraphSize;
-            // Five arrows fan out from -A/2 in steps of A/5. Example: A = 60 gives -30, -18, -6,
-            // 6, 18 degrees.
+            // Five arrows fan out from -A/2 to A/2 in steps of A/4. Example: A = 60 gives -30, -15,
+            // 0, 15, 30 degrees.
             var minAngle = -abilModel.TelegraphAngle/2f;
-            var delAngle = abilModel.TelegraphAngle/5f;
+            var delAngle = abilModel.TelegraphAngle/4f;
             for (var i = 0; i < 5; ++i)
             {
                 // Arrow controllers are created once and reused by later casts.

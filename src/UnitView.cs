@@ -269,7 +269,8 @@ public class UnitView : MonoBehaviour
 
         var dSpeed = buffs.GetValForStat(StaticData.BuffStat.Speed);
 
-        _bottomOverHud.SetTargetVis(buffs.HasTypeActived(StaticData.BuffType.HeroTarget));
+        if (_bottomOverHud != null)
+            _bottomOverHud.SetTargetVis(buffs.HasTypeActived(StaticData.BuffType.HeroTarget));
 
         var speed = (data.Speed + dSpeed) * BattleController.UnitsSpeed;
         // Speed never drops below 0.2, however strong the slowing buffs are.
@@ -441,13 +442,15 @@ public class UnitView : MonoBehaviour
         if((_lastTargetPos - pos).magnitude > 0.1f)
         {
             _agent.SetDestination(pos);
-            _anims.Play("walk");
+            if (_anims != null)
+                _anims.Play("walk");
             _lastTargetPos = pos;
         }
 
         // The walk clip speed follows distance per second. Example: 0.05 in 0.02 s gives 2.5 ×
         // MoveAnimScale.
-        _anims["walk"].normalizedSpeed = MoveAnimScale * (_lastPos - Position).magnitude / Time.deltaTime;
+        if (_anims != null)
+            _anims["walk"].normalizedSpeed = MoveAnimScale * (_lastPos - Position).magnitude / Time.deltaTime;
         _lastPos = Position;
     }
 
@@ -572,6 +575,13 @@ public class UnitView : MonoBehaviour
     {
         string anim = "attack1_0";
 
+        // A unit whose animation was dropped in Awake plays no clip, so its attack has no length.
+        if (_anims == null)
+        {
+            animLength = 0;
+            return GetAnimDelay(anim);
+        }
+
         foreach (var impact in impacts)
         {
             if (!string.IsNullOrEmpty(impact.AnimClip))
@@ -684,7 +694,7 @@ public class UnitView : MonoBehaviour
     public virtual float PlayAbility(AbilityController ability, Vector3 target, AmmoView ammo)
     {
         var ignoreLock = _lockMoveTime > 0;
-        var anim = _anims.GetClip(ability.Animation);
+        var anim = _anims != null ? _anims.GetClip(ability.Animation) : null;
         if (anim != null)
         {
             if (!ignoreLock)

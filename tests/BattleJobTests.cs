@@ -264,4 +264,40 @@ public class BattleJobTests : GameRun
 		Assert.Equal(58, drag(new Vector3(-5, 0, -3)));
 		Assert.Equal(58, drag(new Vector3(-3, 0, -3)));
 	}
+
+	// A unit whose Animation lacks the death clip (so Awake drops it) and that has no bottom HUD updates,
+	// moves, attacks and casts with its clips skipped.
+	[Fact]
+	public void AUnitWithoutItsAnimationOrBottomHudStillActs()
+	{
+		Engine.ContentRoot = null;
+		var view = ViewLoader.Load("unit UnitView NavMeshAgent NavMeshObstacle Animation FxSwitcher BoxCollider m_Animations=walk,idle,attack1_0,cast\n")[0].GetComponent<UnitView>();
+		var model = new StaticData.UnitModel();
+		Assert.Equal(100, view.DoUpdate(100, model, new BuffList()));
+		view.MoveTo(new Vector3(5, 0, 0));
+		view.MoveTo(new Vector3(5, 0, 0));
+		float length;
+		Assert.Equal(0.3f, view.DoAttack(new System.Collections.Generic.List<BattleImpact> { new BattleImpact() }, out length));
+		Assert.Equal(0f, length);
+		var cast = new AbilityController(new StaticData.AbilityModel { Animation = "cast", LifeTime = 2 }, Team.PLayer);
+		Assert.Equal(2f, view.PlayAbility(cast, Vector3.zero, null));
+	}
+
+	// The five arrows of the fan go out evenly on both sides of the aim, from -A/2 to A/2.
+	[Fact]
+	public void TheArrowFanSpreadsEvenlyAboutTheAim()
+	{
+		Engine.ContentRoot = null;
+		var roots = ViewLoader.Load("archer ArcherView NavMeshAgent NavMeshObstacle Animation FxSwitcher BoxCollider BottomOverHud=@bottom m_Animations=dead,idle\nbottom OverHudBottom\n  shadow Image RectTransform\n  ico_target Image\narrow AmmoView\n");
+		var archer = roots[0].GetComponent<UnitView>();
+		var fan = new AbilityController(new StaticData.AbilityModel { Icon = "fan_of_arrows", Animation = "cast", LifeTime = 1, TelegraphAngle = 60, TelegraphSize = 10, BulletSpeed = 10 }, Team.PLayer);
+		archer.PlayAbility(fan, new Vector3(0, 0, 10), roots[2].GetComponent<AmmoView>());
+		var arrows = Engine.Roots.Where(r => r.name == "arrow(Clone)").Select(r => r.transform).ToArray();
+		Assert.Equal(5, arrows.Length);
+		// A second's wait and a second's flight, then each arrow rests at its end.
+		for (var i = 0; i < 70; i++)
+			archer.DoUpdate(1, new StaticData.UnitModel(), new BuffList());
+		var angles = arrows.Select(a => Math.Atan2(a.position.x, a.position.z)*180/Math.PI).OrderBy(a => a).ToArray();
+		Assert.All(angles.Zip(new[] { -30.0, -15, 0, 15, 30 }), p => Assert.InRange(p.First, p.Second - 0.5, p.Second + 0.5));
+	}
 }
