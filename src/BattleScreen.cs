@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Battle HUD. _actionButtons holds the ability buttons first, then the supports. Support button i
-/// is read at index i + NumAbilities.
+/// is read at index i + _numAbilities, the count of ability buttons Setup added.
 /// </summary>
 class BattleScreen : GuiScreen
 {
@@ -14,6 +14,7 @@ class BattleScreen : GuiScreen
     readonly List<BattleActionButton> _actionButtons = new List<BattleActionButton>();
     private const int NumSupports = 5;
     private const int NumAbilities = 3;
+    int _numAbilities;
 
     int _selSupport = -1;
     int _pressedAction = -1;
@@ -135,6 +136,10 @@ class BattleScreen : GuiScreen
             if (!oldOrient)
                 gameObject.SetActive(false);
         }
+        // Ability buttons without an ability are hidden, and the supports follow the ones added.
+        for (var i = abilities; i < NumAbilities; i++)
+            GetButton("btn_ability" + i).Obj.gameObject.SetActive(false);
+        _numAbilities = abilities;
 
         var supports = Controller.SupportCount;
         for (var i = 0; i < NumSupports; i++)
@@ -189,16 +194,16 @@ class BattleScreen : GuiScreen
     }
 
     /// <summary>
-    /// Hides the first three buttons, then refills them in order with at most NumAbilities active
+    /// Hides the ability buttons Setup added, then refills them in order with as many active
     /// abilities.
     /// </summary>
     public void UpdateHero(BattleController controller)
     {
-        for (var i = 0; i < NumAbilities; i++)
+        for (var i = 0; i < _numAbilities; i++)
             _actionButtons[i].SetActive(false);
         int j = 0;
         for (var i = 0; i < controller.Hero.Abilities.Count; i++)
-            if (j < NumAbilities && controller.Hero.Abilities[i].IsActive)
+            if (j < _numAbilities && controller.Hero.Abilities[i].IsActive)
             {
                 _actionButtons[j].SetAction(controller.Hero.Abilities[i], controller.Hero);
                 _actionButtons[j].SetActive(true);
@@ -262,7 +267,7 @@ class BattleScreen : GuiScreen
             var buttonIndex = Helper.Parse(btn.name);
             // Clicking the selected support again clears the selection. So does clicking a drag
             // support, which can never be selected.
-            if (buttonIndex != _selSupport && !_actionButtons[buttonIndex + NumAbilities].IsDrag)
+            if (buttonIndex != _selSupport && !_actionButtons[buttonIndex + _numAbilities].IsDrag)
                 _selSupport = buttonIndex;
             else
                 _selSupport = -1;
@@ -313,9 +318,9 @@ class BattleScreen : GuiScreen
             var button = _actionButtons[index];
             button.Update(Grayscale);
             // Only supports show the selection tint.
-            if (index < NumAbilities)
+            if (index < _numAbilities)
                 continue;
-            button.SetSelection(index - NumAbilities == _selSupport);
+            button.SetSelection(index - _numAbilities == _selSupport);
         }
 
         // -1 means idle. A positive value counts down, and the mover marker hides when it passes
@@ -470,7 +475,7 @@ class BattleScreen : GuiScreen
                     {
                         // A selected support is applied to this unit and the selection is then
                         // cleared.
-                        OnSelectTarget(unit, _actionButtons[_selSupport + NumAbilities].Action as SupportController);
+                        OnSelectTarget(unit, _actionButtons[_selSupport + _numAbilities].Action as SupportController);
                         _selSupport = -1;
                     }
                 }

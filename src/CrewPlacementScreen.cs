@@ -126,7 +126,7 @@ class CrewPlacementScreen : GuiScreen
     {
         _curBuf = sel;
         for(int i = 0; i < NumPlacements; ++i)
-            GetButton("btn_buff" + i).Obj.gameObject.SetActive(false);
+            GetButton("btn_buff" + i).Obj.gameObject.SetActive(i != sel);
     }
 
     public override void OnBtnClick(Button btn)

@@ -76,6 +76,10 @@ public class BattleJobTests : GameRun
 		var placement = Screen(Shows(log).Last(), "placement");
 		Assert.Contains("text_enemy_name  \"Налёт на обоз\"", placement);
 		Assert.Contains("txt_hp  \"180\"", placement);
+		// The buff presets other than the chosen one (the second) are offered.
+		Assert.Contains("btn_buff0  [click ui/placement/btn_buff0]", placement);
+		Assert.Contains("btn_buff2  [click ui/placement/btn_buff2]", placement);
+		Assert.DoesNotContain("btn_buff1", placement);
 	}
 
 	[Fact]
@@ -180,6 +184,35 @@ public class BattleJobTests : GameRun
 		Assert.Contains("Net error", shows[0]);
 		Assert.Contains("txt_nick  \"Red_Beard\"", shows[1]);
 		Assert.Equal(40, (int)Get("user/res")["Gold"]);
+	}
+
+	// A hero with two active abilities shows two ability buttons, and the supports follow them.
+	[Fact]
+	public void AHeroWithTwoAbilitiesLeavesTheSupportsTheirButtons()
+	{
+		var from = Path.Combine(AppContext.BaseDirectory, "data");
+		var data = Directory.CreateTempSubdirectory().FullName;
+		foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(data + f.Substring(from.Length)));
+			File.Copy(f, data + f.Substring(from.Length));
+		}
+		// The hero keeps rage and whirlwind but not berserk.
+		var file = Path.Combine(data, "player", "seasoned.json");
+		var player = JsonNode.Parse(File.ReadAllText(file));
+		var abilities = player["HeroAbilities"].AsArray();
+		abilities.Remove(abilities.First(a => (int)a["UserUnit"] == 1 && (int)a["Ability"] == 1041));
+		File.WriteAllText(file, player.ToJsonString());
+		_server.Dispose();
+		_server = new GameServer.Host(_port, FreePort(), "captain", data);
+		var log = Play(Daily + "click ui/placement/btn_start\nframes 30\nclick ui/battle/btn_support0\nshow");
+		Directory.Delete(data, true);
+		var battle = Screen(Shows(log).Last(), "battle");
+		Assert.Contains("btn_ability0  [click ui/battle/btn_ability0]  image:whirlwind", battle);
+		Assert.Contains("btn_ability1  [click ui/battle/btn_ability1]  image:rage", battle);
+		Assert.DoesNotContain("btn_ability2", battle);
+		Assert.Contains("btn_support0  [click ui/battle/btn_support0]  image:cannon1", battle);
+		Assert.DoesNotContain("Exception", log);
 	}
 
 	// In grid mode a unit dragged onto a free cell of its own strip stays there and its cell is to be
