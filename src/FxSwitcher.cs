@@ -314,6 +314,12 @@ public class FxSwitcher : MonoBehaviour
 				num = this._particles.Count;
 				this._particles.Add(fxName);
 				this._lifeTimes.Add(0f);
+				// An effect already active when first tracked is counted here, as its stop will
+				// take it off the count.
+				if (this._effects[fxName].activeSelf)
+				{
+					FxSwitcher.NumSfxes++;
+				}
 			}
 			this._lifeTimes[num] = lifeTime;
 			this.SetActive(fxName, true);
@@ -321,8 +327,9 @@ public class FxSwitcher : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The shared count rises only when an effect goes from inactive to active, so replaying a
-	/// running effect does not count it twice.
+	/// The shared count rises only when an effect goes from inactive to active (or, in
+	/// PlayParticles, when an effect already active is first tracked), so replaying a running
+	/// effect does not count it twice.
 	/// </summary>
 	private void SetActive(string fxName, bool val)
 	{

@@ -48,16 +48,15 @@ class ResultArena : GuiScreen
 		var team = BattleScreensManager.Arena.GetArray("team0");
 		for (int i = 0; i < team.Count; i++)
 		{
-			// Extra rows are cloned from the first item; clones are appended on every call, so
-			// lists only grow.
-			if (i > 0)
+			// Extra rows are cloned from the first item once; a later show reuses them.
+			if (i >= _team0.Count)
 				_team0.Add(Helper.Clone<CrewResultItem>(_team0[0].gameObject, null));
 			_team0[i].Setup(team[i]);
 		}
 		team = BattleScreensManager.Arena.GetArray("team1");
 		for (int i = 0; i < team.Count; i++)
 		{
-			if (i > 0)
+			if (i >= _team1.Count)
 				_team1.Add(Helper.Clone<CrewResultItem>(_team1[0].gameObject, null));
 			_team1[i].Setup(team[i]);
 		}

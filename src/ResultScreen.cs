@@ -235,9 +235,8 @@ internal class ResultScreen : GuiScreen
         GetButton("btn_repeat").Obj.gameObject.SetActive(!haveQuest && tmpTut);
         GetButton("btn_map").Obj.gameObject.SetActive(!haveQuest && !_isDaily && string.IsNullOrEmpty(Tutorial.Instance.GetCuAction()) && BattleScreensManager.PvpCrew == null);
         
-        // Attacks are only counted on a win, so PvpaAttacks and PvpaWins always rise together
-        // here.
-        if (BattleScreensManager.PvpCrew != null && _showTag == "win")
+        // Every PvP battle counts as an attack; only a win counts as a win too.
+        if (BattleScreensManager.PvpCrew != null)
         {
             DataStorage.UserStats.PvpaAttacks++;
             if (_showTag == "win")
@@ -663,8 +662,8 @@ internal class ResultScreen : GuiScreen
     }
 
     /// <summary>
-    /// Fills a view for each support on this ship, then locks the slots at or above min(slot total,
-    /// supports filled) up to 5.
+    /// Fills a view for each support on this ship, then from the supports filled up to 5 shows the
+    /// free slots below the slot total empty and locks the rest.
     /// </summary>
     private void ShowSupports()
     {
@@ -688,16 +687,16 @@ internal class ResultScreen : GuiScreen
         }
         _sampleSupportItem.SetActive(false);
 
-        // Both branches lock the slot, so the ship.Support check has no effect.
+        // Slots past the ship's support total are locked; free slots below it show empty.
         for (var i = System.Math.Min(ship.Support + userShip.Support, i11); i < 5; ++i)
         {
-            if (i >= ship.Support)
+            if (i >= ship.Support + userShip.Support)
             {
                 _itemsSupport[i].SetLocked();
             }
             else
             {
-                _itemsSupport[i].SetLocked();
+                _itemsSupport[i].HideIcon();
             }
         }
     }
