@@ -76,6 +76,10 @@ public class BattleJobTests : GameRun
 		var placement = Screen(Shows(log).Last(), "placement");
 		Assert.Contains("text_enemy_name  \"Налёт на обоз\"", placement);
 		Assert.Contains("txt_hp  \"180\"", placement);
+		// The buff presets other than the chosen one (the second) are offered.
+		Assert.Contains("btn_buff0  [click ui/placement/btn_buff0]", placement);
+		Assert.Contains("btn_buff2  [click ui/placement/btn_buff2]", placement);
+		Assert.DoesNotContain("btn_buff1", placement);
 	}
 
 	[Fact]
@@ -182,6 +186,35 @@ public class BattleJobTests : GameRun
 		Assert.Equal(40, (int)Get("user/res")["Gold"]);
 	}
 
+	// A hero with two active abilities shows two ability buttons, and the supports follow them.
+	[Fact]
+	public void AHeroWithTwoAbilitiesLeavesTheSupportsTheirButtons()
+	{
+		var from = Path.Combine(AppContext.BaseDirectory, "data");
+		var data = Directory.CreateTempSubdirectory().FullName;
+		foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(data + f.Substring(from.Length)));
+			File.Copy(f, data + f.Substring(from.Length));
+		}
+		// The hero keeps rage and whirlwind but not berserk.
+		var file = Path.Combine(data, "player", "seasoned.json");
+		var player = JsonNode.Parse(File.ReadAllText(file));
+		var abilities = player["HeroAbilities"].AsArray();
+		abilities.Remove(abilities.First(a => (int)a["UserUnit"] == 1 && (int)a["Ability"] == 1041));
+		File.WriteAllText(file, player.ToJsonString());
+		_server.Dispose();
+		_server = new GameServer.Host(_port, FreePort(), "captain", data);
+		var log = Play(Daily + "click ui/placement/btn_start\nframes 30\nclick ui/battle/btn_support0\nshow");
+		Directory.Delete(data, true);
+		var battle = Screen(Shows(log).Last(), "battle");
+		Assert.Contains("btn_ability0  [click ui/battle/btn_ability0]  image:whirlwind", battle);
+		Assert.Contains("btn_ability1  [click ui/battle/btn_ability1]  image:rage", battle);
+		Assert.DoesNotContain("btn_ability2", battle);
+		Assert.Contains("btn_support0  [click ui/battle/btn_support0]  image:cannon1", battle);
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	// In grid mode a unit dragged onto a free cell of its own strip stays there and its cell is to be
 	// saved; a drop on a taken cell or off the strip takes it back.
 	[Fact]
@@ -212,5 +245,92 @@ public class BattleJobTests : GameRun
 		Assert.False(cells.NeedStorePosition);
 		Assert.Equal(7, drag(new Vector3(-3, 0, -1)));
 		Assert.True(cells.NeedStorePosition);
+	}
+
+	// In grid mode both strips count their cells alike from 0 (the enemy's offset is its caller's), and
+	// the centres are the strip's middle; in heap mode the player's grid is the whole field around the
+	// enemy block.
+	[Fact]
+	public void TheRandomAndCentreCellsKeepToTheirSide()
+	{
+		Engine.ContentRoot = null;
+		var grid = ViewLoader.Load("cells PlacementCells CellCorner=@cells/cell\n  cell Image\n")[0].GetComponent<PlacementCells>();
+		var heap = ViewLoader.Load("cells PlacementCells CellCorner=@cells/cell\n  cell Image\n")[0].GetComponent<PlacementCells>();
+		grid.Init(20, 12, 4);
+		heap.Init(28, 20, 28);
+		var draws = Enumerable.Range(0, 300).ToArray();
+		Assert.All(draws.Select(_ => grid.GetEnemyRandomPlace()), c => Assert.InRange(c, 0, 47));
+		Assert.All(draws.Select(_ => grid.GetPlayerRandomPlace()), c => Assert.InRange(c, 0, 47));
+		// Column 2 of row 6, at every call.
+		Assert.Equal(new[] { 26 }, draws.Select(_ => grid.GetEnemyCenterPlace()).Distinct());
+		Assert.Equal(new[] { 26 }, draws.Select(_ => grid.GetPlayerCenterPlace()).Distinct());
+		// The enemy block is columns 4..23 of rows 4..15; the player's cells lie all round it.
+		var player = draws.Select(_ => heap.GetPlayerRandomPlace()).ToArray();
+		Assert.All(player, c => Assert.InRange(c, 0, 28*20 - 1));
+		Assert.DoesNotContain(player, c => c%28 >= 4 && c%28 < 24 && c/28 >= 4 && c/28 < 16);
+		Assert.Contains(player, c => c/28 >= 16);
+		Assert.Equal(new[] { 14 + 28*10 }, draws.Select(_ => heap.GetPlayerCenterPlace()).Distinct());
+	}
+
+	// In heap mode a four-cell unit dropped where part of it would lie in the enemy block goes back.
+	[Fact]
+	public void AFourCellUnitKeepsOutOfTheEnemyBlock()
+	{
+		Engine.ContentRoot = null;
+		var roots = ViewLoader.Load("cells PlacementCells CellCorner=@cells/cell\n  cell Image\nground BoxCollider\ncamera Camera BattleCamera CameraRotate CameraZoom Ground=@ground\n");
+		var cells = roots[0].GetComponent<PlacementCells>();
+		var ground = roots[1].GetComponent<BoxCollider>();
+		cells.Init(28, 20, 28);
+		Host.Frames(1);
+		var view = Object.Instantiate(Resources.Load<GameObject>("3D/Characters/swordsman")).GetComponent<UnitView>();
+		view.CanDrag = true;
+		cells.PlaceUnit(0, view.Size = 4, view);
+		Func<Vector3, int> drag = to =>
+		{
+			ground.transform.position = to;
+			Host.Run("drag swordsman(Clone) ground");
+			return cells.GetUnitCell(view);
+		};
+		// Columns 2-3 of rows 2-3 are the player's; the block starts at column 4 of row 4.
+		Assert.Equal(58, drag(new Vector3(-2, 0, -2)));
+		Assert.Equal(58, drag(new Vector3(-3, 0, -4)));
+		Assert.Equal(58, drag(new Vector3(-5, 0, -3)));
+		Assert.Equal(58, drag(new Vector3(-3, 0, -3)));
+	}
+
+	// A unit whose Animation lacks the death clip (so Awake drops it) and that has no bottom HUD updates,
+	// moves, attacks and casts with its clips skipped.
+	[Fact]
+	public void AUnitWithoutItsAnimationOrBottomHudStillActs()
+	{
+		Engine.ContentRoot = null;
+		var view = ViewLoader.Load("unit UnitView NavMeshAgent NavMeshObstacle Animation FxSwitcher BoxCollider m_Animations=walk,idle,attack1_0,cast\n")[0].GetComponent<UnitView>();
+		var model = new StaticData.UnitModel();
+		Assert.Equal(100, view.DoUpdate(100, model, new BuffList()));
+		view.MoveTo(new Vector3(5, 0, 0));
+		view.MoveTo(new Vector3(5, 0, 0));
+		float length;
+		Assert.Equal(0.3f, view.DoAttack(new System.Collections.Generic.List<BattleImpact> { new BattleImpact() }, out length));
+		Assert.Equal(0f, length);
+		var cast = new AbilityController(new StaticData.AbilityModel { Animation = "cast", LifeTime = 2 }, Team.PLayer);
+		Assert.Equal(2f, view.PlayAbility(cast, Vector3.zero, null));
+	}
+
+	// The five arrows of the fan go out evenly on both sides of the aim, from -A/2 to A/2.
+	[Fact]
+	public void TheArrowFanSpreadsEvenlyAboutTheAim()
+	{
+		Engine.ContentRoot = null;
+		var roots = ViewLoader.Load("archer ArcherView NavMeshAgent NavMeshObstacle Animation FxSwitcher BoxCollider BottomOverHud=@bottom m_Animations=dead,idle\nbottom OverHudBottom\n  shadow Image RectTransform\n  ico_target Image\narrow AmmoView\n");
+		var archer = roots[0].GetComponent<UnitView>();
+		var fan = new AbilityController(new StaticData.AbilityModel { Icon = "fan_of_arrows", Animation = "cast", LifeTime = 1, TelegraphAngle = 60, TelegraphSize = 10, BulletSpeed = 10 }, Team.PLayer);
+		archer.PlayAbility(fan, new Vector3(0, 0, 10), roots[2].GetComponent<AmmoView>());
+		var arrows = Engine.Roots.Where(r => r.name == "arrow(Clone)").Select(r => r.transform).ToArray();
+		Assert.Equal(5, arrows.Length);
+		// A second's wait and a second's flight, then each arrow rests at its end.
+		for (var i = 0; i < 70; i++)
+			archer.DoUpdate(1, new StaticData.UnitModel(), new BuffList());
+		var angles = arrows.Select(a => Math.Atan2(a.position.x, a.position.z)*180/Math.PI).OrderBy(a => a).ToArray();
+		Assert.All(angles.Zip(new[] { -30.0, -15, 0, 15, 30 }), p => Assert.InRange(p.First, p.Second - 0.5, p.Second + 0.5));
 	}
 }
