@@ -233,9 +233,9 @@ public class AbilityController : IBattleAction
                 if (_model.BuffStat1 != StaticData.BuffStat.None)
                     impact.Buffs[i++] = CreateBuff(_model.BuffStat1, _model.BuffValue1);
                 if (_model.BuffStat2 != StaticData.BuffStat.None)
-                    impact.Buffs[i++] = CreateBuff(_model.BuffStat2, _model.BuffValue3);
+                    impact.Buffs[i++] = CreateBuff(_model.BuffStat2, _model.BuffValue2);
                 if (_model.BuffStat3 != StaticData.BuffStat.None)
-                    impact.Buffs[i] = CreateBuff(_model.BuffStat3, _model.BuffValue3);
+                    impact.Buffs[i++] = CreateBuff(_model.BuffStat3, _model.BuffValue3);
                 
                 // When no stat buff was written, the slot holds a periodic damage buff instead.
                 if (i == 0)
@@ -282,9 +282,9 @@ public class AbilityController : IBattleAction
                 if (_model.BuffStat1 != StaticData.BuffStat.None)
                     impact.Buffs[i++] = CreateBuff(_model.BuffStat1, _model.BuffValue1);
                 if (_model.BuffStat2 != StaticData.BuffStat.None)
-                    impact.Buffs[i++] = CreateBuff(_model.BuffStat2, _model.BuffValue3);
+                    impact.Buffs[i++] = CreateBuff(_model.BuffStat2, _model.BuffValue2);
                 if (_model.BuffStat3 != StaticData.BuffStat.None)
-                    impact.Buffs[i] = CreateBuff(_model.BuffStat3, _model.BuffValue3);
+                    impact.Buffs[i++] = CreateBuff(_model.BuffStat3, _model.BuffValue3);
 
                 if (i == 0)
                     impact.Buffs[i] = CreateDamageBuff();
@@ -394,7 +394,7 @@ public class AbilityController : IBattleAction
                     unit.AddBuff(CreateBuff(_model.BuffStat1, _model.BuffValue1), unit);
             if (_model.BuffStat2 != StaticData.BuffStat.None)
                 if (++i >= 0)
-                    unit.AddBuff(CreateBuff(_model.BuffStat2, _model.BuffValue3), unit);
+                    unit.AddBuff(CreateBuff(_model.BuffStat2, _model.BuffValue2), unit);
             if (_model.BuffStat3 != StaticData.BuffStat.None)
                 if (++i >= 0)
                     unit.AddBuff(CreateBuff(_model.BuffStat3, _model.BuffValue3), unit);

@@ -204,9 +204,9 @@ public class SupportController : IBattleAction
                 if (Model.BuffStat1 != StaticData.BuffStat.None)
                     impact.Buffs[buffCount++] = CreateBuff(Model.BuffStat1, Model.BuffValue1);
                 if (Model.BuffStat2 != StaticData.BuffStat.None)
-                    impact.Buffs[buffCount++] = CreateBuff(Model.BuffStat2, Model.BuffValue3);
+                    impact.Buffs[buffCount++] = CreateBuff(Model.BuffStat2, Model.BuffValue2);
                 if (Model.BuffStat3 != StaticData.BuffStat.None)
-                    impact.Buffs[buffCount] = CreateBuff(Model.BuffStat3, Model.BuffValue3);
+                    impact.Buffs[buffCount++] = CreateBuff(Model.BuffStat3, Model.BuffValue3);
                 if (buffCount == 0)
                     impact.Buffs[buffCount] = CreateDamageBuff();
             }              
@@ -365,9 +365,9 @@ public class SupportController : IBattleAction
                     if (Model.BuffStat1 != StaticData.BuffStat.None)
                         impact.Buffs[buffCount++] = CreateBuff(Model.BuffStat1, Model.BuffValue1);
                     if (Model.BuffStat2 != StaticData.BuffStat.None)
-                        impact.Buffs[buffCount++] = CreateBuff(Model.BuffStat2, Model.BuffValue3);
+                        impact.Buffs[buffCount++] = CreateBuff(Model.BuffStat2, Model.BuffValue2);
                     if (Model.BuffStat3 != StaticData.BuffStat.None)
-                        impact.Buffs[buffCount] = CreateBuff(Model.BuffStat3, Model.BuffValue3);
+                        impact.Buffs[buffCount++] = CreateBuff(Model.BuffStat3, Model.BuffValue3);
                     if (buffCount == 0)
                         impact.Buffs[buffCount] = CreateDamageBuff();
                 } 
