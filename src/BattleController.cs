@@ -578,9 +578,10 @@ public class BattleController : IPlace
 		if(model == null)
 			return;
 		// Area effects from supports are centred on the attacking ship. For friendly supports the
-		// attacker is swapped to the other team so the AoE routing lands on the caster's own side.
+		// attacker is swapped to the other team so the AoE routing lands on the caster's own side;
+		// a healing circle keeps its attacker, as circle routing already sends heals to that side.
 		var t = impacts.Attacker == Team.PLayer ? PlayerTeam.Ship : EnemyTeam.Ship;
-		if(model.TargetType == StaticData.TargetType.Friend )
+		if(model.TargetType == StaticData.TargetType.Friend && !( model.Heal > 0 && model.Telegraph != StaticData.TelegraphType.Line && model.Telegraph != StaticData.TelegraphType.Sector ) )
 			OnCheckAoe(impacts.Impacts, GetEnemyTeam(impacts.Attacker), t.Position,model.Delay);
 		else
 			OnCheckAoe( impacts.Impacts, impacts.Attacker, t.Position, model.Delay );
