@@ -36,7 +36,7 @@ public class ShipController
 		}
 	}
 
-	public ShipView View { get; private set; }
+	public ShipView View { get { return _view; } }
 
 	public void UseSupport( Vector3 target, SupportController support, System.Collections.Generic.List<BattleImpact> impacts, AudioClip shot, AudioClip hit )
 	{
@@ -44,9 +44,9 @@ public class ShipController
 		_anims.PlayQueued( "idle" );
 		_view.PlaySound( shot );
 		_view.PlayFx( support.Model.FxType, 3, 0.3f );
-		// Without a cannonball child no projectile is fired, not even a harpoon; the animation,
-		// sound and effect above still play.
-		if ( _cannonBall == null )
+		// Without a cannonball child only a harpoon can be fired; the animation, sound and effect
+		// above still play.
+		if ( _cannonBall == null && ( support.Model.BulletPrefab != "harpoon" || _harpoon == null ) )
 			return;
 		if ( support.Model.BulletPrefab == "harpoon" && _harpoon != null )
 		{

@@ -12,7 +12,7 @@ public class TeamController
 {
     /// <summary>
     /// Every unit created by any Load method or CreateUnitController lands here; Health, reports,
-    /// AoE and presets all iterate this list, and DoCleanup destroys the views and empties it.
+    /// AoE and presets all iterate this list, and DoCleanup destroys their objects and empties it.
     /// </summary>
     private readonly List<UnitController> _units = new List<UnitController> ();
     private readonly List<SupportController> _supports = new List<SupportController>();
@@ -813,10 +813,10 @@ public class TeamController
     public void DoCleanup()
     {
         foreach (var unit in _units)
-            UnityEngine.Object.DestroyImmediate(unit.View);
+            UnityEngine.Object.DestroyImmediate(unit.View.gameObject);
         _units.Clear();
         if (_ship != null && _ship.View != null)
-            UnityEngine.Object.DestroyImmediate(_ship.View);
+            UnityEngine.Object.DestroyImmediate(_ship.View.gameObject);
         _ship = null;
     }
 
@@ -861,13 +861,13 @@ public class TeamController
         var idx = 0;
         foreach (var unit in units)
         {
-            // Moves forward through the preset list until it finds a free cell. The bounds check
-            // comes after the array read, so if every listed cell is busy the read goes past the
-            // end of the list.
-            for (; _coordinator.IsCellBusy(cells[idx], unit.Model.Size) && idx < 48; idx++);
+            // Moves forward through the preset list until it finds a free cell; a unit for which
+            // every remaining listed cell is busy stays where it was.
+            for (; idx < 48 && _coordinator.IsCellBusy(cells[idx], unit.Model.Size); idx++);
             // Preset cells are placed without the enemy offset, so the presets are laid out for
             // the player's side.
-            _coordinator.PlaceUnit(cells[idx], unit.Model.Size, unit.View);
+            if (idx < 48)
+                _coordinator.PlaceUnit(cells[idx], unit.Model.Size, unit.View);
         }
     }
 
