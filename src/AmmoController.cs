@@ -40,9 +40,9 @@ internal class AmmoController
     public float DoRun(Vector3 target, float speed, float delay, 
         StaticData.TrajectoryType trajectory, AudioClip hit = null, bool playHitFx = true)
     {
-        // A shot still waiting or fading out blocks a new one, and 0 is returned as its flight
-        // time.
-        if (_delay > 0 || _dieDelay > 0)
+        // A shot still waiting, in flight or fading out blocks a new one, and 0 is returned as its
+        // flight time.
+        if (_delay > 0 || _dieDelay > 0 || _bullet != null)
             return 0;
         
         _playHitFx = playHitFx;
