@@ -186,7 +186,7 @@ public class UnitController : IPlace
         StaticData.DamageType dmgType,
         int damage) {
         if (_armorHealth < 0)
-            float.TryParse(DataStorage.Constants["ArmorHealth"], out _armorHealth);
+            float.TryParse(DataStorage.Constants["ArmorHealth"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _armorHealth);
 
         var protect = DataStorage.GetArmoryDps(Model.ArmorType, dmgType);
         var armor = GetArmor() * _armorHealth;
@@ -229,7 +229,7 @@ public class UnitController : IPlace
     }
 
     public void AddBuff(BattleBuff buff, Vector3 dir, UnitController caster, float delay = -1) {
-        _buffs.AddBuff(buff, Vector3.zero, delay, caster);
+        _buffs.AddBuff(buff, dir, delay, caster);
 
         if (buff.Type == StaticData.BuffType.Throw) {
             _view.PlayThrowSound(buff.ApplyDelay);
@@ -672,7 +672,7 @@ public class UnitController : IPlace
             if (_buffs.HasImmun(StaticData.BuffStat.Damage)) {
                 damage = 0;
             } else {
-                damage = RecalcDefDamage(impact.DamgeType, impact.AoeDamage);
+                damage = RecalcDefDamage(impact.DamgeType, damage);
             }
         }
 
@@ -871,8 +871,8 @@ public class UnitController : IPlace
 
             var oneShotRes = 0.0f;
             var oneShotDamage = enemy.RecalcDefDamage(
-                _mainHand.Weapon.DamageType,
-                _mainHand.Weapon.Damage + (_eqMainHand != null ? _eqMainHand.Upgrade : 0));
+                _offHand.Weapon.DamageType,
+                _offHand.Weapon.Damage + (_eqOffHand != null ? _eqOffHand.Upgrade : 0));
             if (oneShotDamage > enemy.Health)
             {
                 oneShotRes = _targModel.OneShot;
