@@ -243,6 +243,7 @@ class VarParams : MonoBehaviour
         }
 
         if (!string.IsNullOrEmpty(iconName)) line.Setup(text, iconName);
+        else line.Visible = false;
     }
 
     /// <summary>
@@ -568,15 +569,14 @@ class VarParams : MonoBehaviour
     }
 
     /// <summary>
-    /// Values are still rounded to whole numbers before being summed, so fractional attack-speed
-    /// buffs count as whole seconds.
+    /// Values are summed unrounded, so a fractional attack-speed buff such as -0.25 counts in full.
     /// </summary>
     private float GetBuffStatValF(EquipModel equip, StaticData.BuffStat stat)
     {
         if (equip == null) return 0f;
         var res = 0f;
-        if (equip.BafStat1 == stat) res += Mathf.RoundToInt(equip.BuffValue1);
-        if (equip.BuffStat2 == stat) res += Mathf.RoundToInt(equip.BuffValue2);
+        if (equip.BafStat1 == stat) res += equip.BuffValue1;
+        if (equip.BuffStat2 == stat) res += equip.BuffValue2;
         return res;
     }
 
