@@ -159,6 +159,7 @@ class Armory : GuiScreen
                 item = _items[idx];
             }
             _lastItem = item.gameObject;
+            item.gameObject.SetActive(true);
             item.Setup(model);
 
             if (_selSupport == null)
@@ -201,13 +202,27 @@ class Armory : GuiScreen
             idx++;
         }
 
+        // Pooled cells beyond the total, left from a longer grid, are hidden.
+        while (idx < _items.Count)
+        {
+            _items[idx++].gameObject.SetActive(false);
+        }
+
         _sampleItem.SetActive(false);
         _skipInfo = false;
 
-        // If the filter matches nothing, the previous detail texts remain.
+        // If the filter matches nothing, the previous detail texts remain, but the upgrade buttons
+        // go, as there is nothing to upgrade.
         if (_selSupport != null)
         {
             ShowSelectionInfo();
+        }
+        else
+        {
+            _btnUpgrade.gameObject.SetActive(false);
+            _btnRealUpgrade.gameObject.SetActive(false);
+            _btnGrey.gameObject.SetActive(false);
+            _btnRealGrey.gameObject.SetActive(false);
         }
     }
 
@@ -326,24 +341,31 @@ class Armory : GuiScreen
     }
 
     /// <summary>
-    /// Checks funds against the selected support's own costs. It then runs the upgrade command and
-    /// rebuilds the grid so the new level is shown.
+    /// Checks funds against the upgrade price shown on the button, as CmdUpgradeSupport charges it.
+    /// It then runs the upgrade command and rebuilds the grid so the new level is shown.
     /// </summary>
     private void BuySelSupport(bool real)
     {
+        var next = DataStorage.Supports.Values.First(x => x.Avatar == _selSupport.Model.Avatar && x.Level == _selSupport.Model.Level + 1);
         if (real)
         {
-            if (_selSupport.Model.RealCost > DataStorage.UserRes.Real)
+            var price = Mathf.RoundToInt(next.RealCost * next.Capacity * DataStorage.GetConstant("SupportUpgradeRealCoef"));
+            if (price > DataStorage.UserRes.Real)
             {
-                MessagesController.ShowNotEnoughtForPrice(0, 0, 0, _selSupport.Model.RealCost);
+                MessagesController.ShowNotEnoughtForPrice(0, 0, 0, price);
                 return;
             }
         }
         else
         {
-            if (!DataStorage.UserRes.HaveResources(_selSupport.Model.WoodCost, _selSupport.Model.StoneCost, _selSupport.Model.GoldCost))
+            // The whole price falls on the first non-zero cost, in the order wood, stone, gold.
+            var price = Mathf.RoundToInt(new[] { next.WoodCost, next.StoneCost, next.GoldCost }.Max() * next.Capacity * DataStorage.GetConstant("SupportUpgradeResourcesCoef"));
+            var wood = next.WoodCost > 0 ? price : 0;
+            var stone = wood == 0 && next.StoneCost > 0 ? price : 0;
+            var gold = wood == 0 && stone == 0 ? price : 0;
+            if (!DataStorage.UserRes.HaveResources(wood, stone, gold))
             {
-                MessagesController.ShowNotEnoughtForPrice(_selSupport.Model.WoodCost, _selSupport.Model.StoneCost, _selSupport.Model.GoldCost, 0);
+                MessagesController.ShowNotEnoughtForPrice(wood, stone, gold, 0);
                 return;
             }
         }
