@@ -58,7 +58,7 @@ internal class ArmoryItem : MonoBehaviour
         if (_name != null)
         {
             _name.text = _model != null
-                ? model.Level.ToString()
+                ? StaticData.Language.Get(model.Title)
                 : string.Empty;
         }
 
