@@ -772,7 +772,11 @@ class Ship : GuiScreen
         }
 
         // Switches the reserve filter to the kind that was clicked, so the list shows where the
-        // item went.
+        // item went. A layout without the reserve row has no filters to switch.
+        if (_sampleReserveItem == null)
+        {
+            return;
+        }
         if (crewItem == _capitan || crewItem.CrewType == StaticData.CrewType.Hero)
         {
             _filterHeroes.isOn = true;
