@@ -155,8 +155,9 @@ class ShipItem : MonoBehaviour
             _newShipName = UnityEngine.Random.Range(0, count);
             // Starts from a random index and steps forward with wraparound until no owned ship
             // uses index+1. Example with count 5, start 3 and names 4 and 5 taken: 3 -> 4 -> 0,
-            // giving name 1. If every name is taken, this loop never ends.
-            while (DataStorage.UserShips.Ships.FirstOrDefault(x => x.Name == _newShipName+1) != null)
+            // giving name 1. If every name is taken, the search stops after one round and keeps
+            // the name it started from.
+            for (var tries = count; tries > 0 && DataStorage.UserShips.Ships.FirstOrDefault(x => x.Name == _newShipName+1) != null; tries--)
             {
                 _newShipName = (1+_newShipName)%count;
             }
@@ -196,6 +197,8 @@ class ShipItem : MonoBehaviour
   
         if (_ship != null)
         {
+            // The level may have changed since Setup, so the repair data is read again.
+            _exp = _ship.GetExp();
             if (_name != null)
             {
                 _name.text = StaticData.Language.Get("SHIP_NAME_" + _ship.Name);
