@@ -39,7 +39,7 @@ class ShipPlace : MonoBehaviour
     {
         if (_ship != null)
         {
-            DestroyImmediate(_ship);
+            DestroyImmediate(_ship.gameObject);
             _ship = null;
             // Cleared so the next Setup with any prefab builds a new model.
             _prefab = string.Empty;
