@@ -136,7 +136,8 @@ class UpgradeAbils : GuiScreen
         {
             int price = 0;
             List<int> upCodes = new List<int>();
-            foreach (UpAbilItem item in _items)
+            // Hidden rows are left from an earlier hero and hold nothing for this one.
+            foreach (UpAbilItem item in _items.Where(x => x.gameObject.activeSelf))
             {
                 for (int i = 0; i < item.UpCount; i++)
                     upCodes.Add(item.Avatar);
@@ -161,7 +162,7 @@ class UpgradeAbils : GuiScreen
         // Any other button leaves the screen. Pending points go back to the hero so unconfirmed
         // choices cost nothing.
         int pr = 0;
-        foreach (UpAbilItem item in _items)
+        foreach (UpAbilItem item in _items.Where(x => x.gameObject.activeSelf))
             pr += item.Price;
 
         _hero.Talents += pr;
