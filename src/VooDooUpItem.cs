@@ -155,7 +155,7 @@ class VooDooUpItem : MonoBehaviour
 		new CmdDrinkExpPotion(_unit, 1, () =>
 		{
 			Refresh();
-			OnDrink();
+			if (OnDrink != null) OnDrink();
 		}).DoIt();
 		
 		Refresh();
@@ -167,7 +167,7 @@ class VooDooUpItem : MonoBehaviour
 		new CmdDrinkExpPotion(_unit, 2, () =>
 		{
 			Refresh();
-			OnDrink();
+			if (OnDrink != null) OnDrink();
 		}).DoIt();
 
 		Refresh();
@@ -179,7 +179,7 @@ class VooDooUpItem : MonoBehaviour
 		new CmdDrinkExpPotion(_unit, 3, () =>
 		{
 			Refresh();
-			OnDrink();
+			if (OnDrink != null) OnDrink();
 		}).DoIt();
 		
 		Refresh();
