@@ -59,8 +59,8 @@ class WindowWithPassiveAbilities : GuiScreen
             _passiveAbilities[counter++].SetupCrit();
         }
 
-        // Hides leftover pooled items from a previous unit. Visible items are never reactivated
-        // here, so they rely on being active when cloned.
+        // Hides leftover pooled items from a previous unit. AbilityItem's Setup and SetupCrit
+        // activate the items they fill, so a hidden item comes back when it is used again.
         while (counter < _passiveAbilities.Count)
         {
             _passiveAbilities[counter++].gameObject.SetActive(false);
