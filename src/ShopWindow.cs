@@ -107,6 +107,7 @@ internal class ShopWindow : GuiScreen
         this._captains.Add(shopCaptain);
       }
       this._lastCap = _captains[index].gameObject;
+      this._lastCap.SetActive(true);
       this._captains[index].Setup(unit);
       // _showParam can match either a list index or a unit ID. OnBuySelItem stores the unit ID so
       // the same hero is picked again on the next show.
@@ -120,6 +121,9 @@ internal class ShopWindow : GuiScreen
       }
       ++index;
     }
+    // Cards left from a longer hero list are hidden.
+    for (int i = index; i < this._captains.Count; ++i)
+      this._captains[i].gameObject.SetActive(false);
     // With no heroes this is 0f/0f = NaN. NaN > -0.5 is false, so Update never applies it.
     _closurePos = (float) num / (float) index;
     // The sample is active only while clones are made, so the template itself never shows.
