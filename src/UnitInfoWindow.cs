@@ -160,7 +160,8 @@ class UnitInfoWindow : WindowWithPassiveAbilities
         _desc.text = Language.Get(_unit.Description);
         _unitParams.Setup(_unit, _userUnit);
 
-        // This reads the EquipItem slots, which were refreshed above only for owned heroes.
+        // This reads the EquipItem slots, which were refreshed above only for owned heroes, so
+        // ShowEquipAbilities shows icons only for them.
         ShowEquipAbilities(true);
 
         _inventory.gameObject.SetActive(false);
@@ -228,12 +229,12 @@ class UnitInfoWindow : WindowWithPassiveAbilities
     
     /// <summary>
     /// Shows one icon per equipped item whose model has an ability, in main hand, off hand, armor
-    /// order. Passing false hides every pooled icon.
+    /// order, for an owned hero. Passing false, or any other unit, hides every pooled icon.
     /// </summary>
     void ShowEquipAbilities(bool val)
     {
         int counter = 0;
-        if (val)
+        if (val && _userUnit != null && _unit.UnitType == UnitType.Hero)
         {
             if (_mainHand.Equip != null && _mainHand.Model.AbilityId > 0)
             {
