@@ -100,6 +100,9 @@ public class ShipJobTests : GameRun
 		// 40 + 150 + 20 passes level 2's 200; level 3 is the last and shows its skin.
 		Assert.Contains("txt_level  \"3\"\n        expa  slider=10 of 0..300", boxes);
 		Assert.Contains("icon  image:sloop_gold", boxes);
+		// The berth swaps the whole model for the new skin's.
+		Assert.Contains("[tap island/ship0/sloop_gold(Clone)]", shows[4]);
+		Assert.DoesNotContain("island/ship0/sloop(Clone)", shows[4]);
 		Assert.Contains("txt_message  \"Достигнут максимальный уровень\"", shows[2]);
 		Assert.Contains("txt_gold_val  \"950\"", shows[2]);
 		Assert.Contains("btn_charge_gold  [click ui/map_ship/popup_support_charge/btn_charge_gold]\n        gold  image:gold\n        txt_gold  \"20\"", shows[3]);

@@ -122,6 +122,22 @@ public class UnitJobTests : GameRun
 	}
 
 	[Fact]
+	public void TheArmoryWeighsTheFundsAgainstTheUpgradePriceItShows()
+	{
+		var hire = string.Concat(Enumerable.Repeat("click ui/tavern/content/item(Clone)/btn_buy\n", 5));
+		var log = Play("tap island/Inn/building\nclick ui/buildings/btn_tavern\n" + hire + "click ui/tavern/btn_close\ntap island/Armory/building\n" +
+			"click ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_real_upgrade\nframes 20\ntap island/Armory/building\n" +
+			"click ui/buildings/btn_armory\nclick ui/armory/btn_up\nframes 20\nshow");
+		var shows = Shows(log);
+		// 200 gold covers the cannon's own 10 but not the 300 of its next level.
+		Assert.Contains("not_enought", shows[1]);
+		Assert.Contains("image:gold_reward\n      txt_val  \"x100\"", shows[1]);
+		Assert.DoesNotContain("armory/upgrade/", log);
+		Assert.Equal(1, (int)Get("user/support")["Support"][0]["Support"]);
+		Assert.Equal(200, (int)Get("user/res")["Gold"]);
+	}
+
+	[Fact]
 	public void TheVoodooHutSellsPotionsUpToTheCapAndADrinkGivesExperience()
 	{
 		var log = Play("tap island/VooDoo/building\nclick ui/buildings/btn_unit_up\nclick ui/voodoo_units/expa1\nclick ui/voodoo_units/popup_buy/btn_max\nshow\n" +
