@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading;
+using UnityEngine;
 using Xunit;
 
 // Jobs 26-34 (tavern, units, hero lair, equipment, smithy, inventory, armory, voodoo hut, hero talents)
@@ -157,6 +160,51 @@ public class UnitJobTests : GameRun
 		Assert.Equal(2, (int)potions["MediumCount"]);
 		Assert.Equal(3, (int)potions["MediumBuy"]);
 		Assert.Equal(135, (int)Get("user/res")["Real"]);
+	}
+
+	// The row as the voodoo hut's view holds it, without the hut that listens to its drinks.
+	private const string VoodooRow = "item VooDooUpItem RectTransform\n  icon Image\n  crown Image\n  sign_death Image\n  txt_level Text\n  expa Slider\n" +
+		"  txt_expa_val Text\n  btn_flask0 ButtonAnims Image\n    ico_flask0 Image\n    txt_col Text\n  btn_flask1 ButtonAnims Image\n    ico_flask1 Image\n" +
+		"    txt_col Text\n  btn_flask2 ButtonAnims Image\n    ico_flask2 Image\n    txt_col Text\n  btn_improve ButtonAnims Image\n  btn_improve_grey Image\n" +
+		"  btn_resurrect_gold ButtonAnims Image\n    txt_gold Text\n  btn_resurrect_scull ButtonAnims Image\n    txt_real Text\n";
+
+	[Fact]
+	public void EachPotionSizeDrunkInARowWithNoListenerCompletes()
+	{
+		Engine.ContentRoot = null;
+		var item = ViewLoader.Load(VoodooRow)[0].GetComponent<VooDooUpItem>();
+		Net.BaseUrl = "http://127.0.0.1:" + _port + "/";
+		Net.DeviceId = DeviceId;
+		Net.MonoObject = item;
+		// One big potion bought for the drink; the player holds two small ones and a medium one.
+		Get("voodoo/buy/3/1");
+		DataStorage.Constants = new Dictionary<string, string>();
+		DataStorage.UserPotions = new UserData.UserPotions { SmallCount = 2, MediumCount = 1, BigCount = 1 };
+		DataStorage.Units = new Dictionary<long, StaticData.UnitModel> { { 11, new StaticData.UnitModel { ID = 11, Level = 1, ExpLevel = 100 } }, { 12, new StaticData.UnitModel { ID = 12, Level = 2, ExpLevel = 200 } } };
+		item.Setup(new UserData.UserUnit { ID = 3, Unit = 11 });
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			item.OnFlask0Click();
+			item.OnFlask1Click();
+			item.OnFlask2Click();
+			for (var i = 0; i < 1000 && (int)Get("user/potions")["UserPotions"]["BigCount"] > 0; i++)
+			{
+				Engine.Frame();
+				CommandsQueue.DoUpdate();
+				Thread.Sleep(5);
+			}
+			Host.Frames(2);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.DoesNotContain("Exception", output.ToString());
+		var potions = Get("user/potions")["UserPotions"];
+		Assert.Equal(new[] { 1, 0, 0 }, new[] { (int)potions["SmallCount"], (int)potions["MediumCount"], (int)potions["BigCount"] });
 	}
 
 	[Fact]
