@@ -140,6 +140,36 @@ public class UnitJobTests : GameRun
 		Assert.Equal(200, (int)Get("user/res")["Gold"]);
 	}
 
+	// Ten cannons fill twelve cells; the harpoons, of which there are none, need nine empty ones and no
+	// upgrade buttons, as nothing is selected.
+	[Fact]
+	public void TheArmoryGridShrinksToTheFilterAndAnEmptyFilterOffersNoUpgrade()
+	{
+		Engine.ContentRoot = null;
+		ViewLoader.Load("events EventSystem\ncamera Camera CameraIsland\nui ScreenManager Canvas");
+		Engine.Frame();
+		DataStorage.Constants = new Dictionary<string, string>();
+		DataStorage.Buildings = new Dictionary<int, StaticData.BuildingModel> { { 112, new StaticData.BuildingModel { ID = 112, Type = StaticData.BuildingType.Armory, Level = 2 } } };
+		DataStorage.UserBuildings = new UserData.UserBuildingList();
+		DataStorage.UserBuildings.Update(utils.JSON.Parse("{\"Buildings\":[{\"Type\":\"Armory\",\"Level\":2}]}"));
+		DataStorage.Supports = utils.JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "static", "support.json"))).Childs
+			.Select(SupportModel.FromJson).ToDictionary(x => (long)x.ID);
+		DataStorage.UserSupports = new UserData.UserSupportsList();
+		for (var i = 1; i <= 10; i++)
+			DataStorage.UserSupports.Support.Add(new UserData.UserSupport { ID = i, Support = 1, Count = 5 });
+		ScreenManager.Instance.SwitchScreen("armory");
+		Host.Frames(1);
+		Assert.Equal(12, TextRenderer.Render().Split("item(Clone)  toggle=").Length - 1);
+		Assert.NotNull(TextRenderer.Find("ui/armory/btn_up"));
+
+		TextRenderer.Find("ui/armory/filters/filter_harpun").GetComponent<UnityEngine.UI.Toggle>().HostClick();
+		Host.Frames(1);
+		var screen = TextRenderer.Render();
+		Assert.Equal(9, screen.Split("item(Clone)  toggle=off").Length - 1);
+		Assert.DoesNotContain("cannon1", screen);
+		Assert.DoesNotContain("btn_up", screen);
+	}
+
 	[Fact]
 	public void TheVoodooHutSellsPotionsUpToTheCapAndADrinkGivesExperience()
 	{
