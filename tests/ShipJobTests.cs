@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using UnityEngine;
 using Xunit;
 
 // Jobs 18-25 (buy, crew, repair, revive, toolboxes and supports, talents, sell, skins) played through
@@ -29,6 +33,26 @@ public class ShipJobTests : GameRun
 		Assert.Contains("txt_skull_val  \"130\"", shows[3]);
 		Assert.Contains("txt_gold_val  \"1200\"", shows[3]);
 		Assert.Equal(3, Get("user/ships")["Ships"].AsArray().Count);
+	}
+
+	// The port's card as its view holds it.
+	private const string ShipCard = "item ShipItem RectTransform\n  txt_name Text\n  shadow Image\n    txt_level Text\n  expa Slider\n    txt_expa_val Text\n" +
+		"  sign_death Image\n  icon Image\n  txt_capacity_count Text\n  txt_capacity_hold Text\n  txt_support_count Text\n  cadaver Image\n" +
+		"    txt_repair_timer Text\n  btn_resurrect ButtonAnims\n    txt_real Text\n  lv_up_points ButtonAnims\n    txt_lv_up_points Text\n" +
+		"  btn_start_grey Image\n  btn_start ButtonAnims\n  btn_crew ButtonAnims\n  btn_build ButtonAnims\n    txt_gold Text\n  btn_buy_real ButtonAnims\n" +
+		"    txt_real Text\n  captain CrewItem\n    icon Image\n    shadow Image\n    txt_level Text\n";
+
+	// With one ship name, held by the one ship owned, an offer still gets a card.
+	[Fact]
+	public void AnOfferIsShownWhenEveryShipNameIsTaken()
+	{
+		Engine.ContentRoot = null;
+		var card = ViewLoader.Load(ShipCard)[0].GetComponent<ShipItem>();
+		DataStorage.Constants = new Dictionary<string, string> { { "ShipsNamesCount", "1" } };
+		DataStorage.UserShips = new UserData.UserShipsList { Ships = { new UserData.UserShip { ID = 1, Ship = 1, Name = 1 } } };
+		var offer = Task.Run(() => card.Setup(new StaticData.ShipModel { ID = 2, GoldCost = 2000, RealCost = 150 }));
+		Assert.True(offer.Wait(TimeSpan.FromSeconds(30)));
+		Assert.Contains("txt_gold  \"2000\"", TextRenderer.Render());
 	}
 
 	[Fact]
