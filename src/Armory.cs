@@ -211,8 +211,8 @@ class Armory : GuiScreen
         _sampleItem.SetActive(false);
         _skipInfo = false;
 
-        // If the filter matches nothing, the previous detail texts remain, but the upgrade buttons
-        // go, as there is nothing to upgrade.
+        // If the filter matches nothing, the previous detail texts remain, but the buttons that
+        // upgrade go, as nothing is selected.
         if (_selSupport != null)
         {
             ShowSelectionInfo();
@@ -221,8 +221,6 @@ class Armory : GuiScreen
         {
             _btnUpgrade.gameObject.SetActive(false);
             _btnRealUpgrade.gameObject.SetActive(false);
-            _btnGrey.gameObject.SetActive(false);
-            _btnRealGrey.gameObject.SetActive(false);
         }
     }
 
