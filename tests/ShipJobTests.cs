@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using UnityEngine;
 using Xunit;
 
 // Jobs 18-25 (buy, crew, repair, revive, toolboxes and supports, talents, sell, skins) played through
@@ -29,6 +33,26 @@ public class ShipJobTests : GameRun
 		Assert.Contains("txt_skull_val  \"130\"", shows[3]);
 		Assert.Contains("txt_gold_val  \"1200\"", shows[3]);
 		Assert.Equal(3, Get("user/ships")["Ships"].AsArray().Count);
+	}
+
+	// The port's card as its view holds it.
+	private const string ShipCard = "item ShipItem RectTransform\n  txt_name Text\n  shadow Image\n    txt_level Text\n  expa Slider\n    txt_expa_val Text\n" +
+		"  sign_death Image\n  icon Image\n  txt_capacity_count Text\n  txt_capacity_hold Text\n  txt_support_count Text\n  cadaver Image\n" +
+		"    txt_repair_timer Text\n  btn_resurrect ButtonAnims\n    txt_real Text\n  lv_up_points ButtonAnims\n    txt_lv_up_points Text\n" +
+		"  btn_start_grey Image\n  btn_start ButtonAnims\n  btn_crew ButtonAnims\n  btn_build ButtonAnims\n    txt_gold Text\n  btn_buy_real ButtonAnims\n" +
+		"    txt_real Text\n  captain CrewItem\n    icon Image\n    shadow Image\n    txt_level Text\n";
+
+	// With one ship name, held by the one ship owned, an offer still gets a card.
+	[Fact]
+	public void AnOfferIsShownWhenEveryShipNameIsTaken()
+	{
+		Engine.ContentRoot = null;
+		var card = ViewLoader.Load(ShipCard)[0].GetComponent<ShipItem>();
+		DataStorage.Constants = new Dictionary<string, string> { { "ShipsNamesCount", "1" } };
+		DataStorage.UserShips = new UserData.UserShipsList { Ships = { new UserData.UserShip { ID = 1, Ship = 1, Name = 1 } } };
+		var offer = Task.Run(() => card.Setup(new StaticData.ShipModel { ID = 2, GoldCost = 2000, RealCost = 150 }));
+		Assert.True(offer.Wait(TimeSpan.FromSeconds(30)));
+		Assert.Contains("txt_gold  \"2000\"", TextRenderer.Render());
 	}
 
 	[Fact]
@@ -100,6 +124,9 @@ public class ShipJobTests : GameRun
 		// 40 + 150 + 20 passes level 2's 200; level 3 is the last and shows its skin.
 		Assert.Contains("txt_level  \"3\"\n        expa  slider=10 of 0..300", boxes);
 		Assert.Contains("icon  image:sloop_gold", boxes);
+		// The berth swaps the whole model for the new skin's.
+		Assert.Contains("[tap island/ship0/sloop_gold(Clone)]", shows[4]);
+		Assert.DoesNotContain("island/ship0/sloop(Clone)", shows[4]);
 		Assert.Contains("txt_message  \"Достигнут максимальный уровень\"", shows[2]);
 		Assert.Contains("txt_gold_val  \"950\"", shows[2]);
 		Assert.Contains("btn_charge_gold  [click ui/map_ship/popup_support_charge/btn_charge_gold]\n        gold  image:gold\n        txt_gold  \"20\"", shows[3]);

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading;
+using UnityEngine;
 using Xunit;
 
 // Jobs 26-34 (tavern, units, hero lair, equipment, smithy, inventory, armory, voodoo hut, hero talents)
@@ -122,6 +125,52 @@ public class UnitJobTests : GameRun
 	}
 
 	[Fact]
+	public void TheArmoryWeighsTheFundsAgainstTheUpgradePriceItShows()
+	{
+		var hire = string.Concat(Enumerable.Repeat("click ui/tavern/content/item(Clone)/btn_buy\n", 5));
+		var log = Play("tap island/Inn/building\nclick ui/buildings/btn_tavern\n" + hire + "click ui/tavern/btn_close\ntap island/Armory/building\n" +
+			"click ui/buildings/btn_upgrade\nclick ui/upgrade/buttons/btn_real_upgrade\nframes 20\ntap island/Armory/building\n" +
+			"click ui/buildings/btn_armory\nclick ui/armory/btn_up\nframes 20\nshow");
+		var shows = Shows(log);
+		// 200 gold covers the cannon's own 10 but not the 300 of its next level.
+		Assert.Contains("not_enought", shows[1]);
+		Assert.Contains("image:gold_reward\n      txt_val  \"x100\"", shows[1]);
+		Assert.DoesNotContain("armory/upgrade/", log);
+		Assert.Equal(1, (int)Get("user/support")["Support"][0]["Support"]);
+		Assert.Equal(200, (int)Get("user/res")["Gold"]);
+	}
+
+	// Ten cannons fill twelve cells; the harpoons, of which there are none, need nine empty ones and no
+	// upgrade buttons, as nothing is selected.
+	[Fact]
+	public void TheArmoryGridShrinksToTheFilterAndAnEmptyFilterOffersNoUpgrade()
+	{
+		Engine.ContentRoot = null;
+		ViewLoader.Load("events EventSystem\ncamera Camera CameraIsland\nui ScreenManager Canvas");
+		Engine.Frame();
+		DataStorage.Constants = new Dictionary<string, string>();
+		DataStorage.Buildings = new Dictionary<int, StaticData.BuildingModel> { { 112, new StaticData.BuildingModel { ID = 112, Type = StaticData.BuildingType.Armory, Level = 2 } } };
+		DataStorage.UserBuildings = new UserData.UserBuildingList();
+		DataStorage.UserBuildings.Update(utils.JSON.Parse("{\"Buildings\":[{\"Type\":\"Armory\",\"Level\":2}]}"));
+		DataStorage.Supports = utils.JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "static", "support.json"))).Childs
+			.Select(SupportModel.FromJson).ToDictionary(x => (long)x.ID);
+		DataStorage.UserSupports = new UserData.UserSupportsList();
+		for (var i = 1; i <= 10; i++)
+			DataStorage.UserSupports.Support.Add(new UserData.UserSupport { ID = i, Support = 1, Count = 5 });
+		ScreenManager.Instance.SwitchScreen("armory");
+		Host.Frames(1);
+		Assert.Equal(12, TextRenderer.Render().Split("item(Clone)  toggle=").Length - 1);
+		Assert.NotNull(TextRenderer.Find("ui/armory/btn_up"));
+
+		TextRenderer.Find("ui/armory/filters/filter_harpun").GetComponent<UnityEngine.UI.Toggle>().HostClick();
+		Host.Frames(1);
+		var screen = TextRenderer.Render();
+		Assert.Equal(9, screen.Split("item(Clone)  toggle=off").Length - 1);
+		Assert.DoesNotContain("cannon1", screen);
+		Assert.DoesNotContain("btn_up", screen);
+	}
+
+	[Fact]
 	public void TheVoodooHutSellsPotionsUpToTheCapAndADrinkGivesExperience()
 	{
 		var log = Play("tap island/VooDoo/building\nclick ui/buildings/btn_unit_up\nclick ui/voodoo_units/expa1\nclick ui/voodoo_units/popup_buy/btn_max\nshow\n" +
@@ -141,6 +190,51 @@ public class UnitJobTests : GameRun
 		Assert.Equal(2, (int)potions["MediumCount"]);
 		Assert.Equal(3, (int)potions["MediumBuy"]);
 		Assert.Equal(135, (int)Get("user/res")["Real"]);
+	}
+
+	// The row as the voodoo hut's view holds it, without the hut that listens to its drinks.
+	private const string VoodooRow = "item VooDooUpItem RectTransform\n  icon Image\n  crown Image\n  sign_death Image\n  txt_level Text\n  expa Slider\n" +
+		"  txt_expa_val Text\n  btn_flask0 ButtonAnims Image\n    ico_flask0 Image\n    txt_col Text\n  btn_flask1 ButtonAnims Image\n    ico_flask1 Image\n" +
+		"    txt_col Text\n  btn_flask2 ButtonAnims Image\n    ico_flask2 Image\n    txt_col Text\n  btn_improve ButtonAnims Image\n  btn_improve_grey Image\n" +
+		"  btn_resurrect_gold ButtonAnims Image\n    txt_gold Text\n  btn_resurrect_scull ButtonAnims Image\n    txt_real Text\n";
+
+	[Fact]
+	public void EachPotionSizeDrunkInARowWithNoListenerCompletes()
+	{
+		Engine.ContentRoot = null;
+		var item = ViewLoader.Load(VoodooRow)[0].GetComponent<VooDooUpItem>();
+		Net.BaseUrl = "http://127.0.0.1:" + _port + "/";
+		Net.DeviceId = DeviceId;
+		Net.MonoObject = item;
+		// One big potion bought for the drink; the player holds two small ones and a medium one.
+		Get("voodoo/buy/3/1");
+		DataStorage.Constants = new Dictionary<string, string>();
+		DataStorage.UserPotions = new UserData.UserPotions { SmallCount = 2, MediumCount = 1, BigCount = 1 };
+		DataStorage.Units = new Dictionary<long, StaticData.UnitModel> { { 11, new StaticData.UnitModel { ID = 11, Level = 1, ExpLevel = 100 } }, { 12, new StaticData.UnitModel { ID = 12, Level = 2, ExpLevel = 200 } } };
+		item.Setup(new UserData.UserUnit { ID = 3, Unit = 11 });
+		var output = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			item.OnFlask0Click();
+			item.OnFlask1Click();
+			item.OnFlask2Click();
+			for (var i = 0; i < 1000 && (int)Get("user/potions")["UserPotions"]["BigCount"] > 0; i++)
+			{
+				Engine.Frame();
+				CommandsQueue.DoUpdate();
+				Thread.Sleep(5);
+			}
+			Host.Frames(2);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.DoesNotContain("Exception", output.ToString());
+		var potions = Get("user/potions")["UserPotions"];
+		Assert.Equal(new[] { 1, 0, 0 }, new[] { (int)potions["SmallCount"], (int)potions["MediumCount"], (int)potions["BigCount"] });
 	}
 
 	[Fact]
