@@ -194,7 +194,7 @@ class VarParams : MonoBehaviour
 
     /// <summary>
     /// Value-only form used by SetupAbilityShort, where the icon stands in for the label. A value
-    /// within 0.001 of zero, or a stat not listed below, leaves line untouched.
+    /// within 0.001 of zero leaves line untouched; a stat not listed below hides it.
     /// </summary>
     private void SetupBuffLineShort(ParamLine line, StaticData.BuffStat stat, float val)
     {
