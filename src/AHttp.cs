@@ -43,11 +43,14 @@ public class AHttp<T> : IHttp where T : class
 
             var zip = new GZipInputStream(new MemoryStream(data.bytes));
             var buf = new byte[len];
+            var all = new MemoryStream();
+            int read;
 
-            while (zip.Read(buf, 0, len) == len)
-                dataText += Encoding.UTF8.GetString(buf);
+            while ((read = zip.Read(buf, 0, len)) == len)
+                all.Write(buf, 0, read);
 
-            dataText += Encoding.UTF8.GetString(buf);
+            all.Write(buf, 0, read);
+            dataText = Encoding.UTF8.GetString(all.ToArray());
         }
 
         // Responses of 20000 characters or more are not logged in full.

@@ -39,6 +39,9 @@ public class Server {
 	int _waitSize = 0;
 	byte[] _getBuffer = new byte[4];
 	string _tmpBuf = string.Empty;
+	// Bytes of the socket's current header and body read so far.
+	int _headSize = 0;
+	int _gotSize = 0;
 
 	public void Push(string msg) {
 		if (_client == null || !_client.Connected) return;
@@ -93,33 +96,39 @@ public class Server {
 		}
 
 		if (_socket != null && _socket.DataAvailable && _socket.CanRead) {
-			if (string.IsNullOrEmpty(_tmpBuf)) {
-				_socket.Read(_getBuffer, 0, 4);
+			if (_headSize < 4) {
+				_headSize += _socket.Read(_getBuffer, _headSize, 4 - _headSize);
+				if (_headSize < 4) return;
 				_waitSize = 0;
 				for (var i = 0; i < 4; ++i) _waitSize = _waitSize * 256 + _getBuffer[i];
 				if (_waitSize < 0) {
 					Helper.Log("bad message length: " + _waitSize);
-					_tmpBuf = string.Empty;
+					_headSize = 0;
 					Disconnect();
 					return;
 				}
 			}
-			var remaining = _waitSize - _tmpBuf.Length;
+			var remaining = _waitSize - _gotSize;
 			var chunk = Math.Min(remaining, Math.Max(_client.Available, 1));
-			if (_getBuffer.Length < chunk) _getBuffer = new byte[chunk];
-			var len = _socket.Read(_getBuffer, 0, chunk);
+			if (_getBuffer.Length < _gotSize + chunk) Array.Resize(ref _getBuffer, _gotSize + chunk);
+			var len = _socket.Read(_getBuffer, _gotSize, chunk);
 			if (len == remaining) {
-				var tmpstr = _tmpBuf + Encoding.UTF8.GetString(_getBuffer, 0, len);
-				_tmpBuf = string.Empty;
+				var tmpstr = Encoding.UTF8.GetString(_getBuffer, 0, _waitSize);
+				_headSize = 0;
+				_gotSize = 0;
 				try {
 					var msg = JSON.Parse(tmpstr);
+					if (msg == null) {
+						Helper.LogWarning("bad message: " + tmpstr);
+						return;
+					}
 					_data.Add(msg);
 					Helper.Log(">>>>> " + tmpstr);
 				}
 				catch { }
 			}
 			else {
-				_tmpBuf += Encoding.UTF8.GetString(_getBuffer, 0, len);
+				_gotSize += len;
 			}
 		}
 	}

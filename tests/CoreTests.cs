@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -10,7 +12,7 @@ using utils;
 using Xunit;
 
 // The core that requests and data rest on: JSON as the server sends it, the URL Net builds, the
-// command queue's order and failure path, and the options file.
+// command queue's order and failure path, the socket's messages, and the options file.
 [Collection("Game")]
 public class CoreTests
 {
@@ -81,7 +83,59 @@ public class CoreTests
             Assert.Equal(new[] { "done ok", "undo fail", "undo late" }, log);
             Assert.Equal(new[] { "/ok?DeviceID=d1", "/fail?DeviceID=d1" }, server.Urls.Skip(1));
             Assert.False(cmds[2].IsComplete);
+
+            // A gzip answer is read as the bytes it unzips to, and no more.
+            server.Gzip = true;
+            answer = null;
+            Net.Request("user", a => answer = a);
+            Run(() => answer != null);
+            Assert.Equal(5, answer.GetInt("Time"));
         }
+    }
+
+    // A socket message may come in pieces, even its 4-byte header, and its length counts UTF-8 bytes.
+    [Fact]
+    public void ServerReadsMessagesThatComeInPieces()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var server = new Server();
+        server.ConnectToActiveServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+        using (var peer = listener.AcceptTcpClient())
+        {
+            listener.Stop();
+            var frames = Frame("{\"msg\":\"Жук\"}").Concat(Frame("{\"msg\":\"ok\"}")).ToArray();
+            var received = new List<string>();
+            // Half the header; then up to the end of the Ж; then the rest, with the next message. The
+            // pieces come 200 ms apart, so the game reads each on its own.
+            var writing = System.Threading.Tasks.Task.Run(() =>
+            {
+                var start = 0;
+                foreach (var end in new[] { 2, 14, frames.Length })
+                {
+                    peer.GetStream().Write(frames, start, end - start);
+                    start = end;
+                    Thread.Sleep(200);
+                }
+            });
+            for (var i = 0; i < 1000 && received.Count < 2; i++)
+            {
+                server.DoUpdate();
+                while (server.HaveData)
+                    received.Add(server.GetData().GetKey("msg"));
+                Thread.Sleep(5);
+            }
+            writing.Wait();
+            server.Disconnect();
+            Assert.Equal(new[] { "Жук", "ok" }, received);
+        }
+    }
+
+    // A message as the socket carries it: a 4-byte big-endian length, then the UTF-8 JSON.
+    private static byte[] Frame(string json)
+    {
+        var body = Encoding.UTF8.GetBytes(json);
+        return new[] { (byte)(body.Length >> 24), (byte)(body.Length >> 16), (byte)(body.Length >> 8), (byte)body.Length }.Concat(body).ToArray();
     }
 
     // Frames as the game runs them: ScreenManager.Update drives the queue.
@@ -113,13 +167,14 @@ public class CoreTests
     }
 
     // A loopback server that records each URL and fails the paths starting with /fail; while Hold is
-    // set, the answers wait.
+    // set, the answers wait, and while Gzip is set, they go gzipped.
     internal sealed class Listener : IDisposable
     {
         private readonly HttpListener _http = new HttpListener();
         public readonly List<string> Urls = new List<string>();
         public readonly string Url;
         public volatile bool Hold;
+        public volatile bool Gzip;
 
         public Listener()
         {
@@ -141,7 +196,16 @@ public class CoreTests
                         Thread.Sleep(5);
                     Urls.Add(ctx.Request.RawUrl);
                     ctx.Response.StatusCode = ctx.Request.RawUrl.StartsWith("/fail") ? 500 : 200;
-                    ctx.Response.Close(Encoding.UTF8.GetBytes("{\"Time\":\"5\"}"), false);
+                    var body = Encoding.UTF8.GetBytes("{\"Time\":\"5\"}");
+                    if (Gzip)
+                    {
+                        var zipped = new MemoryStream();
+                        using (var zip = new GZipStream(zipped, CompressionMode.Compress))
+                            zip.Write(body);
+                        body = zipped.ToArray();
+                        ctx.Response.AddHeader("Content-Encoding", "gzip");
+                    }
+                    ctx.Response.Close(body, false);
                 }
             }
             catch (Exception)
