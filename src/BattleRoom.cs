@@ -167,9 +167,9 @@ internal class BattleRoom : GuiScreen
         var ch = _editMsg.text;
         if (!string.IsNullOrEmpty(ch))
         {
-            ch = ch.Replace("\"", "\\\"");
+            ch = ((JSONNode)ch).ToString();
             Server.Instance.Push("{\"Custom\":" + _roomId + ", \"Chat\":{\"User\":" + DataStorage.UserInfo.ID + 
-                ",\"Nick\":\"" + DataStorage.UserInfo.Name + "\",\"Msg\":\"" + ch + "\"}}");
+                ",\"Nick\":" + ((JSONNode)DataStorage.UserInfo.Name).ToString() + ",\"Msg\":" + ch + "}}");
         } 
     }
 

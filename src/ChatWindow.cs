@@ -71,9 +71,9 @@ internal class ChatWindow : GuiScreen
 
         s = s.Replace('"', '\'');
 
-        var d = DateTime.UtcNow;
-        Server.Chat.Push(string.Format("{{\"nick\":\"{0}\", \"msg\":\"{1}\", \"time\":{2}, \"id\":{3}}}", 
-                                      DataStorage.UserInfo.Name, s, d.Ticks,DataStorage.UserInfo.ID));
+        var d = DateTimeOffset.UtcNow;
+        Server.Chat.Push(string.Format("{{\"nick\":{0}, \"msg\":{1}, \"time\":{2}, \"id\":{3}}}", 
+                                      ((JSONNode)DataStorage.UserInfo.Name).ToString(), ((JSONNode)s).ToString(), d.ToUnixTimeSeconds(),DataStorage.UserInfo.ID));
         _edit.text = string.Empty;
     }
 

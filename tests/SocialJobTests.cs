@@ -1,9 +1,11 @@
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
+using utils;
 using Xunit;
 
 // Jobs 44-49 (objectives, achievements, rating, options, chat, shields) played through the example in
@@ -150,6 +152,52 @@ public class SocialJobTests : GameRun
 		chat.GetButton("btn_close").Obj.HostClick();
 		Assert.Matches("^<color=cyan>Me</color> \\(\\d\\d:\\d\\d\\): say 'hi'\n<color=yellow>Sea_Witch</color> \\(\\d\\d:\\d\\d\\): ahoy$", text.text);
 		Assert.Equal(string.Empty, chat.GetChild<InputField>("edit_box_insert").text);
+	}
+
+	// What the game sends, read where the server stands: the chat window's line in Unix seconds, and the
+	// arena room's line with its nickname and text as JSON strings.
+	[Fact]
+	public void ChatLinesGoOutAsJsonWithTheirUnixTime()
+	{
+		ViewLoader.Load("events EventSystem\nui ScreenManager Canvas\ncamera Camera");
+		Engine.Frame();
+		DataStorage.UserInfo = new UserData.UserInfo { ID = 7, Name = "Me" };
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		Net.ChatHost = "127.0.0.1";
+		Net.ChatPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+		ScreenManager.Instance.SwitchScreen("chat");
+		var chat = (ChatWindow)ScreenManager.Instance.GetCurScreen();
+		using var relay = listener.AcceptTcpClient();
+		chat.GetChild<InputField>("edit_box_insert").text = "hi";
+		chat.OnEditBox(null);
+		var now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		Assert.Equal("{\"login\":1}", Receive(relay));
+		var line = JSON.Parse(Receive(relay));
+		chat.GetButton("btn_close").Obj.HostClick();
+		Assert.InRange(line.GetLong("time"), now - 60, now + 60);
+
+		var room = ViewLoader.Load("room BattleRoom\n  btn_team0 ArenaCapItem\n  btn_team1 ArenaCapItem\n  txt_chat Text\n  edit_box_insert InputField")[0].GetComponent<BattleRoom>();
+		Server.Instance.ConnectToActiveServer("127.0.0.1", Net.ChatPort);
+		using var arena = listener.AcceptTcpClient();
+		listener.Stop();
+		DataStorage.UserInfo.Name = "Me \"Q\" \\";
+		room.GetChild<InputField>("edit_box_insert").text = "C:\\x \"y\"";
+		room.OnMessage(null);
+		var said = JSON.Parse(Receive(arena));
+		Server.Instance.Disconnect();
+		Assert.Equal(new[] { "Me \"Q\" \\", "C:\\x \"y\"" }, new[] { said["Chat"].GetKey("Nick"), said["Chat"].GetKey("Msg") });
+	}
+
+	// One message as the server reads it, waiting at most 10 s.
+	private static string Receive(TcpClient client)
+	{
+		client.ReceiveTimeout = 10000;
+		var head = new byte[4];
+		client.GetStream().ReadExactly(head);
+		var body = new byte[head[0] << 24 | head[1] << 16 | head[2] << 8 | head[3]];
+		client.GetStream().ReadExactly(body);
+		return Encoding.UTF8.GetString(body);
 	}
 
 	// A second chat client, as another player's game.

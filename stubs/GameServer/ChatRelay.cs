@@ -74,7 +74,7 @@ namespace GameServer
                     }
                     else if (msg?["msg"] != null)
                     {
-                        // The client sends .NET ticks but shows the time as Unix seconds.
+                        // The relay's clock stamps each line, in the Unix seconds the client shows.
                         msg["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                         Broadcast(msg.ToJsonString());
                     }
