@@ -126,6 +126,27 @@ public class CommandTests
         Assert.Equal(6, BattleScreensManager.AdventureId);
     }
 
+    [Fact]
+    public void ASpeedupToTheTopLevelIsGivenBackWhenTheServerFails()
+    {
+        DataStorage.Buildings = new Dictionary<int, BuildingModel>
+        {
+            { 1, new BuildingModel { ID = 1, Type = BuildingType.Sawmill, Level = 1 } },
+            { 2, new BuildingModel { ID = 2, Type = BuildingType.Sawmill, Level = 2 } }
+        };
+        var sawmill = new UserBuilding { Type = BuildingType.Sawmill, Level = 1, Timer = 500 };
+        DataStorage.UserBuildings = new UserBuildingList { Buildings = { sawmill } };
+        // No tutorial is loaded, so none is running.
+        new Tutorial();
+        var changed = 0;
+        var cmd = new CmdSpeedupUpgrade(BuildingType.Sawmill, 30, (b, t) => changed++);
+        cmd.DoIt();
+        Assert.Equal(new[] { 2, 0, 70 }, new[] { sawmill.Level, sawmill.Timer, DataStorage.UserRes.Real });
+
+        Fail(cmd);
+        Assert.Equal(new[] { 1, 500, 100, 2 }, new[] { sawmill.Level, sawmill.Timer, DataStorage.UserRes.Real, changed });
+    }
+
     // Runs frames until the request has failed, then lets the queue handle the failure.
     private static void Fail(NetCommand cmd)
     {

@@ -112,7 +112,7 @@ internal class CmdSpeedupUpgrade : NetCommand
         base.Undo();
         var building = DataStorage.UserBuildings.Buildings.FirstOrDefault(x => x.Type == _type);
         if (building == null) return;
-        var model = DataStorage.Buildings.Values.FirstOrDefault(x => x.Type == _type && x.Level == building.Level + 1);
+        var model = DataStorage.Buildings.Values.FirstOrDefault(x => x.Type == _type && x.Level == building.Level);
         if (model == null) return;
 
         building.Level--;
