@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 using StaticData;
 
@@ -76,7 +77,7 @@ internal static class DataStorage
     public static float GetConstant(string name, float def = 1f)
     {
         float fVal;
-        if (Constants.ContainsKey(name) && float.TryParse(Constants[name], out fVal))
+        if (Constants.ContainsKey(name) && float.TryParse(Constants[name], NumberStyles.Float, CultureInfo.InvariantCulture, out fVal))
             return fVal;
         return def;
     }

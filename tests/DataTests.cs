@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using StaticData;
 using UserData;
@@ -84,6 +85,21 @@ public class DataTests
 		Assert.Equal(0f, DataStorage.GetArmoryDps(ArmorType.None, DamageType.Fire));
 		Assert.Equal(3f, DataStorage.GetConversationPrice("wood", "gold"));
 		Assert.Equal(0.1f, DataStorage.GetConversationPrice("gold", "wood"));
+
+		// The server writes fractions with a point, whatever the device's own separator.
+		DataStorage.Constants["SupportUpgradeResourcesCoef"] = "1.5";
+		var culture = CultureInfo.CurrentCulture;
+		var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		CultureInfo.CurrentCulture = comma;
+		try
+		{
+			Assert.Equal(1.5f, DataStorage.GetConstant("SupportUpgradeResourcesCoef", 1f));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
