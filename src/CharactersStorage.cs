@@ -23,10 +23,11 @@ public class CharactersStorage : MonoBehaviour {
                 return go.GetComponent<UnitView>();
             }
         } else {
-            // Unknown names load from Resources under "Characters/" and are cached in Prefabs. The
-            // retry then finds the prefab by its requested name.
+            // Unknown names load from Resources under "Characters/" and are cached in Prefabs under
+            // the requested name, so the retry finds the prefab by it.
             prefab = ResourcesStorage.GetPrefab("Characters/" + prefabName);
             if (prefab != null) {
+                prefab.name = prefabName;
                 Prefabs.Add(prefab);
                 return Instantiate(prefabName);
             }
