@@ -198,8 +198,8 @@ public class SupportModel
 			supportModel1.Damage = data.GetInt("Damage", 0);
 			supportModel1.DamageRandom = data.GetInt("DamageRandom", 0);
 			supportModel1.Heal = data.GetInt("Heal", 0);
-			supportModel1.AoeRange = data.GetInt("AoeRange", 0);
-			supportModel1.BulletAoeRange = data.GetInt("BulletAoeRange", 0);
+			supportModel1.AoeRange = data.GetFloat("AoeRange", 0f);
+			supportModel1.BulletAoeRange = data.GetFloat("BulletAoeRange", 0f);
 			supportModel1.AoeDamage = data.GetInt("AoeDamage", 0);
 			supportModel1.RestrictionValue = data.GetInt("RestrictionValue", 0);
 			supportModel1.WoodCost = data.GetInt("WoodCost", 0);
