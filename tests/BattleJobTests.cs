@@ -163,8 +163,8 @@ public class BattleJobTests : GameRun
 		Assert.True((long)Get("user/ships")["Ships"][0]["Timer"] > DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 	}
 
-	[Fact]
-	public void ASkipWithoutTheGoldForItKeepsTheOpponent()
+	// Restarts the server on a copy of its data in which the seasoned player is changed; returns the copy's folder.
+	private string Serve(Action<JsonNode> change)
 	{
 		var from = Path.Combine(AppContext.BaseDirectory, "data");
 		var data = Directory.CreateTempSubdirectory().FullName;
@@ -175,10 +175,17 @@ public class BattleJobTests : GameRun
 		}
 		var file = Path.Combine(data, "player", "seasoned.json");
 		var player = JsonNode.Parse(File.ReadAllText(file));
-		player["UserRes"]["Gold"] = 40;
+		change(player);
 		File.WriteAllText(file, player.ToJsonString());
 		_server.Dispose();
 		_server = new GameServer.Host(_port, FreePort(), "captain", data);
+		return data;
+	}
+
+	[Fact]
+	public void ASkipWithoutTheGoldForItKeepsTheOpponent()
+	{
+		var data = Serve(player => player["UserRes"]["Gold"] = 40);
 		var shows = Shows(Play(Pvp + "click ui/start_pvp/btn_skip\nframes 20\nshow"));
 		Directory.Delete(data, true);
 		Assert.Contains("Net error", shows[0]);
@@ -190,21 +197,12 @@ public class BattleJobTests : GameRun
 	[Fact]
 	public void AHeroWithTwoAbilitiesLeavesTheSupportsTheirButtons()
 	{
-		var from = Path.Combine(AppContext.BaseDirectory, "data");
-		var data = Directory.CreateTempSubdirectory().FullName;
-		foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(data + f.Substring(from.Length)));
-			File.Copy(f, data + f.Substring(from.Length));
-		}
 		// The hero keeps rage and whirlwind but not berserk.
-		var file = Path.Combine(data, "player", "seasoned.json");
-		var player = JsonNode.Parse(File.ReadAllText(file));
-		var abilities = player["HeroAbilities"].AsArray();
-		abilities.Remove(abilities.First(a => (int)a["UserUnit"] == 1 && (int)a["Ability"] == 1041));
-		File.WriteAllText(file, player.ToJsonString());
-		_server.Dispose();
-		_server = new GameServer.Host(_port, FreePort(), "captain", data);
+		var data = Serve(player =>
+		{
+			var abilities = player["HeroAbilities"].AsArray();
+			abilities.Remove(abilities.First(a => (int)a["UserUnit"] == 1 && (int)a["Ability"] == 1041));
+		});
 		var log = Play(Daily + "click ui/placement/btn_start\nframes 30\nclick ui/battle/btn_support0\nshow");
 		Directory.Delete(data, true);
 		var battle = Screen(Shows(log).Last(), "battle");
