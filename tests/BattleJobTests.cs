@@ -103,8 +103,15 @@ public class BattleJobTests : GameRun
 	[Fact]
 	public void APvpPlacementSavesTheCellsOnceAUnitWasDragged()
 	{
+		// The crew stands on saved cells, so that no unit placed at random takes the cell of the drop.
+		var data = Serve(player =>
+		{
+			foreach (var crew in player["Crew"].AsArray().Where(c => (int)c["UserShip"] == 1))
+				crew["Position"] = 10 * (int)crew["CrewID"];
+		});
 		var log = Play(Pvp + "click ui/start_pvp/btn_start\nframes 150\n" +
 			"drag archer(Clone) ground\nclick ui/placement/btn_start\nframes 2\nshow\ntap archer(Clone)#2\nframes 5\nshow");
+		Directory.Delete(data, true);
 		// The ground's point is the strip's first cell; the archer is crew 4.
 		Assert.Contains("/crew/position/4/unit/0", log);
 		Assert.Equal(3, log.Split("/crew/position/").Length - 1);
