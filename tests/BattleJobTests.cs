@@ -220,30 +220,38 @@ public class BattleJobTests : GameRun
 		Assert.DoesNotContain("Exception", log);
 	}
 
-	// In grid mode a unit dragged onto a free cell of its own strip stays there and its cell is to be
-	// saved; a drop on a taken cell or off the strip takes it back.
-	[Fact]
-	public void ADraggedUnitKeepsOnlyAFreeCellOfItsOwnStrip()
+	// A placement field with a ground to drop on, and swordsmen of the given size on the given cells; drag
+	// moves the ground to a point, drags the first swordsman onto it and returns the swordsman's cell.
+	private static PlacementCells Field(int width, int height, int placeWidth, int size, int[] at, out Func<Vector3, int> drag)
 	{
 		Engine.ContentRoot = null;
 		var roots = ViewLoader.Load("cells PlacementCells CellCorner=@cells/cell\n  cell Image\nground BoxCollider\ncamera Camera BattleCamera CameraRotate CameraZoom Ground=@ground\n");
 		var cells = roots[0].GetComponent<PlacementCells>();
 		var ground = roots[1].GetComponent<BoxCollider>();
-		cells.Init(20, 12, 4);
+		cells.Init(width, height, placeWidth);
 		Host.Frames(1);
-		var units = new[] { 5, 6 }.Select(cell =>
+		var units = at.Select(cell =>
 		{
 			var view = Object.Instantiate(Resources.Load<GameObject>("3D/Characters/swordsman")).GetComponent<UnitView>();
 			view.CanDrag = true;
-			cells.PlaceUnit(cell, view.Size = 1, view);
+			cells.PlaceUnit(cell, view.Size = size, view);
 			return view;
 		}).ToArray();
-		Func<Vector3, int> drag = to =>
+		drag = to =>
 		{
 			ground.transform.position = to;
 			Host.Run("drag swordsman(Clone) ground");
 			return cells.GetUnitCell(units[0]);
 		};
+		return cells;
+	}
+
+	// In grid mode a unit dragged onto a free cell of its own strip stays there and its cell is to be
+	// saved; a drop on a taken cell or off the strip takes it back.
+	[Fact]
+	public void ADraggedUnitKeepsOnlyAFreeCellOfItsOwnStrip()
+	{
+		var cells = Field(20, 12, 4, 1, new[] { 5, 6 }, out var drag);
 		// Cells run to -x by column and to -z by row from the corner: cell 6 is column 2 of row 1.
 		Assert.Equal(5, drag(new Vector3(-2, 0, -1)));
 		Assert.Equal(5, drag(new Vector3(-10, 0, -1)));
@@ -281,21 +289,7 @@ public class BattleJobTests : GameRun
 	[Fact]
 	public void AFourCellUnitKeepsOutOfTheEnemyBlock()
 	{
-		Engine.ContentRoot = null;
-		var roots = ViewLoader.Load("cells PlacementCells CellCorner=@cells/cell\n  cell Image\nground BoxCollider\ncamera Camera BattleCamera CameraRotate CameraZoom Ground=@ground\n");
-		var cells = roots[0].GetComponent<PlacementCells>();
-		var ground = roots[1].GetComponent<BoxCollider>();
-		cells.Init(28, 20, 28);
-		Host.Frames(1);
-		var view = Object.Instantiate(Resources.Load<GameObject>("3D/Characters/swordsman")).GetComponent<UnitView>();
-		view.CanDrag = true;
-		cells.PlaceUnit(0, view.Size = 4, view);
-		Func<Vector3, int> drag = to =>
-		{
-			ground.transform.position = to;
-			Host.Run("drag swordsman(Clone) ground");
-			return cells.GetUnitCell(view);
-		};
+		Field(28, 20, 28, 4, new[] { 0 }, out var drag);
 		// Columns 2-3 of rows 2-3 are the player's; the block starts at column 4 of row 4.
 		Assert.Equal(58, drag(new Vector3(-2, 0, -2)));
 		Assert.Equal(58, drag(new Vector3(-3, 0, -4)));
