@@ -445,9 +445,9 @@ public class DataLoader : MonoBehaviour {
                 var list = r.GetArray("Buildings");
                 for (int idx = 0; idx < list.Count; ++idx)
                 {
-                    var registry = new UserBuilding();
-                    registry.Update(list[idx]);
-                    DataStorage.UserBuildings.Buildings.Add(registry);
+                    var building = new UserBuilding();
+                    building.Update(list[idx]);
+                    DataStorage.UserBuildings.Buildings.Add(building);
                 }
                 _loadDataCounter--;
             });
