@@ -320,7 +320,7 @@ public class DataLoader : MonoBehaviour {
                 // string. Parsing happens in DataStorage.GetConstant.
                 foreach (var item in r.PairChilds)
                 {
-                    DataStorage.Constants.Add(item.Key, (string)item.Value);
+                    DataStorage.Constants.Add(item.Key, item.Value);
                 }
                 _loadDataCounter--;
             });
@@ -364,7 +364,7 @@ public class DataLoader : MonoBehaviour {
                 var node = r["Data"];
                 foreach (var item in node.PairChilds)
                 {
-                    DataStorage.Localization.Data.Add(item.Key, (string)item.Value);
+                    DataStorage.Localization.Data.Add(item.Key, item.Value);
                 }
                 _loadDataCounter--;
             });
