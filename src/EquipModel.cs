@@ -77,36 +77,35 @@ public class EquipModel
 		EquipModel equipModel;
 		if (data != null)
 		{
-			EquipModel equipModel1 = new EquipModel();
-			equipModel1.ID = data.GetInt("ID", 0);
-			equipModel1.Type = data.GetEnum<EquipType>("Type", EquipType.None);
-			equipModel1.WeaponType = data.GetEnum<WeaponType>("WeaponType", WeaponType.None);
-			equipModel1.BuffType = data.GetEnum<BuffType>("BuffType", BuffType.None);
-			equipModel1.BafStat1 = data.GetEnum<BuffStat>("BafStat1", BuffStat.None);
-			equipModel1.BuffStat2 = data.GetEnum<BuffStat>("BuffStat2", BuffStat.None);
-			equipModel1.AdventureStars = data.GetEnum<AdvStars>("AdventureStars", AdvStars.None);
-			equipModel1.Icon = data.GetKey("Icon", string.Empty);
-			equipModel1.Title = data.GetKey("Title", string.Empty);
-			equipModel1.Description = data.GetKey("Description", string.Empty);
-			equipModel1.Prefab = data.GetKey("Prefab", string.Empty);
-			equipModel1.FxType = data.GetKey("FxType", string.Empty);
-			equipModel1.BuffValue1 = data.GetFloat("BuffValue1", 0f);
-			equipModel1.BuffValue2 = data.GetFloat("BuffValue2", 0f);
-			equipModel1.Upgrade = data.GetInt("Upgrade", 0);
-			equipModel1.BonusUpgrade = data.GetInt("BonusUpgrade", 0);
-			equipModel1.AbilityId = data.GetInt("AbilityId", 0);
-			equipModel1.ChargeAmount = data.GetInt("ChargeAmount", 0);
-			equipModel1.WoodCost = data.GetInt("WoodCost", 0);
-			equipModel1.StoneCost = data.GetInt("StoneCost", 0);
-			equipModel1.GoldCost = data.GetInt("GoldCost", 0);
-			equipModel1.RealCost = data.GetInt("RealCost", 0);
-			equipModel1.SellPrice = data.GetInt("SellPrice", 0);
-			equipModel1.RestrictionValue = data.GetInt("RestrictionValue", 0);
-			equipModel1.MinUnitLevel = data.GetInt("MinUnitLevel", 0);
-			equipModel1.AdventureId = data.GetInt("AdventureId", 0);
+			equipModel = new EquipModel();
+			equipModel.ID = data.GetInt("ID", 0);
+			equipModel.Type = data.GetEnum<EquipType>("Type", EquipType.None);
+			equipModel.WeaponType = data.GetEnum<WeaponType>("WeaponType", WeaponType.None);
+			equipModel.BuffType = data.GetEnum<BuffType>("BuffType", BuffType.None);
+			equipModel.BafStat1 = data.GetEnum<BuffStat>("BafStat1", BuffStat.None);
+			equipModel.BuffStat2 = data.GetEnum<BuffStat>("BuffStat2", BuffStat.None);
+			equipModel.AdventureStars = data.GetEnum<AdvStars>("AdventureStars", AdvStars.None);
+			equipModel.Icon = data.GetKey("Icon", string.Empty);
+			equipModel.Title = data.GetKey("Title", string.Empty);
+			equipModel.Description = data.GetKey("Description", string.Empty);
+			equipModel.Prefab = data.GetKey("Prefab", string.Empty);
+			equipModel.FxType = data.GetKey("FxType", string.Empty);
+			equipModel.BuffValue1 = data.GetFloat("BuffValue1", 0f);
+			equipModel.BuffValue2 = data.GetFloat("BuffValue2", 0f);
+			equipModel.Upgrade = data.GetInt("Upgrade", 0);
+			equipModel.BonusUpgrade = data.GetInt("BonusUpgrade", 0);
+			equipModel.AbilityId = data.GetInt("AbilityId", 0);
+			equipModel.ChargeAmount = data.GetInt("ChargeAmount", 0);
+			equipModel.WoodCost = data.GetInt("WoodCost", 0);
+			equipModel.StoneCost = data.GetInt("StoneCost", 0);
+			equipModel.GoldCost = data.GetInt("GoldCost", 0);
+			equipModel.RealCost = data.GetInt("RealCost", 0);
+			equipModel.SellPrice = data.GetInt("SellPrice", 0);
+			equipModel.RestrictionValue = data.GetInt("RestrictionValue", 0);
+			equipModel.MinUnitLevel = data.GetInt("MinUnitLevel", 0);
+			equipModel.AdventureId = data.GetInt("AdventureId", 0);
 			// Quality and every cost and price default to 0 when the column is absent.
-			equipModel1.Quality = data.GetInt("Quality", 0);
-			equipModel = equipModel1;
+			equipModel.Quality = data.GetInt("Quality", 0);
 		}
 		else
 		{

@@ -122,63 +122,62 @@ namespace StaticData
 			AbilityModel abilityModel;
 			if (data != null)
 			{
-				AbilityModel abilityModel1 = new AbilityModel();
-				abilityModel1.ID = data.GetInt("ID", 0);
+				abilityModel = new AbilityModel();
+				abilityModel.ID = data.GetInt("ID", 0);
 				// Enum columns fall back to their None member when the key is absent.
-				abilityModel1.Class = data.GetEnum<AbilityClass>("Class", AbilityClass.None);
-				abilityModel1.TargetType = data.GetEnum<TargetType>("TargetType", StaticData.TargetType.None);
-				abilityModel1.AbilityType = data.GetEnum<AbilityType>("AbilityType", StaticData.AbilityType.None);
-				abilityModel1.BuffType = data.GetEnum<BuffType>("BuffType", StaticData.BuffType.None);
-				abilityModel1.RestrictionStat = data.GetEnum<BuffStat>("RestrictionStat", BuffStat.None);
-				abilityModel1.RestrictionCond = data.GetEnum<RestrictionCondition>("RestrictionCond", RestrictionCondition.None);
-				abilityModel1.BuffStat1 = data.GetEnum<BuffStat>("BuffStat1", BuffStat.None);
-				abilityModel1.BuffStat2 = data.GetEnum<BuffStat>("BuffStat2", BuffStat.None);
-				abilityModel1.BuffStat3 = data.GetEnum<BuffStat>("BuffStat3", BuffStat.None);
-				abilityModel1.Trajectory = data.GetEnum<TrajectoryType>("Trajectory", TrajectoryType.None);
-				abilityModel1.BulletType = data.GetEnum<BulletType>("BulletType", StaticData.BulletType.None);
-				abilityModel1.Telegraph = data.GetEnum<TelegraphType>("Telegraph", TelegraphType.None);
-				abilityModel1.DamageType = data.GetEnum<DamageType>("DamageType", StaticData.DamageType.None);
-				abilityModel1.AuraUnitType = data.GetEnum<UnitType>("AuraUnitType", UnitType.None);
+				abilityModel.Class = data.GetEnum<AbilityClass>("Class", AbilityClass.None);
+				abilityModel.TargetType = data.GetEnum<TargetType>("TargetType", StaticData.TargetType.None);
+				abilityModel.AbilityType = data.GetEnum<AbilityType>("AbilityType", StaticData.AbilityType.None);
+				abilityModel.BuffType = data.GetEnum<BuffType>("BuffType", StaticData.BuffType.None);
+				abilityModel.RestrictionStat = data.GetEnum<BuffStat>("RestrictionStat", BuffStat.None);
+				abilityModel.RestrictionCond = data.GetEnum<RestrictionCondition>("RestrictionCond", RestrictionCondition.None);
+				abilityModel.BuffStat1 = data.GetEnum<BuffStat>("BuffStat1", BuffStat.None);
+				abilityModel.BuffStat2 = data.GetEnum<BuffStat>("BuffStat2", BuffStat.None);
+				abilityModel.BuffStat3 = data.GetEnum<BuffStat>("BuffStat3", BuffStat.None);
+				abilityModel.Trajectory = data.GetEnum<TrajectoryType>("Trajectory", TrajectoryType.None);
+				abilityModel.BulletType = data.GetEnum<BulletType>("BulletType", StaticData.BulletType.None);
+				abilityModel.Telegraph = data.GetEnum<TelegraphType>("Telegraph", TelegraphType.None);
+				abilityModel.DamageType = data.GetEnum<DamageType>("DamageType", StaticData.DamageType.None);
+				abilityModel.AuraUnitType = data.GetEnum<UnitType>("AuraUnitType", UnitType.None);
 				// Text columns fall back to an empty string, never null.
-				abilityModel1.FxType = data.GetKey("FxType", string.Empty);
-				abilityModel1.Title = data.GetKey("Title", string.Empty);
-				abilityModel1.Description = data.GetKey("Description", string.Empty);
-				abilityModel1.Animation = data.GetKey("Animation", string.Empty);
-				abilityModel1.Icon = data.GetKey("Icon", string.Empty);
-				abilityModel1.TelegraphPrefab = data.GetKey("TelegraphPrefab", string.Empty);
+				abilityModel.FxType = data.GetKey("FxType", string.Empty);
+				abilityModel.Title = data.GetKey("Title", string.Empty);
+				abilityModel.Description = data.GetKey("Description", string.Empty);
+				abilityModel.Animation = data.GetKey("Animation", string.Empty);
+				abilityModel.Icon = data.GetKey("Icon", string.Empty);
+				abilityModel.TelegraphPrefab = data.GetKey("TelegraphPrefab", string.Empty);
 				// Numeric columns fall back to 0, so an ability with no Cooldown or LifeTime
 				// column reads as 0 for both.
-				abilityModel1.Level = data.GetInt("Level", 0);
-				abilityModel1.Stuck = data.GetInt("Stuck", 0);
-				abilityModel1.Cooldown = data.GetInt("Cooldown", 0);
-				abilityModel1.BurstSize1 = data.GetInt("BurstSize1", 0);
-				abilityModel1.BurstSize2 = data.GetInt("BurstSize2", 0);
-				abilityModel1.Dispersion = data.GetInt("Dispersion", 0);
-				abilityModel1.DamageRandom = data.GetInt("DamageRandom", 0);
-				abilityModel1.BattleSlot = data.GetInt("BattleSlot", 0);
-				abilityModel1.Targeting = data.GetInt("Targeting", 0);
-				abilityModel1.Avatar = data.GetInt("Avatar", 0);
-				abilityModel1.RestrictionVal = data.GetFloat("RestrictionVal", 0f);
-				abilityModel1.BuffValue1 = data.GetFloat("BuffValue1", 0f);
-				abilityModel1.BuffValue2 = data.GetFloat("BuffValue2", 0f);
-				abilityModel1.BuffValue3 = data.GetFloat("BuffValue3", 0f);
-				abilityModel1.PassiveChance = data.GetFloat("PassiveChance", 0f);
-				abilityModel1.LifeTime = data.GetFloat("LifeTime", 0f);
-				abilityModel1.BurstFrequency = data.GetFloat("BurstFrequency", 0f);
+				abilityModel.Level = data.GetInt("Level", 0);
+				abilityModel.Stuck = data.GetInt("Stuck", 0);
+				abilityModel.Cooldown = data.GetInt("Cooldown", 0);
+				abilityModel.BurstSize1 = data.GetInt("BurstSize1", 0);
+				abilityModel.BurstSize2 = data.GetInt("BurstSize2", 0);
+				abilityModel.Dispersion = data.GetInt("Dispersion", 0);
+				abilityModel.DamageRandom = data.GetInt("DamageRandom", 0);
+				abilityModel.BattleSlot = data.GetInt("BattleSlot", 0);
+				abilityModel.Targeting = data.GetInt("Targeting", 0);
+				abilityModel.Avatar = data.GetInt("Avatar", 0);
+				abilityModel.RestrictionVal = data.GetFloat("RestrictionVal", 0f);
+				abilityModel.BuffValue1 = data.GetFloat("BuffValue1", 0f);
+				abilityModel.BuffValue2 = data.GetFloat("BuffValue2", 0f);
+				abilityModel.BuffValue3 = data.GetFloat("BuffValue3", 0f);
+				abilityModel.PassiveChance = data.GetFloat("PassiveChance", 0f);
+				abilityModel.LifeTime = data.GetFloat("LifeTime", 0f);
+				abilityModel.BurstFrequency = data.GetFloat("BurstFrequency", 0f);
 				// RangeMin/RangeMax and BurstDelayMin/BurstDelayMax are read independently, and
 				// nothing here checks that the minimum is at most the maximum.
-				abilityModel1.RangeMin = data.GetFloat("RangeMin", 0f);
-				abilityModel1.RangeMax = data.GetFloat("RangeMax", 0f);
-				abilityModel1.BurstDelayMin = data.GetFloat("BurstDelayMin", 0f);
-				abilityModel1.BurstDelayMax = data.GetFloat("BurstDelayMax", 0f);
-				abilityModel1.BulletSpeed = data.GetFloat("BulletSpeed", 0f);
-				abilityModel1.TelegraphAngle = data.GetFloat("TelegraphAngle", 0f);
-				abilityModel1.TelegraphSize = data.GetFloat("TelegraphSize", 0f);
-				abilityModel1.Damage = data.GetFloat("Damage", 0f);
-				abilityModel1.Heal = data.GetFloat("Heal", 0f);
-				abilityModel1.AoeDamage = data.GetFloat("AoeDamage", 0f);
-				abilityModel1.AoeRange = data.GetFloat("AoeRange", 0f);
-				abilityModel = abilityModel1;
+				abilityModel.RangeMin = data.GetFloat("RangeMin", 0f);
+				abilityModel.RangeMax = data.GetFloat("RangeMax", 0f);
+				abilityModel.BurstDelayMin = data.GetFloat("BurstDelayMin", 0f);
+				abilityModel.BurstDelayMax = data.GetFloat("BurstDelayMax", 0f);
+				abilityModel.BulletSpeed = data.GetFloat("BulletSpeed", 0f);
+				abilityModel.TelegraphAngle = data.GetFloat("TelegraphAngle", 0f);
+				abilityModel.TelegraphSize = data.GetFloat("TelegraphSize", 0f);
+				abilityModel.Damage = data.GetFloat("Damage", 0f);
+				abilityModel.Heal = data.GetFloat("Heal", 0f);
+				abilityModel.AoeDamage = data.GetFloat("AoeDamage", 0f);
+				abilityModel.AoeRange = data.GetFloat("AoeRange", 0f);
 			}
 			else
 			{

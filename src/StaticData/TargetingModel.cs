@@ -47,21 +47,20 @@ namespace StaticData
 			TargetingModel targetingModel;
 			if (data != null)
 			{
-				TargetingModel targetingModel1 = new TargetingModel();
-				targetingModel1.ID = data.GetInt("ID", 0);
-				targetingModel1.Type = data.GetEnum<UnitType>("Type", UnitType.None);
-				targetingModel1.Title = data.GetKey("Title", string.Empty);
-				targetingModel1.Distance = data.GetFloat("Distance", 0f);
-				targetingModel1.Aim = data.GetFloat("Aim", 0f);
-				targetingModel1.Current = data.GetFloat("Current", 0f);
-				targetingModel1.DPS = data.GetFloat("DPS", 0f);
-				targetingModel1.OneShot = data.GetFloat("OneShot", 0f);
-				targetingModel1.TypePriority = data.GetFloat("TypePriority", 0f);
-				targetingModel1.TargetMove = data.GetFloat("TargetMove", 0f);
-				targetingModel1.TargetStand = data.GetFloat("TargetStand", 0f);
-				targetingModel1.NumberOfTarget = data.GetFloat("NumberOfTarget", 0f);
-				targetingModel1.TargetHP = data.GetFloat("TargetHP", 0f);
-				targetingModel = targetingModel1;
+				targetingModel = new TargetingModel();
+				targetingModel.ID = data.GetInt("ID", 0);
+				targetingModel.Type = data.GetEnum<UnitType>("Type", UnitType.None);
+				targetingModel.Title = data.GetKey("Title", string.Empty);
+				targetingModel.Distance = data.GetFloat("Distance", 0f);
+				targetingModel.Aim = data.GetFloat("Aim", 0f);
+				targetingModel.Current = data.GetFloat("Current", 0f);
+				targetingModel.DPS = data.GetFloat("DPS", 0f);
+				targetingModel.OneShot = data.GetFloat("OneShot", 0f);
+				targetingModel.TypePriority = data.GetFloat("TypePriority", 0f);
+				targetingModel.TargetMove = data.GetFloat("TargetMove", 0f);
+				targetingModel.TargetStand = data.GetFloat("TargetStand", 0f);
+				targetingModel.NumberOfTarget = data.GetFloat("NumberOfTarget", 0f);
+				targetingModel.TargetHP = data.GetFloat("TargetHP", 0f);
 			}
 			else
 			{

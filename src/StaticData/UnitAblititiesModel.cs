@@ -24,10 +24,9 @@ namespace StaticData
 			UnitAblititiesModel unitAblititiesModel;
 			if (data != null)
 			{
-				UnitAblititiesModel unitAblititiesModel1 = new UnitAblititiesModel();
-				unitAblititiesModel1.Unit = data.GetInt("Unit", 0);
-				unitAblititiesModel1.Ability = data.GetInt("Ability", 0);
-				unitAblititiesModel = unitAblititiesModel1;
+				unitAblititiesModel = new UnitAblititiesModel();
+				unitAblititiesModel.Unit = data.GetInt("Unit", 0);
+				unitAblititiesModel.Ability = data.GetInt("Ability", 0);
 			}
 			else
 			{
