@@ -79,6 +79,6 @@ public class AHttp<T> : IHttp where T : class
             return;
         }
 
-        OnComplete((object) jdata as T);
+        OnComplete(jdata as T);
     }
 }
