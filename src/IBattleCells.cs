@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public interface IBattleCells {
 	Vector3 GetPos (int cell, Team side);
@@ -23,29 +22,4 @@ public interface IBattleCells {
 	int NumCells { get; }
 
 	Transform GetShipPos (Team team);
-}
-
-public interface IBattleAction {
-	float GetNormalizedCooldown ();
-	StaticData.TelegraphType TelegraphType { get; }
-	string TelegraphPrefab { get; }
-	float TelegraphAngle { get; }
-	float TelegraphSize { get; }
-	float AoeRange { get; }
-	float RangeMin { get; }
-	float RangeMax { get; }
-	string Icon { get; }
-	int Count { get; }
-}
-
-public interface IHttp {
-	/// <summary>
-	/// Receives the WWW request once it has finished loading.
-	/// </summary>
-	void LoadComplete (WWW request);
-}
-
-enum HeadPos {
-	LeftBottom,
-	RightBottom
 }

@@ -1,0 +1,4 @@
+enum HeadPos {
+	LeftBottom,
+	RightBottom
+}
