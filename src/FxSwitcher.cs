@@ -242,17 +242,17 @@ public class FxSwitcher : MonoBehaviour
 	{
 		// Range with int arguments excludes the upper bound, so it yields 0..98 and % 3 gives 0, 1
 		// and 2 equally often. If the picked slot is unassigned, onhit1 plays instead.
-		int num = UnityEngine.Random.Range(0, 99) % 3;
-		string str = "onhit1";
-		if (num == 1 && this.Onhit2 != null)
+		int slot = UnityEngine.Random.Range(0, 99) % 3;
+		string fxName = "onhit1";
+		if (slot == 1 && this.Onhit2 != null)
 		{
-			str = "onhit2";
+			fxName = "onhit2";
 		}
-		if (num == 2 && this.Onhit3 != null)
+		if (slot == 2 && this.Onhit3 != null)
 		{
-			str = "onhit3";
+			fxName = "onhit3";
 		}
-		this.Play(str, 1f, delay);
+		this.Play(fxName, 1f, delay);
 	}
 
 	/// <summary>
@@ -264,13 +264,12 @@ public class FxSwitcher : MonoBehaviour
 	{
 		if (delay > 0f)
 		{
-			DelayedFx delayedF = new DelayedFx()
+			this._delays.Add(new DelayedFx()
 			{
 				FxName = fxName,
 				Delay = delay,
 				Lifetime = lifeTime
-			};
-			this._delays.Add(delayedF);
+			});
 			return;
 		}
 		// Registered keys are all lower case, so any casing from callers still matches.
@@ -308,10 +307,10 @@ public class FxSwitcher : MonoBehaviour
 		{
 			// Replaying an effect that is already tracked resets its remaining lifetime. It does
 			// not add a second entry.
-			int num = this._particles.IndexOf(fxName);
-			if (num < 0)
+			int index = this._particles.IndexOf(fxName);
+			if (index < 0)
 			{
-				num = this._particles.Count;
+				index = this._particles.Count;
 				this._particles.Add(fxName);
 				this._lifeTimes.Add(0f);
 				// An effect already active when first tracked is counted here, as its stop will
@@ -321,7 +320,7 @@ public class FxSwitcher : MonoBehaviour
 					FxSwitcher.NumSfxes++;
 				}
 			}
-			this._lifeTimes[num] = lifeTime;
+			this._lifeTimes[index] = lifeTime;
 			this.SetActive(fxName, true);
 		}
 	}
@@ -361,11 +360,10 @@ public class FxSwitcher : MonoBehaviour
 		{
 			// Lifetimes count down by frame time. Example: a lifetime of 1 at 50 ms per frame ends
 			// on the 21st update, when it first goes below zero.
-			float single = this._lifeTimes[i] - Time.deltaTime;
-			if (single < 0f)
+			float lifeTime = this._lifeTimes[i] - Time.deltaTime;
+			if (lifeTime < 0f)
 			{
-				string str = this._particles[i];
-				this.SetActive(str, false);
+				this.SetActive(this._particles[i], false);
 				this._lifeTimes.RemoveAt(i);
 				this._particles.RemoveAt(i);
 				// Steps back after the two RemoveAt calls, so the entry that slid into slot i is
@@ -374,7 +372,7 @@ public class FxSwitcher : MonoBehaviour
 			}
 			else
 			{
-				this._lifeTimes[i] = single;
+				this._lifeTimes[i] = lifeTime;
 			}
 		}
 	}
@@ -387,8 +385,7 @@ public class FxSwitcher : MonoBehaviour
 		this._delays.Clear();
 		for (int i = 0; i < this._particles.Count; i++)
 		{
-			string item = this._particles[i];
-			this.SetActive(item, false);
+			this.SetActive(this._particles[i], false);
 		}
 		// Both parallel lists are cleared together so their indices stay aligned.
 		this._lifeTimes.Clear();
@@ -401,17 +398,15 @@ public class FxSwitcher : MonoBehaviour
 	/// </summary>
 	public void DoUpdate()
 	{
-		foreach (DelayedFx _delay in this._delays)
+		foreach (DelayedFx delayed in this._delays)
 		{
-			DelayedFx delay = _delay;
-			delay.Delay = delay.Delay - Time.deltaTime;
-			DelayedFx lifetime = _delay;
-			lifetime.Lifetime = lifetime.Lifetime - Time.deltaTime;
-			if (_delay.Delay < 0f)
+			delayed.Delay -= Time.deltaTime;
+			delayed.Lifetime -= Time.deltaTime;
+			if (delayed.Delay < 0f)
 			{
 				// Passing -1 makes Play start the effect at once rather than queue it again, so
 				// _delays is not changed while it is being enumerated.
-				this.Play(_delay.FxName, _delay.Lifetime, -1f);
+				this.Play(delayed.FxName, delayed.Lifetime, -1f);
 			}
 		}
 		// Entries that have fired are removed after the loop, because the list cannot be changed
