@@ -85,24 +85,24 @@ public class BattleBuff
 
 	public int GetDamage()
 	{
-		int num = (int)Damage;
+		int damage = (int)Damage;
 		if (DamageRandom > 0)
 		{
 			// The damage is spread by ±DamageRandom, assuming SyncRand's upper bound is exclusive.
 			// For example, 10 with a random of 2 gives 8 to 12.
-			num += Helper.SyncRand(-DamageRandom, DamageRandom + 1);
+			damage += Helper.SyncRand(-DamageRandom, DamageRandom + 1);
 		}
-		return num;
+		return damage;
 	}
 
 	public int GetAoeDamage()
 	{
-		int num = AoeDamage;
+		int damage = AoeDamage;
 		if (DamageRandom > 0)
 		{
-			num += Helper.SyncRand(-DamageRandom, DamageRandom + 1);
+			damage += Helper.SyncRand(-DamageRandom, DamageRandom + 1);
 		}
-		return num;
+		return damage;
 	}
 
 	/// <summary>

@@ -34,51 +34,51 @@ public class BuffList
 
 	public void Update()
 	{
-		int num = 0;
+		int i = 0;
 		// The index advances only when nothing is removed, so removal during the pass does not
 		// skip entries.
-		while (num < _buffs.Count)
+		while (i < _buffs.Count)
 		{
-			BattleBuff battleBuff = _buffs[num];
+			BattleBuff battleBuff = _buffs[i];
 			battleBuff.LifeTime -= Time.deltaTime;
 			battleBuff.ApplyDelay -= Time.deltaTime;
 			if (battleBuff.LifeTime < 0f)
 			{
-				_buffs.RemoveAt(num);
+				_buffs.RemoveAt(i);
 			}
 			else
 			{
-				num++;
+				i++;
 			}
 		}
 	}
 
 	public float GetValForStat(StaticData.BuffStat stat)
 	{
-		float num = 0f;
+		float sum = 0f;
 		foreach (BattleBuff buff in _buffs)
 		{
 			// Buffs still in their apply delay (ApplyDelay not yet below 0) do not count.
 			if (buff.Stat == stat && buff.ApplyDelay < 0f)
 			{
-				num += buff.Value;
+				sum += buff.Value;
 			}
 		}
-		return num;
+		return sum;
 	}
 
 	public int GetVampiric()
 	{
-		int num = 0;
+		int heal = 0;
 		foreach (BattleBuff buff in _buffs)
 		{
 			if (buff.Type == StaticData.BuffType.Vampirism && buff.ApplyDelay < 0f)
 			{
 				// The heal is rounded half up per buff, for example 2.5 becomes 3.
-				num += (int)(buff.Heal + 0.5f);
+				heal += (int)(buff.Heal + 0.5f);
 			}
 		}
-		return num;
+		return heal;
 	}
 
 	public bool HasImmun(StaticData.BuffStat stat)
@@ -136,23 +136,23 @@ public class BuffList
 	/// </summary>
 	public int DecHealthBufs(int damage)
 	{
-		int num = damage;
+		int left = damage;
 		foreach (BattleBuff buff in _buffs)
 		{
 			if (buff.Stat == StaticData.BuffStat.HP)
 			{
 				// A shield equal to the remaining damage is emptied, not reduced, and the scan
 				// continues.
-				if (buff.Value > (float)num)
+				if (buff.Value > left)
 				{
-					buff.Value -= num;
+					buff.Value -= left;
 					return 0;
 				}
-				num -= (int)(buff.Value + 0.5f);
+				left -= (int)(buff.Value + 0.5f);
 				buff.Value = 0f;
 			}
 		}
-		return num;
+		return left;
 	}
 
 	public void Clear()
@@ -180,10 +180,9 @@ public class BuffList
 		buff.AoeRadius = 0f;
 		buff.AuraTargetType = StaticData.TargetType.None;
 		buff.AuraUnitType = StaticData.UnitType.None;
-		BattleBuff battleBuff = buff;
-		AddBuff(battleBuff, Vector3.up);
+		AddBuff(buff, Vector3.up);
 		// The second stat is added only when it is set (nonzero).
-		if (model.BuffStat2 != 0)
+		if (model.BuffStat2 != StaticData.BuffStat.None)
 		{
 			buff = new BattleBuff();
 			buff.Type = model.BuffType;
@@ -198,8 +197,7 @@ public class BuffList
 			buff.AoeRadius = 0f;
 			buff.AuraTargetType = StaticData.TargetType.None;
 			buff.AuraUnitType = StaticData.UnitType.None;
-			battleBuff = buff;
-			AddBuff(battleBuff, Vector3.up);
+			AddBuff(buff, Vector3.up);
 		}
 	}
 }
