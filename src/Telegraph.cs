@@ -81,7 +81,7 @@ internal class Telegraph : MonoBehaviour
         {
             if (Input.GetMouseButtonDown(0) || (_drag && Input.GetMouseButton(0)))
             {
-                ProcessSingleTouch ((Vector2) Input.mousePosition, _lastTouchPos - new Vector2(Input.mousePosition.x, Input.mousePosition.y));
+                ProcessSingleTouch (Input.mousePosition, _lastTouchPos - new Vector2(Input.mousePosition.x, Input.mousePosition.y));
             }
             // Mouse delta is computed from the previous frame's position, so that position is
             // stored after processing.

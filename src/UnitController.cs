@@ -56,7 +56,7 @@ public class UnitController : IPlace
         if (_unitModel.DefaultOffHand != 0)
             _offHand.Weapon = DataStorage.Weapons[_unitModel.DefaultOffHand];
             
-        _targModel = DataStorage.Targetings[(long)_unitModel.Targeting];
+        _targModel = DataStorage.Targetings[_unitModel.Targeting];
 
         Team = team;
 
@@ -175,8 +175,7 @@ public class UnitController : IPlace
     }
 
     private bool NeedMoveToTarget(UnitController target, float dist) {
-        var gapRaw = (target.Position - Position).magnitude - _view.Radius - target.Radius;
-        var gap = gapRaw;
+        var gap = (target.Position - Position).magnitude - _view.Radius - target.Radius;
         if (gap < 0.05f)
             gap = 0.05f;
         return gap >= dist;
@@ -898,7 +897,7 @@ public class UnitController : IPlace
 
     public float GetHealthNormalized() {
         var totalHeath = _buffs.GetValForStat(StaticData.BuffStat.HP);
-        return (Health + totalHeath) / (float)_unitModel.HP;
+        return (Health + totalHeath) / _unitModel.HP;
     }
 
     public float GetSpeed() {
