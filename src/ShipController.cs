@@ -21,8 +21,7 @@ public class ShipController
 			_cannonBall = Helper.GetChild<AmmoView>( _view.gameObject, "cannonball0" );
 			if(_cannonBall != null)
 			{
-				var ammo = new AmmoController( _cannonBall );
-				_bullets.Add( ammo );
+				_bullets.Add( new AmmoController( _cannonBall ) );
 				// Keeps a pool of five cannonball controllers sharing one view, and hides the
 				// template view.
 				while ( _bullets.Count < 5 )
@@ -62,8 +61,7 @@ public class ShipController
 				// shrinks.
 				if ( i >= _bullets.Count )
 				{
-					var newA = new AmmoController(_cannonBall);
-					_bullets.Add(newA);
+					_bullets.Add(new AmmoController(_cannonBall));
 				}
 				// When the support deals damage, impacts are read every second entry per bullet;
 				// otherwise one entry per bullet. A bullet aims at its impact's AoE centre only if
