@@ -168,14 +168,14 @@ public class AbilityController : IBattleAction
             // weight at zero health.
             var hp = _targModel.TargetHP*(1 - unit.GetHealthNormalized());
 
-            var rnd = distance + damage + unit.Targeting + type + tm + ts + maxTarget + hp;
+            var unitScore = distance + damage + unit.Targeting + type + tm + ts + maxTarget + hp;
 
             // Lower totals win, so negative weights in the targeting table favour a trait and
             // positive weights count against it.
-            if (target == null || rate > rnd)
+            if (target == null || rate > unitScore)
             {
                 target = unit;
-                rate = rnd;
+                rate = unitScore;
             }
         }
         return target;
@@ -411,12 +411,12 @@ public class AbilityController : IBattleAction
         if (_cooldown < 0)
             if (_model.AbilityType == StaticData.AbilityType.Defence)
             {
-                float excit = Helper.SyncRand(0, 1f);
+                float roll = Helper.SyncRand(0, 1f);
                 // As in ProcessAttack, a guaranteed defence proc goes on cooldown even before the
                 // roll is checked.
                 if (Helper.IsEqual(_model.PassiveChance, 1))
                     _cooldown = Helper.SyncRand(_model.BurstDelayMin, _model.BurstDelayMax);
-                if (excit < _model.PassiveChance)
+                if (roll < _model.PassiveChance)
                 {
                     AddBuffs(unit);
                     int health = (int) (_model.Heal + 0.5f);
