@@ -1012,7 +1012,7 @@ public class TeamController
 
     private void SetupInfantry(int sel)
     {
-        var min = _units.FindAll(x => x.Model.UnitType == UnitType.Infantry);
+        var infantry = _units.FindAll(x => x.Model.UnitType == UnitType.Infantry);
         var places = new[]
             {
                 23, 31, 15, 35, 27, 11, 39, 19, 7, 43, 3, 47,
@@ -1020,7 +1020,7 @@ public class TeamController
                 21, 29, 13, 33, 25, 9, 37, 17, 5, 41, 1, 45,
                 20, 28, 12, 32, 24, 8, 36, 16, 4, 40, 0, 44
             };
-        SetupUnits(places, min);
+        SetupUnits(places, infantry);
     }
 
     private void SetupDamager(int sel)
