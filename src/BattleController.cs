@@ -363,10 +363,10 @@ public class BattleController : IPlace
 			exp += _enemy.GetExpForKill();
 		else
 			exp += _player.GetExpForKill();
-		var pointE = _player.GetPointsJson();
-		var pointU = _enemy.GetPointsJson();
-		var points = ",\"Points\":[" + pointE;
-		if ( !string.IsNullOrEmpty( pointE ) && !string.IsNullOrEmpty( pointU ) )
+		var playerPoints = _player.GetPointsJson();
+		var enemyPoints = _enemy.GetPointsJson();
+		var points = ",\"Points\":[" + playerPoints;
+		if ( !string.IsNullOrEmpty( playerPoints ) && !string.IsNullOrEmpty( enemyPoints ) )
 			points += ",";
 		points += _enemy.GetPointsJson() + "]";
 		Server.Instance.Push( "{\"End\":{" + NetUser + winner + exp + points + "}}" );
@@ -676,21 +676,21 @@ public class BattleController : IPlace
 			}
 		}
 
-		foreach ( var enemy in _player.GetUnit() )
+		foreach ( var unit in _player.GetUnit() )
 		{
-			if ( _pushed.Contains( enemy ) )
+			if ( _pushed.Contains( unit ) )
 				continue;
-			Vector3 d = enemy.Position - center.Position;
+			Vector3 d = unit.Position - center.Position;
 			d.y = 0f;
 			float magnitude = d.magnitude;
 			if ( magnitude < 0.01f )
 				d = Vector3.one;
-			if ( magnitude < enemy.Radius + center.Radius + 0.3f )
+			if ( magnitude < unit.Radius + center.Radius + 0.3f )
 			{
-				var pos = enemy.Position + d.normalized * ( enemy.Radius + center.Radius + 0.3f );
-				pos.y = enemy.Position.y;
-				enemy.Position = pos;
-				_pushed.Add( enemy );
+				var pos = unit.Position + d.normalized * ( unit.Radius + center.Radius + 0.3f );
+				pos.y = unit.Position.y;
+				unit.Position = pos;
+				_pushed.Add( unit );
 			}
 		}
 		var end = _pushed.Count;
