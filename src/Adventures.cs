@@ -97,10 +97,10 @@ internal class Adventures : GuiScreen
 		_cadavers[idx].enabled = hasCadaver;
 		// Timer is a Unix timestamp; while it is in the future the ship is repairing, shown with a
 		// countdown, a shadow and a grayscale icon.
-		_times[idx].text = ((userShip.Timer > (long)(ulong)UnixTimeStamp.TimeStamp) ? UnixTimeStamp.GetDottedTimeSpan(userShip.Timer) : string.Empty);
-		Helper.GetChild<Image>(_ships[idx].gameObject, "shadow").enabled = userShip.Timer > (long)(ulong)UnixTimeStamp.TimeStamp;
+		_times[idx].text = ((userShip.Timer > UnixTimeStamp.TimeStamp) ? UnixTimeStamp.GetDottedTimeSpan(userShip.Timer) : string.Empty);
+		Helper.GetChild<Image>(_ships[idx].gameObject, "shadow").enabled = userShip.Timer > UnixTimeStamp.TimeStamp;
 		Image icon = Helper.GetChild<Image>(_ships[idx].gameObject, "ico");
-		icon.material = ((userShip.Timer > (long)(ulong)UnixTimeStamp.TimeStamp) ? Grayscale : null);
+		icon.material = ((userShip.Timer > UnixTimeStamp.TimeStamp) ? Grayscale : null);
 		icon.sprite = ResourcesStorage.GetSprite("GUI/Ships/" + userShip.GetPrefub());
 	}
 
@@ -111,7 +111,7 @@ internal class Adventures : GuiScreen
 		UserData.UserAdventure userAdventure = DataStorage.UserAdventures.Adventures.FirstOrDefault((UserData.UserAdventure x) => x.Adventure == BattleScreensManager.AdventureId);
 		// Opens the info for the next star level: a record at Star1 yields Star2, and no record
 		// yields Star1.
-		BattleScreensManager.AdventureStars = (StaticData.AdvStars)((userAdventure != null) ? (userAdventure.Stars + 1) : StaticData.AdvStars.Star1);
+		BattleScreensManager.AdventureStars = ((userAdventure != null) ? (userAdventure.Stars + 1) : StaticData.AdvStars.Star1);
 		Camera.main.GetComponent<CameraIsland>().DragEnabled = false;
 		_manager.SwitchScreen("adv_info");
 	}
