@@ -127,13 +127,13 @@ class BattleScreen : GuiScreen
 
             // Activates the screen for a moment so the child lookup works while it is hidden, then
             // restores the old state.
-            var oldOrient = gameObject.activeSelf;
-            if (!oldOrient)
+            var wasActive = gameObject.activeSelf;
+            if (!wasActive)
                 gameObject.SetActive(true); // ui is inactive
             var icon = GetChild<Image>("ability");
             icon.sprite = ResourcesStorage.GetSprite("GUI/UnitsPortraits/" + Controller.Hero.Model.Prefub + "_battle");
             icon.SetNativeSize();
-            if (!oldOrient)
+            if (!wasActive)
                 gameObject.SetActive(false);
         }
         // Ability buttons without an ability are hidden, and the supports follow the ones added.
