@@ -438,14 +438,14 @@ class BattleScreensManager : ScreenManager
                     // Vertical movement is turned into a delta each frame, because the start point
                     // is reset to the current position. For example, a 20-pixel move rotates by 10
                     // and would zoom by 2.
-                    _rotCamera.Rotate((float)0.5 * (mosePos.y - _startRotaterPos.y));
+                    _rotCamera.Rotate(0.5f * (mosePos.y - _startRotaterPos.y));
                     _startRotaterPos = mosePos;
                 }
 
                 if (_doZoom)
                 {
                     _camera.DragEnabled = false;
-                    _zoomCamera.Zoom((float)0.1 * (mosePos.y - _startRotaterPos.y));
+                    _zoomCamera.Zoom(0.1f * (mosePos.y - _startRotaterPos.y));
                     _startRotaterPos = mosePos;
                 }
             }
