@@ -232,12 +232,12 @@ class BattleScreensManager : ScreenManager
                     // Find returns null when no user unit has this crew ID, and the next line
                     // would then throw.
                     var userUnit = DataStorage.UserUnits.Units.Find(x => x.ID == c.CrewID);
-                    var tmp = DataStorage.Units[userUnit.Unit];
-                    if (tmp.UnitType == UnitType.Hero)
+                    var unitModel = DataStorage.Units[userUnit.Unit];
+                    if (unitModel.UnitType == UnitType.Hero)
                     {
                         _battleScreen.Visible = true;
                         var img = _battleScreen.GetChild<Image>("ability");
-                        img.sprite = ResourcesStorage.GetSprite("GUI/UnitsPortraits/" + tmp.Prefub + "_battle");
+                        img.sprite = ResourcesStorage.GetSprite("GUI/UnitsPortraits/" + unitModel.Prefub + "_battle");
                         img.SetNativeSize();
                         _battleScreen.Visible = false;
                     }
