@@ -156,17 +156,17 @@ internal class ResultScreen : GuiScreen
             var userShip = UserData.UserShip.FromJson(Answer["UserShip"]);
             if (userShip != null)
             {
-                var ddd = DataStorage.UserShips.Ships.Find(x => x.ID == userShip.ID);
-                ddd.Timer = userShip.Timer;
+                var storedShip = DataStorage.UserShips.Ships.Find(x => x.ID == userShip.ID);
+                storedShip.Timer = userShip.Timer;
             }
 
             // The server may send the adventure under either key; the singular key wins when both
             // are present.
-            var tmp = UserData.UserAdventure.FromJson(Answer["UserAdventure"]) ?? UserData.UserAdventure.FromJson(Answer["UserAdventures"]);
-            if (tmp != null)
+            var adventure = UserData.UserAdventure.FromJson(Answer["UserAdventure"]) ?? UserData.UserAdventure.FromJson(Answer["UserAdventures"]);
+            if (adventure != null)
             {
-                DataStorage.UserAdventures.Adventures.RemoveAll(x => x.Adventure == tmp.Adventure);
-                DataStorage.UserAdventures.Adventures.Add(tmp);
+                DataStorage.UserAdventures.Adventures.RemoveAll(x => x.Adventure == adventure.Adventure);
+                DataStorage.UserAdventures.Adventures.Add(adventure);
             }
         }
         // The battle counts as daily if the adventure id matches any of the three daily slots.
@@ -228,11 +228,11 @@ internal class ResultScreen : GuiScreen
 
         // Repeat is hidden during the main tutorial and after a daily win, because that daily slot
         // was just cleared.
-        var tmpTut = true;
-        if (isMainTutorial) tmpTut = false;
-        else if (_showTag == "win" && _isDaily) tmpTut = false;
+        var canRepeat = true;
+        if (isMainTutorial) canRepeat = false;
+        else if (_showTag == "win" && _isDaily) canRepeat = false;
 
-        GetButton("btn_repeat").Obj.gameObject.SetActive(!haveQuest && tmpTut);
+        GetButton("btn_repeat").Obj.gameObject.SetActive(!haveQuest && canRepeat);
         GetButton("btn_map").Obj.gameObject.SetActive(!haveQuest && !_isDaily && string.IsNullOrEmpty(Tutorial.Instance.GetCuAction()) && BattleScreensManager.PvpCrew == null);
         
         // Every PvP battle counts as an attack; only a win counts as a win too.
@@ -671,24 +671,24 @@ internal class ResultScreen : GuiScreen
         var ship = DataStorage.Ships[userShip.Ship];
         _sampleSupportItem.SetActive(true);
         var support = DataStorage.UserCrew.Crew.Where(x => x.UserShip == userShip.ID);
-	    var i11 = 0;
+	    var filled = 0;
         foreach (var userCrew in support)
         {
             if (userCrew.Type != StaticData.CrewType.Support) continue;
             CrewItem ci;
-            if (i11 >= _itemsSupport.Count)
+            if (filled >= _itemsSupport.Count)
             {
                 ci = Helper.Clone<CrewItem>(_sampleSupportItem);
                 _itemsSupport.Add(ci);
             }
-            else ci = _itemsSupport[i11];
+            else ci = _itemsSupport[filled];
             ci.Setup(userCrew);
-            ++i11;
+            ++filled;
         }
         _sampleSupportItem.SetActive(false);
 
         // Slots past the ship's support total are locked; free slots below it show empty.
-        for (var i = System.Math.Min(ship.Support + userShip.Support, i11); i < 5; ++i)
+        for (var i = System.Math.Min(ship.Support + userShip.Support, filled); i < 5; ++i)
         {
             if (i >= ship.Support + userShip.Support)
             {
