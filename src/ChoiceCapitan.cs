@@ -150,9 +150,9 @@ internal class ChoiceCapitan : WindowWithPassiveAbilities
         }
     }
 
-    private void OnShop(CaptainItem userUnit)
+    private void OnShop(CaptainItem item)
     {
-        if (userUnit.UserUnit != null)
+        if (item.UserUnit != null)
         {
             var bm = HelperDataStorage.GetBuildinModel(StaticData.BuildingType.Smithy);
             if (bm.Level == 0)
@@ -162,7 +162,7 @@ internal class ChoiceCapitan : WindowWithPassiveAbilities
             }
 
             Visible = false;
-            _manager.SwitchScreen("shop  " + userUnit.UserUnit.ID);
+            _manager.SwitchScreen("shop  " + item.UserUnit.ID);
         }
     }
 
@@ -196,10 +196,10 @@ internal class ChoiceCapitan : WindowWithPassiveAbilities
     {
         for (int i = 0; i < 3; i++)
         {
-            var obl = this.GetChild<AbilityItem>("btn_ability" + i);
-            if (obl != null)
+            var ability = this.GetChild<AbilityItem>("btn_ability" + i);
+            if (ability != null)
             {
-                obl.SetSlotVisible(false);
+                ability.SetSlotVisible(false);
             }
         }
         foreach (var passiveAbility in _passiveAbilities)
