@@ -221,8 +221,8 @@ class CrewPlacementScreen : GuiScreen
             {
                 if (i >= _units.Count)
                 {
-                    var go = Helper.Clone<PlayerUnitItem>(_sample.gameObject, null);
-                    _units.Add(go);
+                    var item = Helper.Clone<PlayerUnitItem>(_sample.gameObject, null);
+                    _units.Add(item);
                 }
 
                 _units[i].Setup(unit);
