@@ -39,12 +39,12 @@ internal class TeamInfoPanel
             _bar.value = val;
             // Colour fades from green at full health to red at zero; e.g. 25 of 100 gives (0.75,
             // 0.25, 0).
-            float val2 = ((float) val)/_fullHp;
-            val2 = Mathf.Max(0, val2);
-            val2 = Mathf.Min(1, val2);
-            _health0.color = new Color(1 - val2, val2, 0);
-            _health1.color = new Color(1 - val2, val2, 0);
-            _health2.color = new Color(1 - val2, val2, 0);
+            float ratio = ((float) val)/_fullHp;
+            ratio = Mathf.Max(0, ratio);
+            ratio = Mathf.Min(1, ratio);
+            _health0.color = new Color(1 - ratio, ratio, 0);
+            _health1.color = new Color(1 - ratio, ratio, 0);
+            _health2.color = new Color(1 - ratio, ratio, 0);
             _hpVal.text = val + "/" + _fullHp;
         }
     }
