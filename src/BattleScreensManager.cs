@@ -232,12 +232,12 @@ class BattleScreensManager : ScreenManager
                     // Find returns null when no user unit has this crew ID, and the next line
                     // would then throw.
                     var userUnit = DataStorage.UserUnits.Units.Find(x => x.ID == c.CrewID);
-                    var tmp = DataStorage.Units[userUnit.Unit];
-                    if (tmp.UnitType == UnitType.Hero)
+                    var unitModel = DataStorage.Units[userUnit.Unit];
+                    if (unitModel.UnitType == UnitType.Hero)
                     {
                         _battleScreen.Visible = true;
                         var img = _battleScreen.GetChild<Image>("ability");
-                        img.sprite = ResourcesStorage.GetSprite("GUI/UnitsPortraits/" + tmp.Prefub + "_battle");
+                        img.sprite = ResourcesStorage.GetSprite("GUI/UnitsPortraits/" + unitModel.Prefub + "_battle");
                         img.SetNativeSize();
                         _battleScreen.Visible = false;
                     }
@@ -438,14 +438,14 @@ class BattleScreensManager : ScreenManager
                     // Vertical movement is turned into a delta each frame, because the start point
                     // is reset to the current position. For example, a 20-pixel move rotates by 10
                     // and would zoom by 2.
-                    _rotCamera.Rotate((float)0.5 * (mosePos.y - _startRotaterPos.y));
+                    _rotCamera.Rotate(0.5f * (mosePos.y - _startRotaterPos.y));
                     _startRotaterPos = mosePos;
                 }
 
                 if (_doZoom)
                 {
                     _camera.DragEnabled = false;
-                    _zoomCamera.Zoom((float)0.1 * (mosePos.y - _startRotaterPos.y));
+                    _zoomCamera.Zoom(0.1f * (mosePos.y - _startRotaterPos.y));
                     _startRotaterPos = mosePos;
                 }
             }
