@@ -19,11 +19,11 @@ internal class ParamLine {
   }
 
   public void Setup(string nameKey, string icon, string val) {
-    if ((Object) this._name != (Object) null)
+    if (this._name != null)
       this._name.text = StaticData.Language.Get(nameKey);
-    if ((Object) this._icon != (Object) null)
+    if (this._icon != null)
       this._icon.sprite = ResourcesStorage.GetSprite("GUI/Pictograms/" + icon);
-    if ((Object) this._val == (Object) null)
+    if (this._val == null)
       return;
     this._val.text = val;
   }
@@ -32,15 +32,15 @@ internal class ParamLine {
   /// Unlike the other overloads, this one shows nameKey as given, without a Language lookup.
   /// </summary>
   public void Setup(string nameKey, string icon) {
-    if ((Object) this._name != (Object) null)
+    if (this._name != null)
       this._name.text = nameKey;
-    if (!((Object) this._icon != (Object) null))
+    if (!(this._icon != null))
       return;
     this._icon.sprite = ResourcesStorage.GetSprite("GUI/Pictograms/" + icon);
   }
 
   public void Setup(string nameKey) {
-    if (!((Object) this._name != (Object) null))
+    if (!(this._name != null))
       return;
     this._name.text = StaticData.Language.Get(nameKey);
   }
