@@ -103,7 +103,7 @@ internal class ShopWindow : GuiScreen
       // The pool only grows; existing cards are set up again for the current unit list.
       if (index >= this._captains.Count)
       {
-        ShopCaptain shopCaptain = Helper.Clone<ShopCaptain>(this._heroSample, (Transform) null);
+        ShopCaptain shopCaptain = Helper.Clone<ShopCaptain>(this._heroSample, null);
         this._captains.Add(shopCaptain);
       }
       this._lastCap = _captains[index].gameObject;
@@ -125,7 +125,7 @@ internal class ShopWindow : GuiScreen
     for (int i = index; i < this._captains.Count; ++i)
       this._captains[i].gameObject.SetActive(false);
     // With no heroes this is 0f/0f = NaN. NaN > -0.5 is false, so Update never applies it.
-    _closurePos = (float) num / (float) index;
+    _closurePos = (float) num / index;
     // The sample is active only while clones are made, so the template itself never shows.
     _heroSample.SetActive(false);
   }
@@ -145,7 +145,7 @@ internal class ShopWindow : GuiScreen
       PopupAbility.SetActive(false);
       _hidePopup.gameObject.SetActive(false);
     }
-    else if ((UnityEngine.Object) this._selEquip != (UnityEngine.Object) null && btn.name.StartsWith("btn_buy_"))
+    else if (this._selEquip != null && btn.name.StartsWith("btn_buy_"))
       this.OnBuySelItem();
     else
       base.OnBtnClick(btn);
@@ -207,8 +207,8 @@ internal class ShopWindow : GuiScreen
       if (DataStorage.UserInventory.HaveUnequipedItem(this._selEquip.Equip.ID))
       {
         // Keeps the current hero's ID so the next OnShow reselects that hero.
-        _showParam = (int) this._curCap.Unit.ID;
-        MessagesController.ShowConfirm(StaticData.Language.Get("confirm_buy_same_equip"), new Action(this.BuySelItem), (Action) null, true, string.Empty);
+        _showParam = this._curCap.Unit.ID;
+        MessagesController.ShowConfirm(StaticData.Language.Get("confirm_buy_same_equip"), this.BuySelItem, null, true, string.Empty);
       }
       else
         this.BuySelItem();
@@ -228,12 +228,12 @@ internal class ShopWindow : GuiScreen
     this._offHand.gameObject.SetActive(_curCap.Model.DefaultOffHand > 0 && _curCap.Model.OffHandType != StaticData.WeaponType.Arrow);
     this._flask.gameObject.SetActive(false);
     // Find returns null when no inventory item has the slot's ID, so the slot gets no item.
-    this._eqItems[0].Setup(_curCap.Unit, null, DataStorage.UserInventory.Inventory.Find(x => (long) x.ID == (long) _curCap.Unit.MainHand), StaticData.EquipType.MainHand);
-    this._eqItems[1].Setup(_curCap.Unit, null, DataStorage.UserInventory.Inventory.Find(x => (long) x.ID == (long) _curCap.Unit.OffHand), StaticData.EquipType.OffHand);
-    this._eqItems[2].Setup(_curCap.Unit, null, DataStorage.UserInventory.Inventory.Find(x => (long) x.ID == (long) _curCap.Unit.Cloth), StaticData.EquipType.Armor);
+    this._eqItems[0].Setup(_curCap.Unit, null, DataStorage.UserInventory.Inventory.Find(x => x.ID == _curCap.Unit.MainHand), StaticData.EquipType.MainHand);
+    this._eqItems[1].Setup(_curCap.Unit, null, DataStorage.UserInventory.Inventory.Find(x => x.ID == _curCap.Unit.OffHand), StaticData.EquipType.OffHand);
+    this._eqItems[2].Setup(_curCap.Unit, null, DataStorage.UserInventory.Inventory.Find(x => x.ID == _curCap.Unit.Cloth), StaticData.EquipType.Armor);
     this._eqItems[1].gameObject.SetActive(_curCap.Model.OffHandType != StaticData.WeaponType.None && _curCap.Model.OffHandType != StaticData.WeaponType.Arrow);
     this.OnFilterChanged();
-    if ((UnityEngine.Object) this._selEquip == (UnityEngine.Object) null)
+    if (this._selEquip == null)
       return;
     this.ShowParams(this._selEquip.Equip, this._selEquip.Equip != null ? this._selEquip.Equip.ChargeAmount : 0, false);
   }
@@ -251,9 +251,9 @@ internal class ShopWindow : GuiScreen
       equipType = StaticData.EquipType.OffHand;
     // A shop selection of another slot type is dropped, so the first matching item can be
     // auto-selected below.
-    if ((UnityEngine.Object) this._selEquip != (UnityEngine.Object) null && this._selEquip.Type != equipType)
-      this._selEquip = (SmithyItem) null;
-    List<EquipModel> list = System.Linq.Enumerable.ToList<EquipModel>((IEnumerable<EquipModel>) DataStorage.Equip.Values);
+    if (this._selEquip != null && this._selEquip.Type != equipType)
+      this._selEquip = null;
+    List<EquipModel> list = DataStorage.Equip.Values.ToList();
     // Highest MinUnitLevel first.
     list.Sort((x, y) => y.MinUnitLevel - x.MinUnitLevel);
     this._sampleItem.SetActive(true);
@@ -264,17 +264,17 @@ internal class ShopWindow : GuiScreen
       // adventure, or the user has that adventure with Stars + 1 >= AdventureStars. For example, 2
       // stars meets a requirement of 3. Weapons must also match the hero's weapon type for their
       // hand. While the flask filter is on, nothing is listed.
-      if (equip.RestrictionValue <= buildingLevelOfType && (equip.AdventureId == 0 || System.Linq.Enumerable.FirstOrDefault<UserData.UserAdventure>((IEnumerable<UserData.UserAdventure>) DataStorage.UserAdventures.Adventures, (Func<UserData.UserAdventure, bool>) (x =>
+      if (equip.RestrictionValue <= buildingLevelOfType && (equip.AdventureId == 0 || DataStorage.UserAdventures.Adventures.FirstOrDefault(x =>
       {
         if (x.Adventure == equip.AdventureId)
           return (int) x.Stars + 1 >= (int) equip.AdventureStars;
         return false;
-      })) != null) && (!this._armor.isOn || equip.Type == StaticData.EquipType.Armor) && ((!this._mainHand.isOn || equip.Type == StaticData.EquipType.MainHand && this._curCap.Model.MainHandType == equip.WeaponType) && ((!this._offHand.isOn || equip.Type == StaticData.EquipType.OffHand && this._curCap.Model.OffHandType == equip.WeaponType) && !this._flask.isOn)))
+      }) != null) && (!this._armor.isOn || equip.Type == StaticData.EquipType.Armor) && ((!this._mainHand.isOn || equip.Type == StaticData.EquipType.MainHand && this._curCap.Model.MainHandType == equip.WeaponType) && ((!this._offHand.isOn || equip.Type == StaticData.EquipType.OffHand && this._curCap.Model.OffHandType == equip.WeaponType) && !this._flask.isOn)))
       {
         SmithyItem smithyItem;
         if (num >= _items.Count)
         {
-          smithyItem = Helper.Clone<SmithyItem>(_sampleItem, (Transform) null);
+          smithyItem = Helper.Clone<SmithyItem>(_sampleItem, null);
           smithyItem.OnInfo += OnInfo;
           this._items.Add(smithyItem);
         }
@@ -284,9 +284,9 @@ internal class ShopWindow : GuiScreen
         smithyItem.Setup(equip);
         smithyItem.gameObject.SetActive(true);
         // Only the first listed item is auto-selected, because OnInfo sets _selEquip.
-        if ((UnityEngine.Object) this._selEquip == (UnityEngine.Object) null)
+        if (this._selEquip == null)
           this.OnInfo(smithyItem);
-        smithyItem.GetComponent<Toggle>().isOn = (UnityEngine.Object) smithyItem == (UnityEngine.Object) this._selEquip;
+        smithyItem.GetComponent<Toggle>().isOn = smithyItem == this._selEquip;
         ++num;
       }
     }
@@ -300,7 +300,7 @@ internal class ShopWindow : GuiScreen
       SmithyItem smithyItem;
       if (num >= _items.Count)
       {
-        smithyItem = Helper.Clone<SmithyItem>(_sampleItem, (Transform) null);
+        smithyItem = Helper.Clone<SmithyItem>(_sampleItem, null);
         smithyItem.OnInfo += OnInfo;
         this._items.Add(smithyItem);
       }
@@ -326,16 +326,16 @@ internal class ShopWindow : GuiScreen
   /// </summary>
   private void OnInfo(SmithyItem smithyItem)
   {
-    if ((UnityEngine.Object) smithyItem == (UnityEngine.Object) this._selEquip)
+    if (smithyItem == this._selEquip)
       return;
-    if ((UnityEngine.Object) this._selEquip != (UnityEngine.Object) null && (UnityEngine.Object) smithyItem == (UnityEngine.Object) null)
+    if (this._selEquip != null && smithyItem == null)
       _selEquip.IsOn = false;
     this._selEquip = smithyItem;
-    if ((UnityEngine.Object) this._selEquip == (UnityEngine.Object) null)
+    if (this._selEquip == null)
       return;
     // OnInfoEquip(null) and OnInfo(null) return before calling each other back, so the pair cannot
     // recurse without end.
-    this.OnInfoEquip((EquipItem) null);
+    this.OnInfoEquip(null);
     this.ShowParams(this._selEquip.Equip, this._selEquip.Equip.ChargeAmount, false);
   }
 
@@ -345,22 +345,22 @@ internal class ShopWindow : GuiScreen
   /// </summary>
   private void OnInfoEquip(EquipItem equipItem)
   {
-    if ((UnityEngine.Object) equipItem == (UnityEngine.Object) this._selUserEquip)
+    if (equipItem == this._selUserEquip)
       return;
-    if ((UnityEngine.Object) this._selUserEquip != (UnityEngine.Object) null && (UnityEngine.Object) equipItem != (UnityEngine.Object) this._selUserEquip)
+    if (this._selUserEquip != null && equipItem != this._selUserEquip)
       this._selUserEquip.IsOn = false;
     this._selUserEquip = equipItem;
-    if ((UnityEngine.Object) this._selUserEquip == (UnityEngine.Object) null)
+    if (this._selUserEquip == null)
       return;
     if (this._selUserEquip.Equip != null)
     {
       this._selUserEquip.IsOn = true;
-      this.OnInfo((SmithyItem) null);
+      this.OnInfo(null);
       // Passing true hides the buy buttons, since the item is already owned.
       this.ShowParams(this._selUserEquip.Model, this._selUserEquip.Equip.Charges, true);
     }
     else
-      this._selUserEquip = (EquipItem) null;
+      this._selUserEquip = null;
   }
 
   private void ShowParams(EquipModel equip, int charges, bool equipped)
@@ -370,13 +370,13 @@ internal class ShopWindow : GuiScreen
       this._equipName.text = StaticData.Language.Get(equip.Title);
       this._equipLevel.text = StaticData.Language.Get("require_hero_level") + equip.MinUnitLevel;
       // The level requirement shows only when the item needs a higher level than the hero has.
-      this._equipLevel.gameObject.SetActive((equip.MinUnitLevel > (int) this._curCap.Model.Level));
+      this._equipLevel.gameObject.SetActive((equip.MinUnitLevel > this._curCap.Model.Level));
       this._equipDuration.gameObject.SetActive((charges > 0));
-      this._equipDuration.text = string.Format(StaticData.Language.Get("params_equip_charges"), (object) (charges + "/" + equip.ChargeAmount));
+      this._equipDuration.text = string.Format(StaticData.Language.Get("params_equip_charges"), charges + "/" + equip.ChargeAmount);
       this._ability.gameObject.SetActive((equip.AbilityId > 0));
       if (equip.AbilityId > 0)
       {
-        this._abilModel = DataStorage.Abilities[(long) equip.AbilityId];
+        this._abilModel = DataStorage.Abilities[equip.AbilityId];
         this._ability.sprite = ResourcesStorage.GetSprite("GUI/Abilities/" + this._abilModel.Icon);
       }
       // Off-hand items are compared with the hero's default off hand. All other types are compared
