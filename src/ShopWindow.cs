@@ -97,7 +97,7 @@ internal class ShopWindow : GuiScreen
     _heroSample.SetActive(true);
     List<UserData.UserUnit> list = DataStorage.UserUnits.Units.FindAll(x => DataStorage.Units[x.Unit].UnitType == StaticData.UnitType.Hero);
     int index = 0;
-    int num = 0;
+    int selPos = 0;
     foreach (UserData.UserUnit unit in list)
     {
       // The pool only grows; existing cards are set up again for the current unit list.
@@ -114,10 +114,10 @@ internal class ShopWindow : GuiScreen
       if (index == _showParam || _showParam == unit.ID)
       {
         this.SelectCap(_captains[index]);
-        // Example: with 5 heroes and index 2 selected, num is 3 and the scroll goes to 3/5 = 0.6.
-        // Selecting index 0 leaves num at 0, so the scroll goes to 0.
+        // Example: with 5 heroes and index 2 selected, selPos is 3 and the scroll goes to 3/5 = 0.6.
+        // Selecting index 0 leaves selPos at 0, so the scroll goes to 0.
         if (index > 0)
-          num = index + 1;
+          selPos = index + 1;
       }
       ++index;
     }
@@ -125,7 +125,7 @@ internal class ShopWindow : GuiScreen
     for (int i = index; i < this._captains.Count; ++i)
       this._captains[i].gameObject.SetActive(false);
     // With no heroes this is 0f/0f = NaN. NaN > -0.5 is false, so Update never applies it.
-    _closurePos = (float) num / index;
+    _closurePos = (float) selPos / index;
     // The sample is active only while clones are made, so the template itself never shows.
     _heroSample.SetActive(false);
   }
@@ -257,7 +257,7 @@ internal class ShopWindow : GuiScreen
     // Highest MinUnitLevel first.
     list.Sort((x, y) => y.MinUnitLevel - x.MinUnitLevel);
     this._sampleItem.SetActive(true);
-    int num = 0;
+    int idx = 0;
     foreach (EquipModel equip in list)
     {
       // An item is listed when the smithy level reaches RestrictionValue and the item needs no
@@ -272,14 +272,14 @@ internal class ShopWindow : GuiScreen
       }) != null) && (!this._armor.isOn || equip.Type == StaticData.EquipType.Armor) && ((!this._mainHand.isOn || equip.Type == StaticData.EquipType.MainHand && this._curCap.Model.MainHandType == equip.WeaponType) && ((!this._offHand.isOn || equip.Type == StaticData.EquipType.OffHand && this._curCap.Model.OffHandType == equip.WeaponType) && !this._flask.isOn)))
       {
         SmithyItem smithyItem;
-        if (num >= _items.Count)
+        if (idx >= _items.Count)
         {
           smithyItem = Helper.Clone<SmithyItem>(_sampleItem, null);
           smithyItem.OnInfo += OnInfo;
           this._items.Add(smithyItem);
         }
         else
-          smithyItem = _items[num];
+          smithyItem = _items[idx];
         this._lastItem = smithyItem.gameObject;
         smithyItem.Setup(equip);
         smithyItem.gameObject.SetActive(true);
@@ -287,34 +287,34 @@ internal class ShopWindow : GuiScreen
         if (this._selEquip == null)
           this.OnInfo(smithyItem);
         smithyItem.GetComponent<Toggle>().isOn = smithyItem == this._selEquip;
-        ++num;
+        ++idx;
       }
     }
     // The grid is padded with empty cells to at least 9, rounded up to a multiple of 3. For
     // example, 4 items give 9 cells and 10 items give 12.
-    int num2 = Math.Max(9, num);
-    if (num2 % 3 > 0)
-      num2 += 3 - num2 % 3;
-    for (int index = num; index < num2; ++index)
+    int total = Math.Max(9, idx);
+    if (total % 3 > 0)
+      total += 3 - total % 3;
+    for (int index = idx; index < total; ++index)
     {
       SmithyItem smithyItem;
-      if (num >= _items.Count)
+      if (idx >= _items.Count)
       {
         smithyItem = Helper.Clone<SmithyItem>(_sampleItem, null);
         smithyItem.OnInfo += OnInfo;
         this._items.Add(smithyItem);
       }
       else
-        smithyItem = _items[num];
+        smithyItem = _items[idx];
       this._lastItem = smithyItem.gameObject;
       smithyItem.Setup(equipType);
       smithyItem.gameObject.SetActive(true);
       smithyItem.GetComponent<Toggle>().isOn = false;
-      ++num;
+      ++idx;
     }
     this._sampleItem.SetActive(false);
     // Pool entries beyond this count are hidden, not destroyed.
-    for (int index = num; index < this._items.Count; ++index)
+    for (int index = idx; index < this._items.Count; ++index)
       this._items[index].gameObject.SetActive(false);
     this._equips.gameObject.SetActive(!this._flask.isOn);
     this._flasks.gameObject.SetActive(this._flask.isOn);
