@@ -16,22 +16,22 @@ class EquipsView : MonoBehaviour
 	public GameObject EquipWeapon(string weaponPrefub)
 	{
 		weaponPrefub = weaponPrefub.ToLower();
-		GameObject gameObject = null;
-		bool flag = false;
-		foreach (GameObject gameObject1 in this.Swords)
+		GameObject shown = null;
+		bool found = false;
+		foreach (GameObject sword in this.Swords)
 		{
-			gameObject1.SetActive(gameObject1.name.ToLower() == weaponPrefub);
-			flag = (flag ? true : gameObject1.activeSelf);
-			if (gameObject1.activeSelf)
+			sword.SetActive(sword.name.ToLower() == weaponPrefub);
+			found = (found ? true : sword.activeSelf);
+			if (sword.activeSelf)
 			{
-				gameObject = gameObject1;
+				shown = sword;
 			}
 		}
-		if (!flag)
+		if (!found)
 		{
 			this.Swords[0].SetActive(true);
-			gameObject = this.Swords[0];
+			shown = this.Swords[0];
 		}
-		return gameObject;
+		return shown;
 	}
 }
