@@ -64,8 +64,7 @@ class UnitsWindow : GuiScreen
         int idx = 0;
         foreach (UserData.UserUnit unit in DataStorage.UserUnits.Units)
         {
-            UserData.UserUnit unit1 = unit;
-            StaticData.UnitModel model = DataStorage.Units.Values.FirstOrDefault(x => x.ID == unit1.Unit);
+            StaticData.UnitModel model = DataStorage.Units.Values.FirstOrDefault(x => x.ID == unit.Unit);
             // Heroes and units without a model get no cell.
             if (model == null || model.UnitType == StaticData.UnitType.Hero)
                 continue;
@@ -76,7 +75,7 @@ class UnitsWindow : GuiScreen
             UnitItem item = _cells[idx];
             item.gameObject.SetActive(true);
             idx++;
-            item.SetUnit(unit1, model);
+            item.SetUnit(unit, model);
             _lastItem = item;
         }
 
