@@ -81,13 +81,13 @@ class VooDooUnits : GuiScreen
 		// Sorts by descending level, with heroes multiplied by 1000000 so they always come first.
 		list.Sort(delegate(UserUnit x, UserUnit y)
 		{
-			var xl = DataStorage.Units[y.Unit].Level;
-			if (DataStorage.Units[y.Unit].UnitType == UnitType.Hero) xl *= 1000000;
+			var yl = DataStorage.Units[y.Unit].Level;
+			if (DataStorage.Units[y.Unit].UnitType == UnitType.Hero) yl *= 1000000;
 
-			var yl = DataStorage.Units[x.Unit].Level;
-			if (DataStorage.Units[x.Unit].UnitType == UnitType.Hero) yl *= 1000000;
+			var xl = DataStorage.Units[x.Unit].Level;
+			if (DataStorage.Units[x.Unit].UnitType == UnitType.Hero) xl *= 1000000;
 
-			return xl - yl;
+			return yl - xl;
 		}
 		);
 
@@ -241,9 +241,7 @@ class VooDooUnits : GuiScreen
 		}
 		else if (btn.name == "btn_max")
 		{
-			int e = GetCurFlaskBuyLimit();
-			
-			_buyCounter.text = e.ToString();
+			_buyCounter.text = GetCurFlaskBuyLimit().ToString();
 			UpdateCurPrice();
 			return;
 		}
