@@ -156,8 +156,8 @@ internal class CaptainItem : MonoBehaviour
         if (!_userUnit.Cadaver)
         {
             // Shop button is greyed while the smithy is at level 0.
-            var tavern = HelperDataStorage.GetBuildinModel(StaticData.BuildingType.Smithy);
-            if (tavern.Level == 0)
+            var smithy = HelperDataStorage.GetBuildinModel(StaticData.BuildingType.Smithy);
+            if (smithy.Level == 0)
                 _btnShop.PaintToGrey();
             else
                 _btnShop.PaintToGreen();
