@@ -66,11 +66,11 @@ class CrewInfoPopup : MonoBehaviour
     /// </summary>
     public void Show(UnitController unit, UserData.UserUnit userUnit, int expa)
     {
-        var tmp = DataStorage.Units[userUnit.Unit];
-        _name.text = StaticData.Language.Get(tmp.Title);
+        var model = DataStorage.Units[userUnit.Unit];
+        _name.text = StaticData.Language.Get(model.Title);
         _damage.text = string.Format(StaticData.Language.Get("unit_gain_dmg"), unit.DoesDamage);
         _expa.text = string.Format(StaticData.Language.Get("unit_gain_exp"), expa);
-        _expaVal.maxValue = tmp.ExpLevel;
+        _expaVal.maxValue = model.ExpLevel;
         _expaVal.value = userUnit.Exp;
     }
 }
