@@ -133,11 +133,11 @@ class InventoryPopup : MonoBehaviour
         }
     }
 
-    private void OnSelect(EquipItem userEquip)
+    private void OnSelect(EquipItem item)
     {
         if (OnEquip != null)
         {
-            OnEquip(userEquip.Equip);
+            OnEquip(item.Equip);
         }
     }
 
