@@ -85,7 +85,7 @@ internal class ShipBoxes : GuiScreen
         shipsList.Sort((x, y) => y.Level - x.Level);
 
         int cell = 0;
-        foreach (var pair in shipsList)
+        foreach (var ship in shipsList)
         {
             ShipItem item;
 
@@ -104,7 +104,7 @@ internal class ShipBoxes : GuiScreen
             item.gameObject.SetActive(true);
             cell++;
 
-            item.Setup(pair);
+            item.Setup(ship);
             _lastItem = item.gameObject;
         }
 
