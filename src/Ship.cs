@@ -551,10 +551,10 @@ class Ship : GuiScreen
                     break;
                 }
 
-                var ship = _itemsCrew[crewIndex];
-                _lastCrewItem = ship.gameObject;
-                ship.gameObject.SetActive(true);
-                ship.Setup(unit);
+                var crewItem = _itemsCrew[crewIndex];
+                _lastCrewItem = crewItem.gameObject;
+                crewItem.gameObject.SetActive(true);
+                crewItem.Setup(unit);
                 crewIndex++;
             }
         }
