@@ -252,22 +252,22 @@ class Armory : GuiScreen
         }.Max();
         // The next level is the support with the same avatar and a level one higher. If none
         // exists, the support is at its maximum level.
-        var cannonNext = DataStorage.Supports.Values.FirstOrDefault(x => x.Avatar == _selSupport.Model.Avatar && x.Level == _selSupport.Model.Level + 1);
-        if (cannonNext != null)
+        var next = DataStorage.Supports.Values.FirstOrDefault(x => x.Avatar == _selSupport.Model.Avatar && x.Level == _selSupport.Model.Level + 1);
+        if (next != null)
         {
-            _params.Setup(_selSupport.Model, cannonNext);
-            _reqArmory.text = StaticData.Language.Get("require_armory_level") + cannonNext.RestrictionValue;
-            _nextSummon.gameObject.SetActive(cannonNext.SpawnId > 0);
-            if (cannonNext.SpawnId > 0)
+            _params.Setup(_selSupport.Model, next);
+            _reqArmory.text = StaticData.Language.Get("require_armory_level") + next.RestrictionValue;
+            _nextSummon.gameObject.SetActive(next.SpawnId > 0);
+            if (next.SpawnId > 0)
             {
-                _nextSummon.Setup(DataStorage.Units[cannonNext.SpawnId], cannonNext.SpawnCount, string.Empty);
+                _nextSummon.Setup(DataStorage.Units[next.SpawnId], next.SpawnCount, string.Empty);
             }
 
             var newPrice = new[]
             {
-                cannonNext.WoodCost,
-                cannonNext.StoneCost,
-                cannonNext.GoldCost
+                next.WoodCost,
+                next.StoneCost,
+                next.GoldCost
             }.Max();
             // Shows the current price, plus the change in green when the next level costs a
             // different amount. Going from 120 to 150 shows 120 with a change of 30.
@@ -275,16 +275,16 @@ class Armory : GuiScreen
 
             // Resource upgrade price = next price × capacity × coefficient, rounded. For example,
             // 150 × 4 × 0.5 = 300.
-            var realUpgrade = Mathf.RoundToInt(newPrice * cannonNext.Capacity * DataStorage.GetConstant("SupportUpgradeResourcesCoef"));
+            var realUpgrade = Mathf.RoundToInt(newPrice * next.Capacity * DataStorage.GetConstant("SupportUpgradeResourcesCoef"));
             // The icon shows the first non-zero cost, checked in the order wood, stone, gold.
-            _upgradeIcon.sprite = ResourcesStorage.GetSprite(cannonNext.WoodCost > 0 ? "wood" : cannonNext.StoneCost > 0 ? "stone" : "gold");
+            _upgradeIcon.sprite = ResourcesStorage.GetSprite(next.WoodCost > 0 ? "wood" : next.StoneCost > 0 ? "stone" : "gold");
             _upgradePrice.text = realUpgrade.ToString();
 
-            _greyIcon.sprite = ResourcesStorage.GetSprite(cannonNext.WoodCost > 0 ? "wood" : cannonNext.StoneCost > 0 ? "stone" : "gold");
+            _greyIcon.sprite = ResourcesStorage.GetSprite(next.WoodCost > 0 ? "wood" : next.StoneCost > 0 ? "stone" : "gold");
             _greyPrice.text = realUpgrade.ToString();
 
             // Premium upgrade price uses the same formula with RealCost and its own coefficient.
-            var upgradeReal = Mathf.RoundToInt(cannonNext.RealCost * cannonNext.Capacity * DataStorage.GetConstant("SupportUpgradeRealCoef"));
+            var upgradeReal = Mathf.RoundToInt(next.RealCost * next.Capacity * DataStorage.GetConstant("SupportUpgradeRealCoef"));
             _upgradeRealPrice.text = upgradeReal.ToString();
             _greyRealPrice.text = upgradeReal.ToString();
         }
@@ -296,14 +296,14 @@ class Armory : GuiScreen
             _rechargePrice.text = curPrice.ToString();
         }
 
-        _maxLevel.enabled = cannonNext == null;
+        _maxLevel.enabled = next == null;
         // The armory building level decides which pair of buttons shows. Active buttons appear
         // when the required level is reached, grey ones below it. At maximum level neither pair is
         // shown.
-        _btnUpgrade.gameObject.SetActive(cannonNext != null && curLevel >= cannonNext.RestrictionValue);
-        _btnRealUpgrade.gameObject.SetActive(cannonNext != null && curLevel >= cannonNext.RestrictionValue);
-        _btnGrey.gameObject.SetActive(cannonNext != null && curLevel < cannonNext.RestrictionValue);
-        _btnRealGrey.gameObject.SetActive(cannonNext != null && curLevel < cannonNext.RestrictionValue);
+        _btnUpgrade.gameObject.SetActive(next != null && curLevel >= next.RestrictionValue);
+        _btnRealUpgrade.gameObject.SetActive(next != null && curLevel >= next.RestrictionValue);
+        _btnGrey.gameObject.SetActive(next != null && curLevel < next.RestrictionValue);
+        _btnRealGrey.gameObject.SetActive(next != null && curLevel < next.RestrictionValue);
 
         _summon.gameObject.SetActive(_selSupport.Model.SpawnId > 0);
         if (_selSupport.Model.SpawnId > 0)
