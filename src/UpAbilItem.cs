@@ -105,7 +105,7 @@ class UpAbilItem : MonoBehaviour
             // to it. RefreshHero hides the up button at the highest Level, so a match is expected
             // here.
             var newab = DataStorage.Abilities.Values.FirstOrDefault(x => x.Avatar == _model.Avatar && x.Level == _model.Level + 1);
-            _hero.Talents -= price; ;
+            _hero.Talents -= price;
             _model = newab;
 
         }
@@ -161,7 +161,7 @@ class UpAbilItem : MonoBehaviour
             // (Level-1)/2.
             var price = 1 + (_model.Level - 1) / 2;
             var newab = DataStorage.Abilities.Values.FirstOrDefault(x => x.Avatar == _model.Avatar && x.Level == _model.Level - 1);
-            _hero.Talents += price; ;
+            _hero.Talents += price;
             _model = newab;
         }
         else
