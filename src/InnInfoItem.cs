@@ -2,18 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-class InfoPortItem : MonoBehaviour
-{
-
-    void Awake()
-    {
-    }
-
-    public void Setup(StaticData.ShipModel model)
-    {
-    }
-}
-
 class InnInfoItem : MonoBehaviour
 {
 
