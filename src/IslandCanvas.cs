@@ -125,7 +125,7 @@ public class IslandCanvas : MonoBehaviour
     public void UpdateUserShips()
     {
         // если выбран корабль, а мы только что построили/улучшили - нужно убрать подсветку и сделать дизейбл информации/апгрейда
-        if (_curSelBuilding != null && (int)_curSelBuilding.BuildingType >= 15 && (int)_curSelBuilding.BuildingType <= 17)
+        if (_curSelBuilding != null && _curSelBuilding.BuildingType >= StaticData.BuildingType.ShipPlace1 && _curSelBuilding.BuildingType <= StaticData.BuildingType.ShipPlace3)
         {
             OnSelectBuilding(null, StaticData.BuildingType.None);
         }
