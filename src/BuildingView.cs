@@ -96,7 +96,7 @@ public class BuildingView : MonoBehaviour
 			DestroyImmediate (_mesh);
 		
 		_loadedPrefab = prefab;	
-		_mesh = (GameObject) GameObject.Instantiate (ResourcesStorage.GetPrefab(_loadedPrefab));
+		_mesh = GameObject.Instantiate (ResourcesStorage.GetPrefab(_loadedPrefab));
 		if (_mesh != null) 
 		{
 			// The model is parented to the same parent as this view, and moved under Mesh when

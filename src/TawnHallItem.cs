@@ -60,7 +60,7 @@ class TawnHallItem : MonoBehaviour
 
         // True while an upgrade is still running, or when the next level exists, is affordable in
         // resources or premium currency, and fewer buildings have a timer than there are workers.
-        var canResearch = _building.Timer > (long)UnixTimeStamp.TimeStamp ||
+        var canResearch = _building.Timer > UnixTimeStamp.TimeStamp ||
                           (nextModel != null && (
                               DataStorage.UserRes.HaveResources(nextModel.WoodCost, nextModel.StoneCost, nextModel.GoldCost) ||
                               nextModel.RealCost <= DataStorage.UserRes.Real) &&
@@ -106,11 +106,11 @@ class TawnHallItem : MonoBehaviour
           _model =  DataStorage.Buildings.Values.FirstOrDefault(x => x.Type == _building.Type && x.Level == _building.Level);
         }
 
-        _process.gameObject.SetActive(_building.Timer > (long) UnixTimeStamp.TimeStamp);
+        _process.gameObject.SetActive(_building.Timer > UnixTimeStamp.TimeStamp);
 
         // Uses >= so the timer text is refreshed once more at the exact expiry second; after that
         // it keeps its last value.
-        if (_building.Timer >= (long) UnixTimeStamp.TimeStamp)
+        if (_building.Timer >= UnixTimeStamp.TimeStamp)
         {
             _time.text = UnixTimeStamp.GetDottedTimeSpan(_building.Timer);
         }
@@ -118,6 +118,6 @@ class TawnHallItem : MonoBehaviour
 
     public bool IsUpgrading
     {
-        get { return _building.Timer > (long)UnixTimeStamp.TimeStamp; }
+        get { return _building.Timer > UnixTimeStamp.TimeStamp; }
     }
 }
