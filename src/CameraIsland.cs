@@ -53,8 +53,8 @@ public class CameraIsland : MonoBehaviour
  private void UpdateRotate()
  {
   RaycastHit hit;
-  var pos = _camera.ScreenPointToRay(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f));
-  if (Ground.Raycast(pos, out hit, 3000f))
+  var ray = _camera.ScreenPointToRay(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f));
+  if (Ground.Raycast(ray, out hit, 3000f))
   {
    _center = hit.point;
    _distance = (hit.point - _camera.transform.position).magnitude;
@@ -200,10 +200,10 @@ public class CameraIsland : MonoBehaviour
   pos += dir * 0.05f;
   pos.x = Mathf.Clamp(pos.x, Left, Right);
   pos.z = Mathf.Clamp(pos.z, Back, Forward);
-  // gg runs from 0 at Back to 1 at Forward, and Forward must differ from Back. At z = -33 with the
-  // defaults, gg is 0.5 and the height is _initialY + 3.
-  var gg = (pos.z - Back) / (Forward - Back);
-  pos.y = _initialY + 6f * gg;
+  // depthRatio runs from 0 at Back to 1 at Forward, and Forward must differ from Back. At z = -33
+  // with the defaults, depthRatio is 0.5 and the height is _initialY + 3.
+  var depthRatio = (pos.z - Back) / (Forward - Back);
+  pos.y = _initialY + 6f * depthRatio;
   _self.position = pos;
   UpdateRotate();
  }
