@@ -6,7 +6,7 @@ class CameraPath : MonoBehaviour {
 
     private SplineController _spline;
 	
-    private SplineInterpolator _interpretator;
+    private SplineInterpolator _interpolator;
     public SplineController Spline
     {
         get { return _spline; }
@@ -17,14 +17,14 @@ class CameraPath : MonoBehaviour {
     {
         // Components are looked up and the spline set up only on the first call; later calls reuse
         // them.
-        if (_interpretator == null)
+        if (_interpolator == null)
         {            
             _spline = GetComponent<SplineController>();
-            _interpretator = GetComponent<SplineInterpolator>();
+            _interpolator = GetComponent<SplineInterpolator>();
             _spline.Setup();
         }
 
-		_interpretator.Target = Camera.main.transform;
+		_interpolator.Target = Camera.main.transform;
 		// Every call restarts the fly-through from time zero.
 		_spline.SetCurrentTime(0, true);		
     }
