@@ -117,10 +117,10 @@ class TavernWindow : GuiScreen
         }
         if (unit.UnitType != UnitType.Hero)
         {
-            BuildingModel red = HelperDataStorage.GetBuildinModel(BuildingType.Camp);
+            BuildingModel camp = HelperDataStorage.GetBuildinModel(BuildingType.Camp);
             // Heroes do not count toward camp capacity, so they are subtracted from the owned unit
             // count.
-            if (red.CapacityUnits <= DataStorage.UserUnits.Units.Count - HelperDataStorage.GetHeroesCount())
+            if (camp.CapacityUnits <= DataStorage.UserUnits.Units.Count - HelperDataStorage.GetHeroesCount())
             {
                 MessagesController.ShowMessage(Language.Get("inn_overflow_message"), 3.0f);
                 return;
