@@ -41,19 +41,19 @@ class TawnHallWindow : GuiScreen
         {
             // Only buttons that carry a TawnHallItem open a building screen; any other button
             // besides close is ignored.
-            var ttc = btn.GetComponent<TawnHallItem>();
+            var item = btn.GetComponent<TawnHallItem>();
 
-            if (ttc != null)
+            if (item != null)
             {
-                if (ttc.IsUpgrading)
+                if (item.IsUpgrading)
                 {
                     // The screen name carries the building type as an integer; the concatenation
                     // puts two spaces before it, e.g. "speed_up  3".
-                    _manager.SwitchScreen("speed_up " + " " + (int)ttc.Building, null, null);
+                    _manager.SwitchScreen("speed_up " + " " + (int)item.Building, null, null);
                 }
                 else
                 {
-                    _manager.SwitchScreen("upgrade " + " " + (int)ttc.Building, null, null);
+                    _manager.SwitchScreen("upgrade " + " " + (int)item.Building, null, null);
                 }
             }
         }
