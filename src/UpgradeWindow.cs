@@ -280,8 +280,8 @@ internal class UpgradeWindow : GuiScreen
         if (answer["UserShip"] != null)
         {
             // _showParam is the ship key here, the same key Upgrade used to build the request.
-            var ude = DataStorage.UserShips.Ships[_showParam];
-            ude.Update(answer["UserShip"]);
+            var ship = DataStorage.UserShips.Ships[_showParam];
+            ship.Update(answer["UserShip"]);
             OnUserShipsChanged();
         }
         Close();
@@ -339,8 +339,8 @@ internal class UpgradeWindow : GuiScreen
         {
             // A Main building must exist, since Find returns null otherwise and reading Level
             // throws.
-            var needlogovoLevel = DataStorage.UserBuildings.Buildings.Find(x => x.Type == BuildingType.Main);
-            if (_newModel.TawnHallLevel > needlogovoLevel.Level)
+            var townHall = DataStorage.UserBuildings.Buildings.Find(x => x.Type == BuildingType.Main);
+            if (_newModel.TawnHallLevel > townHall.Level)
             {
                 MessagesController.ShowMessage(
                            string.Format(Language.Get("not_enought_tawnhall_level")), 3);
