@@ -115,7 +115,7 @@ internal static class DataStorage
         return GetConstant(key, 0f);
     }
 
-    public static float GetConversationPrice(string give, string get)
+    public static float GetConversionPrice(string give, string get)
     {
         // An unknown pair of resources falls back to a rate of 0.1.
         var key = give+"_"+get;

@@ -158,7 +158,7 @@ class Market : GuiScreen
                
                 for (int j=0; j < 4; j++)
                 {
-                    var price = DataStorage.GetConversationPrice(_resNames[i], _resNames[j]);
+                    var price = DataStorage.GetConversionPrice(_resNames[i], _resNames[j]);
                     // A rate below 1 leaves the price label empty; otherwise it is shown rounded,
                     // as "1/N".
                     if (price < 1f)
@@ -214,7 +214,7 @@ class Market : GuiScreen
             _get[getRes].isOn = true;
         }
 
-        _curPrice = DataStorage.GetConversationPrice(_resNames[giveRes], _resNames[getRes]);
+        _curPrice = DataStorage.GetConversionPrice(_resNames[giveRes], _resNames[getRes]);
         // A rate below 1 is clamped to 0.01, which keeps the later division away from zero.
         if (_curPrice < 1)
         {

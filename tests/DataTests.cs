@@ -83,8 +83,8 @@ public class DataTests
 		Assert.Equal(1, DataStorage.GetConstant("TalentsResetPricePerLevel", 1));
 		Assert.Equal(2f, DataStorage.GetArmoryDps(ArmorType.None, DamageType.Pierce));
 		Assert.Equal(0f, DataStorage.GetArmoryDps(ArmorType.None, DamageType.Fire));
-		Assert.Equal(3f, DataStorage.GetConversationPrice("wood", "gold"));
-		Assert.Equal(0.1f, DataStorage.GetConversationPrice("gold", "wood"));
+		Assert.Equal(3f, DataStorage.GetConversionPrice("wood", "gold"));
+		Assert.Equal(0.1f, DataStorage.GetConversionPrice("gold", "wood"));
 
 		// The server writes fractions with a point, whatever the device's own separator.
 		DataStorage.Constants["SupportUpgradeResourcesCoef"] = "1.5";
