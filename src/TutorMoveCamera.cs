@@ -32,53 +32,53 @@ internal class TutorMoveCamera : TutorAction
 		}
 		// Each frame closes a fraction speed*deltaTime of the gap; with speed 1 and 0.02s frames,
 		// 2% per frame.
-		float num = _cameraSpeed * UnityEngine.Time.deltaTime;
-		BattleCamera component = UnityEngine.Camera.main.GetComponent<BattleCamera>();
-		CameraIsland component2 = UnityEngine.Camera.main.GetComponent<CameraIsland>();
+		float step = _cameraSpeed * UnityEngine.Time.deltaTime;
+		BattleCamera battleCamera = UnityEngine.Camera.main.GetComponent<BattleCamera>();
+		CameraIsland islandCamera = UnityEngine.Camera.main.GetComponent<CameraIsland>();
 		// Exactly one of the two camera components is read; with neither present this would hit
 		// null.
-		bool flag;
-		bool flag2;
+		bool reachedY;
+		bool reachedX;
 		// Starts true on the battle camera path, so an omitted size counts as reached there.
-		bool num2 = false;
-		if (component != null)
+		bool reachedSize = false;
+		if (battleCamera != null)
 		{
-			UnityEngine.Vector3 center = component.Center;
-			center.x += ((float)_cameraX - center.x) * num;
-			center.z += ((float)_cameraY - center.z) * num;
-			component.Center = center;
-			flag = Helper.IsEqual(center.z, _cameraY, 0.1f);
-			flag2 = Helper.IsEqual(center.x, _cameraX, 0.1f);
-			num2 = true;
+			UnityEngine.Vector3 center = battleCamera.Center;
+			center.x += ((float)_cameraX - center.x) * step;
+			center.z += ((float)_cameraY - center.z) * step;
+			battleCamera.Center = center;
+			reachedY = Helper.IsEqual(center.z, _cameraY, 0.1f);
+			reachedX = Helper.IsEqual(center.x, _cameraX, 0.1f);
+			reachedSize = true;
 		}
 		else
 		{
-			UnityEngine.Vector3 position = component2.transform.position;
-			position.x += ((float)_cameraX - position.x) * num;
-			position.z += ((float)_cameraY - position.z) * num;
-			component2.transform.position = position;
-			flag = Helper.IsEqual(position.z, _cameraY, 0.1f);
-			flag2 = Helper.IsEqual(component2.transform.position.x, _cameraX, 0.1f);
+			UnityEngine.Vector3 position = islandCamera.transform.position;
+			position.x += ((float)_cameraX - position.x) * step;
+			position.z += ((float)_cameraY - position.z) * step;
+			islandCamera.transform.position = position;
+			reachedY = Helper.IsEqual(position.z, _cameraY, 0.1f);
+			reachedX = Helper.IsEqual(islandCamera.transform.position.x, _cameraX, 0.1f);
 		}
 		// Size drives orthographic size or field of view depending on the camera's projection.
 		if (_cameraSize > 0)
 		{
 			if (UnityEngine.Camera.main.orthographic)
 			{
-				UnityEngine.Camera.main.orthographicSize += ((float)_cameraSize - UnityEngine.Camera.main.orthographicSize) * num;
-				num2 = Helper.IsEqual(UnityEngine.Camera.main.orthographicSize, _cameraSize, 0.1f);
+				UnityEngine.Camera.main.orthographicSize += ((float)_cameraSize - UnityEngine.Camera.main.orthographicSize) * step;
+				reachedSize = Helper.IsEqual(UnityEngine.Camera.main.orthographicSize, _cameraSize, 0.1f);
 			}
 			else
 			{
-				UnityEngine.Camera.main.fieldOfView += ((float)_cameraSize - UnityEngine.Camera.main.fieldOfView) * num;
-				num2 = Helper.IsEqual(UnityEngine.Camera.main.fieldOfView, _cameraSize, 0.1f);
+				UnityEngine.Camera.main.fieldOfView += ((float)_cameraSize - UnityEngine.Camera.main.fieldOfView) * step;
+				reachedSize = Helper.IsEqual(UnityEngine.Camera.main.fieldOfView, _cameraSize, 0.1f);
 			}
 		}
 		// Speed grows every frame so the easing accelerates and the gap cannot shrink forever
 		// without arriving.
 		_cameraSpeed += UnityEngine.Time.deltaTime;
 		// Clearing the target stops further movement on later frames.
-		if (flag2 && flag && (_cameraSize == 0 || num2))
+		if (reachedX && reachedY && (_cameraSize == 0 || reachedSize))
 		{
 			_cameraX = 0;
 			_cameraY = 0;
