@@ -44,8 +44,8 @@ internal class TutorMoveCamera : TutorAction
 		if (battleCamera != null)
 		{
 			UnityEngine.Vector3 center = battleCamera.Center;
-			center.x += ((float)_cameraX - center.x) * step;
-			center.z += ((float)_cameraY - center.z) * step;
+			center.x += (_cameraX - center.x) * step;
+			center.z += (_cameraY - center.z) * step;
 			battleCamera.Center = center;
 			reachedY = Helper.IsEqual(center.z, _cameraY, 0.1f);
 			reachedX = Helper.IsEqual(center.x, _cameraX, 0.1f);
@@ -54,8 +54,8 @@ internal class TutorMoveCamera : TutorAction
 		else
 		{
 			UnityEngine.Vector3 position = islandCamera.transform.position;
-			position.x += ((float)_cameraX - position.x) * step;
-			position.z += ((float)_cameraY - position.z) * step;
+			position.x += (_cameraX - position.x) * step;
+			position.z += (_cameraY - position.z) * step;
 			islandCamera.transform.position = position;
 			reachedY = Helper.IsEqual(position.z, _cameraY, 0.1f);
 			reachedX = Helper.IsEqual(islandCamera.transform.position.x, _cameraX, 0.1f);
@@ -65,12 +65,12 @@ internal class TutorMoveCamera : TutorAction
 		{
 			if (UnityEngine.Camera.main.orthographic)
 			{
-				UnityEngine.Camera.main.orthographicSize += ((float)_cameraSize - UnityEngine.Camera.main.orthographicSize) * step;
+				UnityEngine.Camera.main.orthographicSize += (_cameraSize - UnityEngine.Camera.main.orthographicSize) * step;
 				reachedSize = Helper.IsEqual(UnityEngine.Camera.main.orthographicSize, _cameraSize, 0.1f);
 			}
 			else
 			{
-				UnityEngine.Camera.main.fieldOfView += ((float)_cameraSize - UnityEngine.Camera.main.fieldOfView) * step;
+				UnityEngine.Camera.main.fieldOfView += (_cameraSize - UnityEngine.Camera.main.fieldOfView) * step;
 				reachedSize = Helper.IsEqual(UnityEngine.Camera.main.fieldOfView, _cameraSize, 0.1f);
 			}
 		}
