@@ -19,7 +19,7 @@ internal class TutorPlayerName : TutorAction
 		// The screen is switched to before it is looked up, so GetScreen finds it active.
 		Tutorial.Instance.UI.SwitchScreen("player_name", null, null);
 		_view = Tutorial.Instance.UI.GetScreen("player_name") as PlayerName;
-		if ((UnityEngine.Object)_view != (UnityEngine.Object)null && SA_Singleton<UM_GameServiceManager>.HasInstance && SA_Singleton<UM_GameServiceManager>.Instance.IsConnected)
+		if (_view != null && SA_Singleton<UM_GameServiceManager>.HasInstance && SA_Singleton<UM_GameServiceManager>.Instance.IsConnected)
 		{
 			_view.SetPlayerName(SA_Singleton<UM_GameServiceManager>.Instance.Player.Name);
 		}

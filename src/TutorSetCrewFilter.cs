@@ -12,7 +12,7 @@ internal class TutorSetCrewFilter : TutorAction
 		base.DoStart();
 		Ship ship = Tutorial.Instance.UI.GetScreen("map_ship") as Ship;
 		// The filter is applied only when the ship screen is already visible.
-		if ((UnityEngine.Object)ship != (UnityEngine.Object)null && ship.Visible)
+		if (ship != null && ship.Visible)
 		{
 			ship.SetFilter(_filter);
 		}

@@ -10,7 +10,7 @@ internal class TutorShowCadaver : TutorSpokenHead
 		// Cleared first so that with no fallen unit the base step shows no arrow.
 		_arrow = string.Empty;
 		GuiScreen screen = Tutorial.Instance.UI.GetScreen("result");
-		if ((UnityEngine.Object)screen != (UnityEngine.Object)null)
+		if (screen != null)
 		{
 			for (int i = 0; i < 8; i++)
 			{

@@ -21,7 +21,7 @@ internal class TutorShowUi : TutorAction
 		{
 			// Only elements hidden earlier by TutorHideUi are restored; unknown names are ignored.
 			UnityEngine.GameObject gameObject = TutorHideUi.HidedElements.FirstOrDefault((UnityEngine.GameObject x) => x.name == element);
-			if ((UnityEngine.Object)gameObject != (UnityEngine.Object)null)
+			if (gameObject != null)
 			{
 				// Removed from the hidden list so a later show does not touch it again.
 				TutorHideUi.HidedElements.Remove(gameObject);
