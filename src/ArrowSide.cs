@@ -1,5 +1,5 @@
 /// <summary>
-/// The side of its target a tutorial arrow stands on; TutorShowCadaver picks sides by number.
+/// The side of its target a tutorial arrow stands on.
 /// </summary>
 public enum ArrowSide
 {

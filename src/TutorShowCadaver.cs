@@ -19,7 +19,7 @@ internal class TutorShowCadaver : TutorSpokenHead
 				{
 					_arrow = child.name;
 					// Slot 3 gets a different arrow side than the other slots.
-					_arrowSide = (ArrowSide)((i != 3) ? 1 : 4);
+					_arrowSide = (i != 3) ? ArrowSide.Top : ArrowSide.Bottom;
 					break;
 				}
 			}
