@@ -269,7 +269,7 @@ internal class ScreenManager : MonoBehaviour
 	private static void ApplyParamsToSreeen(GuiScreen s, string[] args)
 	{
 		string screenData = string.Empty;
-		int num = 0;
+		int showParam = 0;
 		// Missing tokens default to empty data and 0. The third token must be an integer or
 		// int.Parse throws.
 		if (args.Length > 1)
@@ -278,9 +278,9 @@ internal class ScreenManager : MonoBehaviour
 		}
 		if (args.Length > 2)
 		{
-			num = int.Parse(args[2]);
+			showParam = int.Parse(args[2]);
 		}
-		s.SetupShowingParams(screenData, num);
+		s.SetupShowingParams(screenData, showParam);
 		s.OnShow();
 	}
 
@@ -318,17 +318,17 @@ internal class ScreenManager : MonoBehaviour
 				MoveScreenBack();
 			}
 		}
-		string[] array = nameAndArgs.Split(' ');
-		string text = array[0];
+		string[] args = nameAndArgs.Split(' ');
+		string screenName = args[0];
 		// Loading, island, placement and waiting screens are not reported to analytics.
-		if (text != "loading" && text != "island" && text != "placement" && text != "waiting")
+		if (screenName != "loading" && screenName != "island" && screenName != "placement" && screenName != "waiting")
 		{
-			GoogleAnalytics.Client.SendScreenHit(text);
+			GoogleAnalytics.Client.SendScreenHit(screenName);
 		}
-		GuiScreen screen = GetScreen(text);
+		GuiScreen screen = GetScreen(screenName);
 		if (screen == null)
 		{
-			screen = CreateScreen(array[0]);
+			screen = CreateScreen(args[0]);
 			if (screen == null)
 			{
 				return;
@@ -364,7 +364,7 @@ internal class ScreenManager : MonoBehaviour
 		CurScreen.transform.SetParent(base.transform.parent, false);
 		CurScreen.transform.SetParent(base.transform, false);
 		CurScreen.SetHandlers(handler0, handler1);
-		ApplyParamsToSreeen(CurScreen, array);
+		ApplyParamsToSreeen(CurScreen, args);
 		OnSwitchScreen(nameAndArgs);
 	}
 
@@ -424,10 +424,10 @@ internal class ScreenManager : MonoBehaviour
 		}
 		// ClickSound values map to AudioSource components by index, offset by one because None is
 		// 0.
-		int num = (int)(sound - 1);
-		if (_instance != null && _instance._clicks.Length > num && _instance._clicks[num].enabled)
+		int index = (int)(sound - 1);
+		if (_instance != null && _instance._clicks.Length > index && _instance._clicks[index].enabled)
 		{
-			_instance._clicks[num].Play();
+			_instance._clicks[index].Play();
 		}
 	}
 
