@@ -337,8 +337,7 @@ internal class ScreenManager : MonoBehaviour
 		if (CurScreen != null && CurScreen.Visible)
 		{
 			// An overlay screen (IsOver) leaves the current screen visible under it.
-			bool flag = !screen.IsOver;
-			if (flag)
+			if (!screen.IsOver)
 			{
 				CurScreen.OnHide();
 				CurScreen.Visible = false;
