@@ -80,7 +80,7 @@ class Pager : MonoBehaviour
 			{
 				// Measured once from the viewport and kept for all later frames.
 				if(_pageSize < 0)
-					_pageSize = ((RectTransform)Scroller.GetComponent<RectTransform>()).rect.width;
+					_pageSize = Scroller.GetComponent<RectTransform>().rect.width;
 				// A trailing partial page counts only if it is at least a tenth of a page: page
 				// 400, content 1240 gives 4; content 1200 gives 3.
 				int count = (int)(0.9f + Scroller.content.sizeDelta.x / _pageSize);
@@ -94,7 +94,7 @@ class Pager : MonoBehaviour
 			else
 			{
 				if(_pageSize < 0)
-					_pageSize = ((RectTransform)Scroller.GetComponent<RectTransform>()).rect.height;
+					_pageSize = Scroller.GetComponent<RectTransform>().rect.height;
 				int count = (int)(0.9f + Scroller.content.sizeDelta.y / _pageSize);
 				if(count != _spots.Count)
 					Setup(count);
@@ -107,7 +107,7 @@ class Pager : MonoBehaviour
 			if(Closer.horizontal)
 			{
 				if(_pageSize < 0)
-					_pageSize = ((RectTransform)Closer.GetComponent<RectTransform>()).rect.width;
+					_pageSize = Closer.GetComponent<RectTransform>().rect.width;
 				int count = (int)(0.9f + Closer.content.sizeDelta.x / _pageSize);
 				if(count != _spots.Count)
 					Setup(count);
@@ -117,7 +117,7 @@ class Pager : MonoBehaviour
 			else
 			{
 				if(_pageSize < 0)
-					_pageSize = ((RectTransform)Closer.GetComponent<RectTransform>()).rect.height;
+					_pageSize = Closer.GetComponent<RectTransform>().rect.height;
 				int count = (int)(0.9f + Closer.content.sizeDelta.y / _pageSize);
 				if(count != _spots.Count)
 					Setup(count);
