@@ -211,9 +211,8 @@ class InfoWindow : GuiScreen
         int idx = 0;
         foreach (UserData.UserBuilding building in DataStorage.UserBuildings.Buildings)
         {
-            UserData.UserBuilding building1 = building;
             // The model is matched by both Type and Level of the user's building.
-            StaticData.BuildingModel model = DataStorage.Buildings.Values.FirstOrDefault(x => x.Type == building1.Type && x.Level == building1.Level);
+            StaticData.BuildingModel model = DataStorage.Buildings.Values.FirstOrDefault(x => x.Type == building.Type && x.Level == building.Level);
 
             BuildingItem item;
             if (idx >= _buildingItems.Count)
