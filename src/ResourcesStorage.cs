@@ -25,8 +25,8 @@ static class ResourcesStorage
     {
         if (!Sounds.ContainsKey(name))
         {
-            var sprit = Resources.Load<AudioClip>(name);
-            Sounds.Add(name, sprit);
+            var clip = Resources.Load<AudioClip>(name);
+            Sounds.Add(name, clip);
         }
 
         return Sounds[name];
