@@ -10,7 +10,7 @@ internal class TutorShowCadaver : TutorSpokenHead
 		// Cleared first so that with no fallen unit the base step shows no arrow.
 		_arrow = string.Empty;
 		GuiScreen screen = Tutorial.Instance.UI.GetScreen("result");
-		if ((UnityEngine.Object)screen != (UnityEngine.Object)null)
+		if (screen != null)
 		{
 			for (int i = 0; i < 8; i++)
 			{
@@ -19,7 +19,7 @@ internal class TutorShowCadaver : TutorSpokenHead
 				{
 					_arrow = child.name;
 					// Slot 3 gets a different arrow side than the other slots.
-					_arrowSide = (ArrowSide)((i != 3) ? 1 : 4);
+					_arrowSide = (i != 3) ? ArrowSide.Top : ArrowSide.Bottom;
 					break;
 				}
 			}
