@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 35-38 and 40-42 (battle modes, adventure map, adventure start, PvP, placement, the fight, the
+// The battles (battle modes, adventure map, adventure start, PvP, placement, the fight, the
 // result) played through the example in its own process, as the seasoned player, against the server
 // stand-in; then the placement rules on the battle field the scenes hold.
 [Collection("Game")]

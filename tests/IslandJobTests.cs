@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 6-17 (island overview, buildings, production, barrels, upgrades, town hall, workers, market,
+// The island (overview, buildings, production, barrels, upgrades, town hall, workers, market,
 // bank, prompts) played through the example in its own process, as the seasoned player, against the
 // server stand-in; then a paid purchase in-process, the one thing only a test may make succeed.
 [Collection("Game")]

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-// Jobs 18-25 (buy, crew, repair, revive, toolboxes and supports, talents, sell, skins) played through
+// The ships (buy, crew, repair, revive, toolboxes and supports, talents, sell, skins) played through
 // the example in its own process, as the seasoned player, against the server stand-in: each with more
 // than one item and a harmless mistake the game's code checks for.
 [Collection("Game")]

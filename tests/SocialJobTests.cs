@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using utils;
 using Xunit;
 
-// Jobs 44-49 (objectives, achievements, rating, options, chat, shields) played through the example in
+// Objectives, achievements, rating, options, chat and shields, played through the example in
 // its own process, as a person would, against the server stand-in; then the chat rules in-process.
 [Collection("Game")]
 public class SocialJobTests : GameRun

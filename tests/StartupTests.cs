@@ -4,7 +4,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-// Job 1, the start: the Loading scene that the example builds signs in, loads the player from the
+// The start: the Loading scene that the example builds signs in, loads the player from the
 // server stand-in and opens the island; with no server the game stays on the Loading scene.
 [Collection("Game")]
 public class StartupTests : GameRun

@@ -5,7 +5,7 @@ using UnityEngine;
 using UserData;
 using Xunit;
 
-// Jobs 2-5 (the main tutorial, the extra tutorials, the player's name, the starting hero) played
+// The main tutorial, the extra tutorials, the player's name and the starting hero, played
 // through the example in its own process by a player the server stand-in does not know; then the
 // rules they rest on, in-process.
 [Collection("Game")]

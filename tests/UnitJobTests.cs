@@ -7,7 +7,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 26-34 (tavern, units, hero lair, equipment, smithy, inventory, armory, voodoo hut, hero talents)
+// Units and their gear (tavern, units, hero lair, equipment, smithy, inventory, armory, voodoo hut, hero talents)
 // played through the example in its own process, as a person would, against the server stand-in; then the
 // capacity and price checks that stop a purchase before it is sent.
 [Collection("Game")]
