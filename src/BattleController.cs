@@ -259,7 +259,7 @@ public class BattleController : IPlace
 			// The arena battle starts by itself once 20 seconds have passed since ArenaStartTimer,
 			// in Unix seconds.
 			if ( BattleScreensManager.Arena != null &&
-				 BattleScreensManager.ArenaStartTimer + 20 < (long)UnixTimeStamp.TimeStamp )
+				 BattleScreensManager.ArenaStartTimer + 20 < UnixTimeStamp.TimeStamp )
 				Start();
 		}
 		else if ( BattleScreensManager.Arena != null )

@@ -35,7 +35,7 @@ internal class CmdChangeLang : NetCommand
         base.OnComplete(answer);
         DataStorage.Localization = new StaticData.Localization {Lang = answer.GetKey("Lang"), Data = new Dictionary<string, string>()};
         foreach (var item in answer["Data"].PairChilds)
-            DataStorage.Localization.Data.Add(item.Key, (string) item.Value);
+            DataStorage.Localization.Data.Add(item.Key, item.Value);
         ScreenManager.Instance.OnLangChanged();
         _onDone();
     }

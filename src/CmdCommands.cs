@@ -497,7 +497,7 @@ internal class CmdUpgradeBuilding : NetCommand
             DataStorage.UserRes.Stone -= model.StoneCost;
             DataStorage.UserRes.Wood -= model.WoodCost;
             // The timer is an absolute Unix time: now + build time + 5 seconds.
-            building.Timer = (int) ((long) UnixTimeStamp.TimeStamp + model.BuildingTime + 5);
+            building.Timer = (int) (UnixTimeStamp.TimeStamp + model.BuildingTime + 5);
         }
 
         _onBuildingChanged(building, _type);

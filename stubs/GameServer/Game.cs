@@ -124,7 +124,7 @@ namespace GameServer
                 p.Data["Battle"] = new JsonObject
                 {
                     ["Mode"] = "pvpa", ["Ship"] = p.Data["PvpShip"].DeepClone(),
-                    ["Enemies"] = new JsonArray(o.Arr("Crew").Select(c => (JsonNode)new JsonObject { ["ID"] = c.Int("CrewID"), ["Unit"] = c.Int("UnitID") }).ToArray()),
+                    ["Enemies"] = new JsonArray(o.Arr("Crew").Select(c => new JsonObject { ["ID"] = c.Int("CrewID"), ["Unit"] = c.Int("UnitID") }).ToArray()),
                     ["Killed"] = new JsonArray(), ["Fallen"] = new JsonArray()
                 };
                 return o;
@@ -754,7 +754,7 @@ namespace GameServer
             battle["Adventure"] = adventure;
             battle["Stars"] = stars;
             battle["Enemies"] = new JsonArray(_t.Rows("adventurescrew").Where(x => x.Int("Adventure") == adventure && x.Str("Stars") == stars && x.Str("Type") == "Unit")
-                .Select(x => (JsonNode)new JsonObject { ["ID"] = x.Int("ID"), ["Unit"] = x.Int("CrewID") }).ToArray());
+                .Select(x => new JsonObject { ["ID"] = x.Int("ID"), ["Unit"] = x.Int("CrewID") }).ToArray());
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace GameServer
                 b["Timer"] ??= 0;
             Data["Objectives"] ??= t.Rows("objectives").DeepClone();
             Data["Achievements"] ??= new JsonArray(t.Rows("achievements")
-                .Select(x => (JsonNode)new JsonObject { ["Achievement"] = x.Int("ID"), ["Value"] = 0, ["Done"] = false }).ToArray());
+                .Select(x => new JsonObject { ["Achievement"] = x.Int("ID"), ["Value"] = 0, ["Done"] = false }).ToArray());
         }
 
         public JsonObject Data { get; set; }
