@@ -36,7 +36,7 @@ internal class AdventureInfo : GuiScreen
 	{
 		base.Awake();
 		// Guards against filling the references twice if Awake runs again.
-		if (!(_name != null))
+		if (_name == null)
 		{
 			_name = GetChild<Text>("txt_name");
 			_desc = GetChild<Text>("txt_desc");

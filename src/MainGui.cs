@@ -51,7 +51,7 @@ public class MainGui : MonoBehaviour
 			_tutorial.Load();
 			// While the tutorial's current action is "Start", the tutorial runs and no scene is
 			// loaded.
-			if (!(_tutorial.GetCuAction() != "Start"))
+			if (_tutorial.GetCuAction() == "Start")
 			{
 				_tutorial.DoUpdate();
 				return;

@@ -34,13 +34,13 @@ internal class ParamLine {
   public void Setup(string nameKey, string icon) {
     if (this._name != null)
       this._name.text = nameKey;
-    if (!(this._icon != null))
+    if (this._icon == null)
       return;
     this._icon.sprite = ResourcesStorage.GetSprite("GUI/Pictograms/" + icon);
   }
 
   public void Setup(string nameKey) {
-    if (!(this._name != null))
+    if (this._name == null)
       return;
     this._name.text = StaticData.Language.Get(nameKey);
   }

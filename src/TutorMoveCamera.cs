@@ -26,7 +26,7 @@ internal class TutorMoveCamera : TutorAction
 	{
 		// Target (0,0) doubles as the "done" marker, so a step aiming at the origin never moves
 		// the camera.
-		if (!(UnityEngine.Camera.main != null) || (_cameraX == 0 && _cameraY == 0))
+		if (UnityEngine.Camera.main == null || (_cameraX == 0 && _cameraY == 0))
 		{
 			return;
 		}
