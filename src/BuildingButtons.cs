@@ -45,10 +45,10 @@ internal class BuildingButtons : GuiScreen
         _allUnits = this.GetChild<BuildingButton>("btn_all_units");
         _port = this.GetChild<BuildingButton>("btn_port");
         _crew = this.GetChild<BuildingButton>("btn_crew");
-        _smithy = this.GetChild<BuildingButton>(("btn_smithy"));
+        _smithy = this.GetChild<BuildingButton>("btn_smithy");
         _resurect = this.GetChild<BuildingButton>("btn_resurect");
         _unitUp = this.GetChild<BuildingButton>("btn_unit_up");
-        _shipBox = this.GetChild<BuildingButton>(("btn_ship_box"));
+        _shipBox = this.GetChild<BuildingButton>("btn_ship_box");
         DisableAllButtons();
     }
 
