@@ -57,7 +57,7 @@ class UnitParamsBlock : MonoBehaviour
         int maxDamage = weapon.Damage;
         // Expected damage per second is average hit damage over the mean burst delay. For example,
         // delays of 1 and 3, damage 10, crit chance 0.2 and factor 2 give (8 + 4) / 2 = 6.
-        float minDamage = 1f / burstDelay * (maxDamage * (1.0f - unit.CritChance) + maxDamage * unit.CritFactor * unit.CritChance);
+        float dps = 1f / burstDelay * (maxDamage * (1.0f - unit.CritChance) + maxDamage * unit.CritFactor * unit.CritChance);
         
         // учитываем оффхенд - второй выстрел-прыжок
         if (unit.DefaultOffHand > 0)
@@ -70,7 +70,7 @@ class UnitParamsBlock : MonoBehaviour
                 maxDamage = weapon.Damage;
                 // The extra term has no crit factor and uses the main weapon's delay and damage
                 // again.
-                minDamage += 1f / burstDelay * maxDamage;
+                dps += 1f / burstDelay * maxDamage;
             }
         }
 
@@ -85,14 +85,14 @@ class UnitParamsBlock : MonoBehaviour
 
             // Adding 0.5 before the int cast rounds non-negative values to the nearest integer.
             // Base and bonus are rounded separately, then summed.
-            int farr = (int) (minDamage + 0.5f);
+            int baseD = (int) (dps + 0.5f);
             int equipD = (int) (equipDamage + 0.5f);
 
-            _damage.text = string.Format("{0}<color=green> (+{1})</color>", farr + equipD, equipD);
+            _damage.text = string.Format("{0}<color=green> (+{1})</color>", baseD + equipD, equipD);
         }
         else
         {
-            _damage.text = ((int)(minDamage + 0.5f)).ToString();
+            _damage.text = ((int)(dps + 0.5f)).ToString();
         }
 
         _size.text = Language.Get("size" + unit.Size);
